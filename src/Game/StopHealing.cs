@@ -1,0 +1,27 @@
+using BananaTree;
+
+namespace Game
+{
+    [ActionGroup("Game.Defender")]
+    public class StopHealing : BntCachedComponentAction<HealOverTime>
+    {
+        /// <summary>
+        /// Drives the heal component on this object, not the defender itself.
+        /// </summary>
+        public override BntResult Start()
+        {
+            GetCachedComponent().StopHealing();
+            return BntResult.SUCCESS;
+        }
+
+        public override BntResult Update()
+        {
+            return BntResult.SUCCESS;
+        }
+
+        public override BntResult FixedUpdate()
+        {
+            return BntResult.SUCCESS;
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+///     Toggle activation of the gameObject if we run on web.
+/// </summary>
+public class ToggleActivateOnWeb : MonoBehaviour {
+    [SerializeField] private bool activate;
+}

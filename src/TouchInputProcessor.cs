@@ -1,0 +1,92 @@
+using Game.Input;
+using UnityEngine;
+
+/**
+ * This class will specify custom input layers by name and a reference camera by name. Each frame, when one of the
+ * layers is active and no other layer responds to the touch position, the delegate is called.
+ * 
+ */
+public class TouchInputProcessor : BaseBehaviour {
+
+	public delegate void TouchInputDelegate();
+
+	[SerializeField]
+	private string inputLayerName;
+
+	[SerializeField]
+	private System.Collections.Generic.List<string> inputLayerNameList;
+	private System.Collections.Generic.List<InputLayer> inputLayerList;
+
+	[SerializeField]
+	private string referenceCameraName;
+	private Camera referenceCamera;
+
+	// Delegate called
+	private TouchInputDelegate touchDelegate;
+
+	private InputLayerSystem layerSystem;
+
+	/**
+	 * Initialisation methods
+	 */
+	private void Start() {
+
+		if(!string.IsNullOrEmpty(inputLayerName)) {
+			inputLayerNameList.Add(inputLayerName);
+		}
+
+		inputLayerList = new System.Collections.Generic.List<InputLayer>();
+
+		if(inputLayerNameList != null && inputLayerNameList.Count > 0) {
+			foreach(var intputLayerName in inputLayerNameList){
+				InputLayer temp = Utils.GetComponent<InputLayer>(intputLayerName);
+				Assertion.AssertNotNull(temp);
+				inputLayerList.Add(temp);
+			}
+		}
+
+		referenceCamera = Utils.GetComponent<Camera>(referenceCameraName);
+		Assertion.AssertNotNull(referenceCamera);
+
+		layerSystem = InputLayerSystem.GetInstance();
+	}
+
+	// Update is called once per frame
+	private void Update() {
+
+		InputLayer layer = GetActiveLayer();
+
+		if(layer == null)
+			return;
+
+		if (layerSystem.RespondsToTouchPosition(Input.mousePosition, layer))
+			return;
+        
+		if (touchDelegate != null) {
+			touchDelegate();
+		}
+	}
+
+	private InputLayer GetActiveLayer() {
+
+		if(inputLayerList == null)
+			return null;
+
+		foreach(InputLayer temp in inputLayerList){
+			if(temp.IsActive)
+			{
+				return temp;
+			}
+		}
+
+		return null;
+	}
+
+	public void SetTouchInputDelegate(TouchInputDelegate touchDelegate) {
+		this.touchDelegate = touchDelegate;
+	}
+
+	public Camera ReferenceCamera {
+		get { return referenceCamera; }
+	}
+}
