@@ -1,4 +1,4 @@
-using ShadowStar.AStar;
+using JalnoRix.AStar;
 using Common.Math;
 using UnityEngine;
 

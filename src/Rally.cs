@@ -1,4 +1,4 @@
-using ShadowStar.AStar;
+using JalnoRix.AStar;
 using Common.Utils;
 using Game.Tile;
 
@@ -10,7 +10,7 @@ using Common.Math;
 //have other units at that tile).  This is a very naive algorithm for now.
 [RequireComponent(typeof(PathCrawler))]
 [RequireComponent(typeof(TileTransform))]
-public class Rally : BaseBehaviour, ShadowStar.AStar.Reachability<PathTile> {
+public class Rally : BaseBehaviour, JalnoRix.AStar.Reachability<PathTile> {
 
 	private IntVector2 startRallyTile;
 	private IntVector2 rallyTile;

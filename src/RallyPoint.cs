@@ -1,5 +1,4 @@
-using ShadowStar.AStar;
-using ShadowStar.AStar.Service;
+using JalnoRix.AStar;
 using Common.Math;
 using UnityEngine;
 using Common.Query;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Common.Math;
 using Game.Tile;
-using Comparison = Common.Math.Comparison;
 
 /// <summary>
 /// Drives a tk2d sprite animator for one unit, choosing clips by facing direction, and holds back

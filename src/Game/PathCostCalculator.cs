@@ -1,6 +1,6 @@
 using UnityEngine;
 using Common.Math;
-using ShadowStar.AStar;
+using JalnoRix.AStar;
 
 namespace Game {
     /**

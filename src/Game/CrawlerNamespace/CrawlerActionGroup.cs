@@ -318,7 +318,7 @@ public class CrawlerResolvePath : CrawlerAction {
 	/// </summary>
 	private const int PROCESS_NODE_COUNT = 2;
 
-	private ShadowStar.AStar.MultipleFrameAStar<PathTile> multipleFrameAStar = new ShadowStar.AStar.MultipleFrameAStar<PathTile>(PROCESS_NODE_COUNT);
+	private JalnoRix.AStar.MultipleFrameAStar<PathTile> multipleFrameAStar = new JalnoRix.AStar.MultipleFrameAStar<PathTile>(PROCESS_NODE_COUNT);
 
 	public CrawlerResolvePath() {
 

@@ -1,0 +1,104 @@
+using System;
+using System.Globalization;
+using Common.Notification;
+using Game;
+using UnityEngine;
+
+namespace Example {
+    /// <summary>
+    /// The start: builds the game's scenes in code, runs the frame loop, and takes the player's input as lines
+    /// on standard input: "tap X Y", "key NAME", "wait SECONDS", "post ID [KEY=VALUE ...]", "quit".
+    /// Each notification posted on the global or the frequent channel is printed as one line.
+    /// </summary>
+    public static class Program {
+        public const float FRAME_TIME = 1 / 30f;
+
+        public static void Main() {
+            NotificationSystem.GetInstance().AddHandler(new NotificationPrinter("global"));
+            FrequentNotifications.AddHandler(new NotificationPrinter("frequent"));
+            SceneBuilder scene = new SceneBuilder();
+            TitleScene.Build(scene);
+            scene.Load();
+
+            string line;
+            while (!EngineHost.QuitRequested && (line = Console.ReadLine()) != null) {
+                Run(line.Trim());
+            }
+        }
+
+        public static void Run(string command) {
+            string[] words = command.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0) {
+                return;
+            }
+            switch (words[0]) {
+                case "wait":
+                    Wait(Number(words[1]));
+                    break;
+                case "tap":
+                    EngineHost.SetMouse(Number(words[1]), Number(words[2]), true);
+                    EngineHost.Frame(FRAME_TIME);
+                    EngineHost.SetMouse(Number(words[1]), Number(words[2]), false);
+                    EngineHost.Frame(FRAME_TIME);
+                    break;
+                case "key":
+                    EngineHost.PressKey(Enum.Parse<KeyCode>(words[1]));
+                    EngineHost.Frame(FRAME_TIME);
+                    break;
+                case "post":
+                    NotificationInstance notification = NotificationSystem.GetInstance().Start(words[1]);
+                    for (int i = 2; i < words.Length; ++i) {
+                        string[] pair = words[i].Split('=', 2);
+                        notification.AddParameter(pair[0], Value(pair[1]));
+                    }
+                    NotificationSystem.GetInstance().Post(notification);
+                    break;
+                case "quit":
+                    Application.Quit();
+                    break;
+                default:
+                    Console.WriteLine("unknown command: " + command);
+                    break;
+            }
+        }
+
+        public static void Wait(float seconds) {
+            for (float t = 0; t < seconds - FRAME_TIME / 2 && !EngineHost.QuitRequested; t += FRAME_TIME) {
+                EngineHost.Frame(FRAME_TIME);
+            }
+        }
+
+        static float Number(string text) {
+            return float.Parse(text, CultureInfo.InvariantCulture);
+        }
+
+        static object Value(string text) {
+            if (int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out int i)) {
+                return i;
+            }
+            if (float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out float f)) {
+                return f;
+            }
+            if (bool.TryParse(text, out bool b)) {
+                return b;
+            }
+            return text;
+        }
+
+        class NotificationPrinter : NotificationHandler {
+            private readonly string channel;
+
+            public NotificationPrinter(string channel) {
+                this.channel = channel;
+            }
+
+            public string GetNotificationHandlerId() {
+                return "NotificationPrinter";
+            }
+
+            public void HandleNotification(Notification notification) {
+                Console.WriteLine(channel + " " + notification.GetId());
+            }
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Common.Utils {
+    /// <summary>Visits items of a traversal.</summary>
+    public interface IVisitor<T> {
+        void Visit(T item);
+    }
+}

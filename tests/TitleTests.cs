@@ -1,0 +1,40 @@
+using Example;
+using Game.Input;
+using UnityEngine;
+using Xunit;
+
+namespace Tests {
+    public class TitleTests : World {
+        public TitleTests() {
+            SceneBuilder scene = new SceneBuilder();
+            TitleScene.Build(scene);
+            scene.Load();
+        }
+
+        [Fact]
+        public void TitleOpensOnSystemTimeThenPlayLeavesForLevelSelect() {
+            // World time is paused: the overlay fades run on "SystemTime", so the title still opens.
+            Common.Time.TimeReferencePool.GetInstance().Get("WorldTime").TimeScale = 0;
+            Run(0.1f);
+            Assert.Equal("LockInputLayer", InputLayerSystem.GetInstance().TopLayer());
+            Post("RequestPlayGame");
+            Run(0.5f);
+            Assert.Contains("TitleOpened", posted);
+            Assert.DoesNotContain("OpenLevelSelect", posted);
+            Assert.Equal(TitleScene.TITLE_INPUT_LAYER, InputLayerSystem.GetInstance().TopLayer());
+            Assert.True(GameObject.Find("TitleView").activeSelf);
+
+            Post("RequestPlayGame");
+            Run(0.5f);
+            Assert.Equal("OpenLevelSelect", posted[posted.Count - 1]);
+            Assert.Null(GameObject.Find("TitleView"));
+            Assert.Null(GameObject.Find("Title"));
+        }
+
+        [Fact]
+        public void QuitGameEndsTheProgram() {
+            Program.Run("post QuitGame");
+            Assert.True(EngineHost.QuitRequested);
+        }
+    }
+}

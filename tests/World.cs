@@ -1,0 +1,63 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using Common.Notification;
+using Example;
+using Game;
+using Game.Input;
+using UnityEngine;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests {
+    /// <summary>A fresh game world for each test: the engine's scene and the framework's singletons are reset.</summary>
+    public abstract class World {
+        protected readonly List<string> posted = new List<string>();
+
+        protected World() {
+            EngineHost.Reset();
+            SetStatic(typeof(NotificationSystem), "instance", null);
+            ResetSingletons();
+            object frequent = typeof(FrequentNotifications).GetField("system", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            ((IList)frequent.GetType().GetField("handlers", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(frequent)).Clear();
+            SetStatic(typeof(InputLayerSystem), "ONLY_INSTANCE", System.Activator.CreateInstance(typeof(InputLayerSystem), true));
+            Recorder recorder = new Recorder(posted);
+            NotificationSystem.GetInstance().AddHandler(recorder);
+            FrequentNotifications.AddHandler(recorder);
+        }
+
+        /// <summary>Clears the lazily made singletons of the framework, so they are made anew.</summary>
+        static void ResetSingletons() {
+            SetStatic(typeof(Common.Time.TimeReferencePool), "instance", null);
+            SetStatic(typeof(GameVariablesComponent), "instance", null);
+        }
+
+        static void SetStatic(System.Type type, string field, object value) {
+            type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).SetValue(null, value);
+        }
+
+        protected static void Run(float seconds) {
+            Program.Wait(seconds);
+        }
+
+        protected static void Post(string id) {
+            NotificationSystem.GetInstance().Post(id);
+        }
+
+        class Recorder : NotificationHandler {
+            private readonly List<string> ids;
+
+            public Recorder(List<string> ids) {
+                this.ids = ids;
+            }
+
+            public string GetNotificationHandlerId() {
+                return "Recorder";
+            }
+
+            public void HandleNotification(Notification notification) {
+                ids.Add(notification.GetId());
+            }
+        }
+    }
+}
