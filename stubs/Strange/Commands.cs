@@ -1,13 +1,17 @@
 // Small working replacement for StrangeIoC: commands and the signal-to-command binder.
 using System;
 using System.Collections.Generic;
+using strange.extensions.command.api;
 using strange.extensions.context.impl;
 
 namespace strange.extensions.command.api {
+    public interface ICommand {
+        void Execute();
+    }
 }
 
 namespace strange.extensions.command.impl {
-    public class Command {
+    public class Command : ICommand {
         public InjectionBinder injectionBinder { get; internal set; }
 
         public virtual void Execute() {
