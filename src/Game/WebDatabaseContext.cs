@@ -34,7 +34,7 @@ namespace Game {
             commandBinder.Bind<UpgradeDatabaseSignal>().To<NullCommand>().Once();
 
 			// Pooled reuses command instances between dispatches.
-			commandBinder.Bind<GetMaxLevelSignal>().To<WebGetMaxLevelCommand>().Pooled();
+			commandBinder.Bind<GetMaxLevelSignal>().To<GetMaxLevelCommand>().Pooled();
             commandBinder.Bind<SaveMaxLevelSignal>().To<WebSaveMaxLevelCommand>().Pooled();
             commandBinder.Bind<SaveLevelPerformanceSignal>().To<NullCommand>().Pooled();
             commandBinder.Bind<LoadLevelPerformanceSignal>().To<NullCommand>().Pooled();
