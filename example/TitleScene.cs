@@ -12,6 +12,7 @@ namespace Example {
             SceneBuilder.Add<GameVariablesComponent>(scene.Root("GameVariables"), "variables", Variables(
                 "BuildNumber", "1", "BgmOn", "true", "MaxPlayerLife", "10", "MaxAvailableLevel", "3",
                 "OverrideMaxLevel", "false", "MaxLevel", "1", "ClearPurchases", "false"));
+            ProfileScene.Build(scene);
 
             SceneBuilder.Add<InputLayerStack>(scene.Root("InputLayerStack"));
             GameObject layers = scene.Root("InputLayers");

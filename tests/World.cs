@@ -6,6 +6,7 @@ using Example;
 using Game;
 using Game.Input;
 using UnityEngine;
+using strange.extensions.context.impl;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -30,6 +31,8 @@ namespace Tests {
         static void ResetSingletons() {
             SetStatic(typeof(Common.Time.TimeReferencePool), "instance", null);
             SetStatic(typeof(GameVariablesComponent), "instance", null);
+            SetStatic(typeof(SignalContext), "current", null);
+            ((IList)typeof(SignalContext).GetField("pending", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
         }
 
         static void SetStatic(System.Type type, string field, object value) {

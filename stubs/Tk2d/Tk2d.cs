@@ -28,7 +28,15 @@ public class tk2dTextMesh : Renderer {
     public Color color { get { return m_Color; } set { m_Color = value; } }
     public int maxChars { get { return m_MaxChars; } set { m_MaxChars = value; } }
 
-    public void Commit() {}
+    private string shown;
+
+    // The text is "drawn" as a console line, when a commit changes it.
+    public void Commit() {
+        if (m_Text != shown) {
+            shown = m_Text;
+            Console.WriteLine("text " + name + " " + m_Text);
+        }
+    }
 }
 
 public class tk2dSpriteAnimationFrame {}
