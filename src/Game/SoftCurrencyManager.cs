@@ -64,13 +64,14 @@ namespace Game {
                 // Purchases check CanAffordWithSoftCurrency first, so an uncovered withdrawal is a
                 // fault; the balance is left as it is.
                 Assertion.Assert(CanAfford(amount), "Can't afford the specified amount: " + amount + " > " + balance);
-                amount = -amount;
+                balance = balance - amount;
+            } else {
+                balance = balance + amount;
             }
-            balance = balance + amount;
 
             SoftCurrencyLogData log = new SoftCurrencyLogData();
             log.Action = action;
-            log.Value = System.Math.Abs(amount);
+            log.Value = amount;
             log.Actor = notification.GetParameter<string>("ActorDescription");
             logSignal.Dispatch(log);
             saveSignal.Dispatch(balance);
