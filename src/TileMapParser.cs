@@ -167,7 +167,7 @@ public class TileMapParser : MonoBehaviour
 				tileMapBounds.Encapsulate ( mapDimension.ResolveWorldPosition ( cameraBoundsTopLeftPos ) );
 				// The bottom-right corner is top-left plus width and height in map units; for
 				// example (32,64) with a size of 96x128 gives (128,192).
-				IntVector2 cameraBoundsBottomRightPos = tiledObject.TopLeftPosition;
+				IntVector2 cameraBoundsBottomRightPos = new IntVector2 ( cameraBoundsTopLeftPos.x, cameraBoundsTopLeftPos.y );
 				cameraBoundsBottomRightPos.x += tiledObject.Width;
 				cameraBoundsBottomRightPos.y += tiledObject.Height;
 				tileMapBounds.Encapsulate ( mapDimension.ResolveWorldPosition ( cameraBoundsBottomRightPos ) );

@@ -84,7 +84,7 @@ namespace Game.Tile
 		{
 			get
 			{
-				IntVector2 pos = TopLeftPosition;
+				IntVector2 pos = new IntVector2 ( TopLeftPosition.x, TopLeftPosition.y );
 				// The halves are integer divisions that round down; for example, a width of 5 adds
 				// 2.
 				pos.x += Width >> 1;
