@@ -16,6 +16,11 @@ namespace Example {
             return go;
         }
 
+        /// <summary>A root of this scene, before it is loaded.</summary>
+        public GameObject Find(string name) {
+            return roots.Find(root => root.name == name);
+        }
+
         public static GameObject Child(string name, GameObject parent) {
             GameObject go = new GameObject(name);
             go.transform.parent = parent.transform;

@@ -9,6 +9,7 @@ using Game.CrawlerNamespace;
 using Game.Path;
 using Game.Tile;
 using Game.Unit;
+using Game.StatusEffect;
 using JalnoRix.AStar;
 using UnityEngine;
 

@@ -4,7 +4,9 @@ using Velrivex.Xml;
 using Common.Utils;
 using Common.Notification;
 using Common.Query;
+using Common.Time;
 using Game;
+using Game.Level;
 
 /// <summary>
 /// Keeps the current level and loads it on request: the level data is parsed, LevelLoaded goes out
@@ -22,6 +24,14 @@ public class LevelProgression : MonoBehaviour, NotificationHandler
 
 	private int currentLevelNumber = 1;
 
+	// Seconds of world time the warning shows before each wave set.
+	private const float WARNING_TIME = 3f;
+
+	// The wave runner: crawlers out and not yet dead or home, and whether the last wave is out.
+	private bool wavesRunning;
+	private bool lastWaveOut;
+	private int crawlersLeft;
+
 	private void Awake()
 	{
 		levelData = GetComponent<LevelData>();
@@ -35,11 +45,13 @@ public class LevelProgression : MonoBehaviour, NotificationHandler
 			result.Set(currentLevelNumber);
 		});
 		NotificationSystem.GetInstance().AddHandler(this);
+		FrequentNotifications.AddHandler(this);
 	}
 
 	private void OnDestroy()
 	{
 		NotificationSystem.GetInstance().RemoveHandler(this);
+		FrequentNotifications.RemoveHandler(this);
 		QuerySystem.RemoveResolver("GetCurrentLevel");
 		QuerySystem.RemoveResolver("GetCurrentLevelNumber");
 	}
@@ -70,6 +82,36 @@ public class LevelProgression : MonoBehaviour, NotificationHandler
 			case "RequestLoadLevel":
 				StartCoroutine(LoadLevel());
 				break;
+			case "StartWavesRequested":
+				if (!wavesRunning) {
+					wavesRunning = true;
+					NotificationSystem.GetInstance().Post("WavesStarted");
+					StartCoroutine(RunWaves());
+				}
+				break;
+			case "CrawlerInstantiated":
+				++crawlersLeft;
+				break;
+			case "CrawlerDied":
+			case "CrawlerReachedGoal":
+				--crawlersLeft;
+				StartCoroutine(CheckLevelCompleted());
+				break;
+			case "LevelFailed":
+				StopWaves();
+				break;
+			case "RestartLevel":
+				ReclaimObjects();
+				StartCoroutine(LoadLevel());
+				break;
+			case "MoveToNextLevel":
+				Assertion.Assert(currentLevelNumber < levelNames.Count, "No level after " + currentLevelNumber);
+				++currentLevelNumber;
+				break;
+			case "RequestOpenLevelSelect":
+				ReclaimObjects();
+				NotificationSystem.GetInstance().Post("OpenLevelSelect");
+				break;
 		}
 	}
 
@@ -84,6 +126,89 @@ public class LevelProgression : MonoBehaviour, NotificationHandler
 		yield return null;
 		levelData.PostOnStartNotifications();
 		NotificationSystem.GetInstance().Post("LevelStarted");
+	}
+
+	/// <summary>
+	/// Each wave set shows its warning, then sends its spawns side by side, each a crawler every interval of
+	/// world time; the sets run in order.
+	/// </summary>
+	private IEnumerator RunWaves()
+	{
+		TimeReference worldTime = TimeReferencePool.GetInstance().Get("WorldTime");
+		UnitManager unitManager = Utils.GetRequiredComponent<UnitManager>("UnitManager");
+		foreach (WaveSet waveSet in levelData.Waves) {
+			FrequentNotifications.Post(FrequentNotifications.LEVEL_WARNING_STARTED);
+			for (float t = 0; t < WARNING_TIME; t += worldTime.DeltaTime) {
+				yield return null;
+			}
+			FrequentNotifications.Post(FrequentNotifications.LEVEL_WARNING_ENDED);
+
+			int[] sent = new int[waveSet.SpawnCount];
+			float[] wait = new float[waveSet.SpawnCount];
+			for (bool pending = true; pending; ) {
+				pending = false;
+				for (int i = 0; i < waveSet.SpawnCount; i++) {
+					WaveSet.Spawn spawn = waveSet.GetSpawnAt(i);
+					if (sent[i] == spawn.Count) {
+						continue;
+					}
+					pending = true;
+					wait[i] -= worldTime.DeltaTime;
+					if (wait[i] <= 0) {
+						SpawnCrawler(unitManager, spawn);
+						++sent[i];
+						wait[i] += spawn.Interval;
+					}
+				}
+				if (pending) {
+					yield return null;
+				}
+			}
+		}
+		lastWaveOut = true;
+		StartCoroutine(CheckLevelCompleted());
+	}
+
+	private void SpawnCrawler(UnitManager unitManager, WaveSet.Spawn spawn)
+	{
+		GameObject crawlerObject = unitManager.Request(spawn.UnitId);
+		crawlerObject.GetComponent<Crawler>().Init(spawn.StartGroup, spawn.GoalGroup);
+		NotificationInstance notification = FrequentNotifications.Start(FrequentNotifications.CRAWLER_INSTANTIATED);
+		notification.AddParameter("CrawlerObject", crawlerObject);
+		FrequentNotifications.Post(notification);
+	}
+
+	/// <summary>
+	/// Checks a frame later, once every listener has heard of the last crawler (a last hit may fail the level).
+	/// </summary>
+	private IEnumerator CheckLevelCompleted()
+	{
+		yield return null;
+		if (!wavesRunning || !lastWaveOut || crawlersLeft > 0) {
+			yield break;
+		}
+		StopWaves();
+		NotificationInstance notification = NotificationSystem.GetInstance().Start("LevelCompleted");
+		notification.AddParameter("LevelName", GetCurrentLevel());
+		NotificationSystem.GetInstance().Post(notification);
+	}
+
+	private void StopWaves()
+	{
+		StopAllCoroutines();
+		wavesRunning = false;
+		lastWaveOut = false;
+		crawlersLeft = 0;
+	}
+
+	/// <summary>
+	/// Every pooled object of the level goes back to its pool; the listeners hear it on both channels.
+	/// </summary>
+	private void ReclaimObjects()
+	{
+		StopWaves();
+		NotificationSystem.GetInstance().Post(FrequentNotifications.RECLAIM_OBJECTS);
+		FrequentNotifications.Post(FrequentNotifications.RECLAIM_OBJECTS);
 	}
 
 	public int CurrentLevelNumber

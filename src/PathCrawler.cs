@@ -21,14 +21,14 @@ public class PathCrawler : BaseBehaviour {
     /// A single path object is reused for every query, so a new query replaces the route being
     /// followed.
     /// </summary>
-    private AStarPath<Game.PathTile> path;
-    private Game.PathTile currentTargetTile;
+    private AStarPath<PathTile> path;
+    private PathTile currentTargetTile;
 
     ////////////////////////////////////////
     // Ctor
     ////////////////////////////////////////
     private void Awake() {
-        this.path = new AStarPath<Game.PathTile>();
+        this.path = new AStarPath<PathTile>();
     }
     private void OnEnable() {
         // Looked up again each time the component is enabled, so an object named PathManager must
@@ -50,8 +50,8 @@ public class PathCrawler : BaseBehaviour {
     @param reachability
         A Reachability object that's checked when determining *neighbors*
     */
-    public void StartCrawl(Game.PathTile start, Game.PathTile goal,
-            Reachability<Game.PathTile> reachability = null) {
+    public void StartCrawl(PathTile start, PathTile goal,
+            Reachability<PathTile> reachability = null) {
         this.pathManager.QueryPath(this.path, start, goal, reachability);
         // Callers must only start a crawl between tiles that can reach each other; use IsReachable
         // first when unsure.
@@ -72,7 +72,7 @@ public class PathCrawler : BaseBehaviour {
         A Reachability object that's checked when determining *neighbors*
     */
     public void StartCrawl(IntVector2 startPos, IntVector2 goalPos,
-            Reachability<Game.PathTile> reachability = null) {
+            Reachability<PathTile> reachability = null) {
         this.pathManager.QueryPath(
             this.path, startPos, goalPos, reachability);
         Assertion.Assert(this.path.Reachable);
@@ -85,7 +85,7 @@ public class PathCrawler : BaseBehaviour {
     */
     public bool IsReachable(
             IntVector2 startPos, IntVector2 goalPos,
-            Reachability<Game.PathTile> reachability = null) {
+            Reachability<PathTile> reachability = null) {
         // This overwrites the crawler's current path, so calling it mid-crawl replaces the route
         // and leaves the old position invalid.
         this.pathManager.QueryPath(this.path, startPos, goalPos, reachability);
@@ -130,7 +130,7 @@ public class PathCrawler : BaseBehaviour {
     #endregion
     #region Properties
 
-    public AStarPath<Game.PathTile> Path {
+    public AStarPath<PathTile> Path {
         get { return this.path; }
     }
     #endregion

@@ -3,6 +3,8 @@ using Common.Notification;
 using Game.Tile;
 using Common.Math;
 using Common.Utils;
+using Game;
+using Game.CrawlerNamespace.Processors;
 
 /// <summary>
 /// Deals area damage to crawlers or defenders around an impact, scaled down with tile distance from

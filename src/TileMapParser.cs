@@ -111,6 +111,9 @@ public class TileMapParser : MonoBehaviour
 			IntVector2 pos = mapDimension.ResolveWorldToTile ( worldPosition );
 			result.Set ( pathManager.GetPathTile ( pos ) );
 		} );
+		QuerySystem.RegisterResolver ( "GetTileMapParser", ( IQueryRequest request, IMutableQueryResult result ) => {
+			result.Set ( this );
+		} );
 	}
 
 	/// <summary>
@@ -126,6 +129,7 @@ public class TileMapParser : MonoBehaviour
 	{
 		QuerySystem.RemoveResolver ( "HasPath" );
 		QuerySystem.RemoveResolver ( "GetPathTile" );
+		QuerySystem.RemoveResolver ( "GetTileMapParser" );
 	}
 
 	private void Start ()

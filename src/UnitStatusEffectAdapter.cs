@@ -1,4 +1,5 @@
 using UnityEngine;
+using Game.StatusEffect;
 
 /// <summary>
 /// Base effect whose hooks pass values through unchanged; subclasses override only what they alter.

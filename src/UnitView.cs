@@ -533,6 +533,11 @@ public class UnitView : BaseBehaviour
         get { return physicalSphere.radius; }
     }
 
+    public Bounds PhysicalBounds
+    {
+        get { return physicalSphere.bounds; }
+    }
+
     public void Tint(Color color)
     {
         sprite.color = color;

@@ -10,3 +10,4 @@ namespace Game.Rewarded { }
 namespace Game.Achievements { }
 namespace Game.Facebook { }
 namespace Game.UI.Menu { }
+namespace Tweaker.Core { }

@@ -8,12 +8,12 @@ namespace Game
 	{
 		public override BntResult Start()
 		{
-			return GetCachedComponent().IsInRallyPoint() ? BntResult.SUCCESS : BntResult.FAILURE;
+			return GetCachedComponent().IsInRallyPoint() ? BntResult.SUCCESS : BntResult.FAILED;
 		}
 
 		public override BntResult Update()
 		{
-			return GetCachedComponent().IsInRallyPoint() ? BntResult.SUCCESS : BntResult.FAILURE;
+			return GetCachedComponent().IsInRallyPoint() ? BntResult.SUCCESS : BntResult.FAILED;
 		}
 
 		public override BntResult FixedUpdate()
