@@ -135,7 +135,7 @@ namespace Example {
             SceneBuilder.Add<SplashDamageHandler>(damage, "crawlerManager", crawlers, "defenderManager", defenders);
             SceneBuilder.Add<DirectDamageHandler>(damage);
             SceneBuilder.Add<UnitStatusEffectManager>(scene.Root("UnitStatusEffectManager"), "statusEffectViewManager",
-                Pool(scene.Root("StatusEffectViewPool"), View("SlowedFrost"), View("FreezeViewSmall"),
+                Pool(scene.Root("StatusEffectViewPool"), Effect("SlowedFrost"), View("FreezeViewSmall"),
                     View("FreezeViewMedium"), View("FreezeViewLarge"), View("FreezeViewMonstrous")));
             GameObject indicator = EngineHost.Prefab("OutOfViewIndicator");
             SceneBuilder.Add<CrawlerOutOfViewIndicator>(indicator, "view", SceneBuilder.Child("Arrow", indicator));
@@ -228,7 +228,7 @@ namespace Example {
             SceneBuilder.Add<Combat>(unit);
             SceneBuilder.Add<PathCrawler>(unit);
             GameObject bar = SceneBuilder.Child("LifeBar", unit);
-            SceneBuilder.Add<LifeView>(bar, "life", life, "scaleTarget", SceneBuilder.Child("Fill", bar).transform);
+            SceneBuilder.Add<LifeView>(bar, "life", life, "scaleTarget", Sprite(bar, "LifeBarFill").transform);
             return unit;
         }
 

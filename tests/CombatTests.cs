@@ -108,27 +108,36 @@ namespace Tests {
         }
 
         [Fact]
-        public void L6L7ReclaimReturnsEveryPooledObjectThenTheLevelReloads() {
-            CreateBuilding("SilverKnightBuilding", 0);
+        public void L6RestartReloadsTheLevelAndLeavingOpensTheLevelSelect() {
             Post("StartWavesRequested");
             Run(5f);
-            Assert.NotEmpty(Active<Crawler>());
-            Assert.NotEmpty(Active<CombatSession>());
             posted.Clear();
             Post("RestartLevel");
-            Assert.Empty(Active<Building>());
-            Assert.Empty(Active<Unit>());
-            Assert.Empty(Active<BuildingView>());
-            Assert.Empty(Active<UnitView>());
-            Assert.Empty(Active<Effect>());
             Run(0.1f);
-            Assert.Equal(1, Count("LevelLoaded") / 2);
+            Assert.Equal(new[] { "RestartLevel", "ReclaimObjects", "ReclaimObjects" }, posted.Take(3));
+            Assert.Contains("LevelLoaded", posted);
             Assert.Contains("LevelStarted", posted);
             Run(10f);
             Assert.DoesNotContain("CrawlerInstantiated", posted);
 
             Post("RequestOpenLevelSelect");
             Assert.Equal("OpenLevelSelect", posted.Last());
+        }
+
+        [Fact]
+        public void L7ReclaimReturnsEveryPooledObject() {
+            CreateBuilding("SilverKnightBuilding", 0);
+            Post("StartWavesRequested");
+            Run(8f);
+            Assert.NotEmpty(Active<Crawler>());
+            Assert.NotEmpty(Active<CombatSession>());
+            Assert.NotEmpty(Active<Effect>());
+            Post("RestartLevel");
+            Assert.Empty(Active<Building>());
+            Assert.Empty(Active<Unit>());
+            Assert.Empty(Active<BuildingView>());
+            Assert.Empty(Active<UnitView>());
+            Assert.Empty(Active<Effect>());
         }
 
         [Fact]
@@ -144,6 +153,171 @@ namespace Tests {
             Assert.Equal(9, Find<PlayerLife>("PlayerLife").Life);
             Run(6f);
             Assert.Empty(Active<Crawler>());
+        }
+    
+        [Fact]
+        public void C3FlyingCrawlerFliesItsPathOutOfMeleeReach() {
+            CreateBuilding("SilverKnightBuilding", 0);
+            Spawn("Vulture");
+            Run(20f);
+            Assert.Equal(1, Count("CrawlerReachedGoal"));
+            Assert.DoesNotContain("DefenderMeleeAttacked", posted);
+        }
+
+        [Fact]
+        public void C4TheBlockedCrawlerFightsTheDefenderAttackingIt() {
+            CreateBuilding("SilverKnightBuilding", 0);
+            Crawler crawler = Spawn("Brawler");
+            Run(6f);
+            Assert.Contains("CrawlerAttacked", posted);
+            Assert.Contains(Active<Defender>(), d => d.GetComponent<Life>().HitPoints < d.GetComponent<Life>().MaxHp);
+            Assert.True(crawler.HasBlocker());
+        }
+
+        [Fact]
+        public void C5DefendersAcquireChaseAndAttackWithCriticalHits() {
+            Random.seed = 1;
+            CreateBuilding("SilverKnightBuilding", 0);
+            Defender[] defenders = Active<Defender>();
+            float[] home = defenders.Select(d => d.transform.position.x).ToArray();
+            Crawler crawler = Spawn("Brawler");
+            Run(6f);
+            Assert.All(defenders, d => Assert.True(d.HasTarget()));
+            Assert.NotEqual(home, defenders.Select(d => d.transform.position.x).ToArray());
+            Assert.NotEmpty(Active<CombatSession>());
+            Assert.True(crawler.Life.HitPoints < crawler.Life.MaxHp);
+            Assert.Contains("DefenderMeleeAttacked", posted);
+            Assert.Contains("DefenderMeleeAttackedCritical", posted);
+        }
+
+        [Fact]
+        public void C6FireballsSplashTheCrawlersAround() {
+            CreateBuilding("FireMageBuilding", 0);
+            Crawler first = Spawn("Crab");
+            Run(0.3f);
+            Crawler second = Spawn("Crab");
+            Run(8f);
+            Assert.Contains("FireProjectileImpact", posted);
+            Assert.True(first.Life.HitPoints < first.Life.MaxHp);
+            Assert.True(second.Life.HitPoints < second.Life.MaxHp);
+        }
+
+        [Fact]
+        public void C7AKilledCrawlerPaysItsRewardAndLeaves() {
+            CreateBuilding("SilverKnightBuilding", 0);
+            Crawler crawler = Spawn("Critter");
+            Run(10f);
+            Assert.Equal(1, Count("CrawlerDied"));
+            Assert.Equal(225, Find<ResourceBank>("WorldResourceBank").ResourceCount);
+            Assert.Contains("WorldResourceChanged", posted);
+            Assert.Contains("UnitDied", posted);
+            Assert.Empty(Find<CrawlerManager>("CrawlerManager").GetComponentsInChildren<Crawler>());
+            Run(6f);
+            Assert.False(crawler.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void C8ADeadDefenderRespawnsAtItsRallyPointAndHealsWhenIdle() {
+            Building building = CreateBuilding("SilverKnightBuilding", 0);
+            building.Upgrade();
+            building.Upgrade();
+            Defender defender = Active<Defender>()[0];
+            Vector3 rally = defender.transform.position;
+            Life life = defender.GetComponent<Life>();
+            life.TakeDamage(50);
+            Run(3f);
+            Assert.True(life.HitPoints > 50);
+
+            Spawn("Tyrant");
+            Run(7f);
+            Assert.Equal(1, Count("DefenderDied"));
+            Assert.True(life.IsDead);
+            Assert.Single(building.GetComponentsInChildren<RatioBar>());
+            Run(5f);
+            Assert.Equal(life.MaxHp, life.HitPoints);
+            Assert.Equal(rally.x, defender.transform.position.x, 3);
+        }
+
+        static void PostWith(string id, string key, object value) {
+            NotificationInstance notification = FrequentNotifications.Start(id);
+            notification.AddParameter(key, value);
+            FrequentNotifications.Post(notification);
+        }
+
+        [Fact]
+        public void C9SlowThenFreezeHoldACrawler() {
+            Crawler crawler = Spawn("Critter");
+            Run(1f);
+            float speed = crawler.CachedUnit.GetSpeed();
+            PostWith("SlowCrawler", "UnitObject", crawler.CachedUnit);
+            Assert.True(crawler.CachedUnit.GetSpeed() < speed);
+            PostWith("FreezeCrawler", "CrawlerObject", crawler);
+            Run(1f);
+            Vector3 frozen = crawler.transform.position;
+            Run(2f);
+            Assert.Equal(0, crawler.CachedUnit.GetSpeed());
+            Assert.Equal(frozen, crawler.transform.position);
+            Assert.Contains("RequestFreezeEffect", posted);
+            Run(4f);
+            Assert.Equal(speed, crawler.CachedUnit.GetSpeed());
+            Assert.NotEqual(frozen, crawler.transform.position);
+        }
+
+        [Fact]
+        public void C10TheHealthBarShowsAfterAHitThenHidesAndStaysHiddenOnDeath() {
+            Crawler crawler = Spawn("Critter");
+            Renderer bar = crawler.GetComponentInChildren<LifeView>().GetComponentInChildren<Renderer>();
+            Run(0.1f);
+            Assert.False(bar.enabled);
+            crawler.TakeDamage(10);
+            Run(0.1f);
+            Assert.True(bar.enabled);
+            Run(3.5f);
+            Assert.False(bar.enabled);
+            crawler.TakeDamage(10);
+            Run(0.1f);
+            crawler.TakeDamage(10);
+            Run(0.1f);
+            Assert.False(bar.enabled);
+            Assert.Equal(1, Count("CrawlerDied"));
+        }
+
+        [Fact]
+        public void C11TheDataTreeCrawlerWalksAndFightsMeleeAndRangedDefenders() {
+            Crawler crawler = Spawn("Destroyer");
+            Assert.IsType<CrawlerBehaviour>(crawler.GetComponent<CrawlerBehaviour>());
+            Run(30f);
+            Assert.Equal(1, Count("CrawlerReachedGoal"));
+            Assert.Equal(8, Find<PlayerLife>("PlayerLife").Life);
+
+            CreateBuilding("FireMageBuilding", 0);
+            Spawn("Destroyer");
+            Run(12f);
+            Assert.Contains("DestroyerAttackedRanged", posted);
+        }
+
+        [Fact]
+        public void C12ACrawlerOutOfViewGetsAnArrowAtTheScreenEdge() {
+            Find<Camera>("WorldCamera").orthographicSize = 0.3f;
+            Find<Camera>("WorldCamera").transform.position = new Vector3(0, -0.7f, -10);
+            Crawler crawler = Spawn("Critter");
+            Run(2f);
+            GameObject arrow = GameObject.Find("OutOfViewPool").GetComponentsInChildren<CrawlerOutOfViewIndicator>().Single()
+                .transform.Find("Arrow").gameObject;
+            Assert.True(arrow.activeSelf);
+            Assert.Equal(-1, arrow.transform.localScale.y);
+            Find<Camera>("WorldCamera").transform.position = crawler.transform.position;
+            Run(0.1f);
+            Assert.False(arrow.activeSelf);
+        }
+
+        [Fact]
+        public void C13AnEmptyFieldAfterTheWarningPostsNoCrawlersForTooLong() {
+            Post("StartWavesRequested");
+            Run(20f);
+            Assert.DoesNotContain("NoCrawlersForTooLong", posted);
+            Run(25f);
+            Assert.Equal(1, Count("NoCrawlersForTooLong"));
         }
     }
 }
