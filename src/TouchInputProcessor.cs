@@ -24,6 +24,9 @@ public class TouchInputProcessor : BaseBehaviour {
 	// Delegate called
 	private TouchInputDelegate touchDelegate;
 
+	// Called when no layer of this processor is active or a higher layer takes the touch
+	private TouchInputDelegate focusLostDelegate;
+
 	private InputLayerSystem layerSystem;
 
 	/**
@@ -56,11 +59,12 @@ public class TouchInputProcessor : BaseBehaviour {
 
 		InputLayer layer = GetActiveLayer();
 
-		if(layer == null)
+		if(layer == null || layerSystem.RespondsToTouchPosition(Input.mousePosition, layer)) {
+			if (focusLostDelegate != null) {
+				focusLostDelegate();
+			}
 			return;
-
-		if (layerSystem.RespondsToTouchPosition(Input.mousePosition, layer))
-			return;
+		}
         
 		if (touchDelegate != null) {
 			touchDelegate();
@@ -84,6 +88,10 @@ public class TouchInputProcessor : BaseBehaviour {
 
 	public void SetTouchInputDelegate(TouchInputDelegate touchDelegate) {
 		this.touchDelegate = touchDelegate;
+	}
+
+	public void SetFocusLostProcess(TouchInputDelegate focusLostDelegate) {
+		this.focusLostDelegate = focusLostDelegate;
 	}
 
 	public Camera ReferenceCamera {

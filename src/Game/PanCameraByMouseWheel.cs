@@ -41,7 +41,7 @@ namespace Game
 
 		private void ProcessInput()
 		{
-			var scrollAmount = Input.GetAxis(SCROLL_WHEEL_AXIS);
+			var scrollAmount = UnityEngine.Input.GetAxis(SCROLL_WHEEL_AXIS);
 			if (!Comparison.TolerantEquals(scrollAmount, 0f))
 			{
 				// A new wheel tick replaces any remaining velocity rather than adding to it.

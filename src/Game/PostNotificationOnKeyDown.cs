@@ -42,7 +42,7 @@ namespace Game
 
 		private void ProcessInput()
 		{
-			if (Input.GetKeyDown(this.key))
+			if (UnityEngine.Input.GetKeyDown(this.key))
 			{
 				this.PostNotification();
 			}

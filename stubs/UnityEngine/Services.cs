@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's runtime services (Time, Input fed by the host, Screen, Application, SystemInfo,
-// Debug to the console, Resources read from the game's Resources folder, TextAsset, AudioClip, LayerMask).
+// Debug to the console, Resources read from the game's Resources folder, TextAsset, AudioClip, AudioSource, LayerMask).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -118,6 +118,14 @@ namespace UnityEngine {
         }
 
         public float length { get { return clipLength; } }
+    }
+
+    /// <summary>Plays nothing: it keeps the clip and volume and prints what it is asked to play.</summary>
+    public class AudioSource : Behaviour {
+        public AudioClip clip;
+        public float volume = 1;
+
+        public void Play() { Debug.Log("sound " + clip.name + " at volume " + volume); }
     }
 
     /// <summary>Loads the files shipped in the game's Resources folder (copied beside the program).</summary>

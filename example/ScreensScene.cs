@@ -1,0 +1,225 @@
+using System.Collections.Generic;
+using System.Reflection;
+using Game;
+using UnityEngine;
+
+namespace Example {
+    /// <summary>
+    /// The screens and presentation of the boot scene: the UI camera, music and sound effects, the sound buttons,
+    /// keyboard shortcuts and the tutorial overlay; and the world camera rig a level scene adds.
+    /// </summary>
+    public static class ScreensScene {
+        public const string UI_CAMERA = "UiCamera";
+        public const string WORLD_CAMERA = "WorldCamera";
+        public const string TUTORIAL_INPUT_LAYER = "TutorialInputLayer";
+
+        public static void Build(SceneBuilder scene) {
+            GameObject layers = scene.Root("ScreensInputLayers");
+            SceneBuilder.Add<InputLayer>(SceneBuilder.Child(TUTORIAL_INPUT_LAYER, layers), "modal", true);
+
+            GameObject camera = Place(scene.Root(UI_CAMERA), 0, 0, -10);
+            SceneBuilder.Add<Camera>(camera);
+            SceneBuilder.Add<CameraOrthoSizeSetter>(camera);
+            SceneBuilder.Add<ResolutionFixer>(camera);
+            SceneBuilder.Add<FullscreenDetector>(camera);
+            SceneBuilder.Add<CameraQueryResolver>(camera, "queryId", "GetUiCamera");
+            SceneBuilder.Add<GameAudioListener>(camera);
+
+            Audio(scene.Root("Audio"));
+            SoundButtons(scene.Root("SoundButtons"), TitleScene.TITLE_INPUT_LAYER);
+            Shortcut(SceneBuilder.Child("PlayShortcut", scene.Root("Shortcuts")), TitleScene.TITLE_INPUT_LAYER, false,
+                KeyCode.Return, "RequestPlayGame");
+            TutorialOverlay(scene);
+
+            GameObject platform = scene.Root("PlatformObjects");
+            SceneBuilder.Add<DestroyBasedOnGameVariable>(SceneBuilder.Child("TesterPanel", platform), "gameVariableName", "ClearPurchases");
+            SceneBuilder.Add<DestroyOnCertainPlatform>(SceneBuilder.Child("QuitButton", platform), "android", true);
+            SceneBuilder.Add<DestroyOnNonWindows>(SceneBuilder.Child("WindowsOptions", platform));
+            SceneBuilder.Child("CreditsButton", platform);
+        }
+
+        /// <summary>MasterAudio with the game's playlists and their controllers, the music and the sound effects.</summary>
+        static void Audio(GameObject audio) {
+            string[] playlists = { "NonBattle", "Battle", "Boss", "LevelFailed", "LevelCompleted" };
+            string[] controllers = { "NonBattlePlaylistController", "BattlePlaylistController", "BossController",
+                "LevelFailedPlaylistController", "LevelCompletedPlaylistController" };
+            List<MasterAudio.Playlist> musicPlaylists = new List<MasterAudio.Playlist>();
+            for (int i = 0; i < playlists.Length; ++i) {
+                MasterAudio.Playlist playlist = new MasterAudio.Playlist { playlistName = playlists[i] };
+                playlist.MusicSettings.Add(new MasterAudio.MusicSetting { clip = EngineHost.AudioClip(playlists[i] + "Theme", 3) });
+                musicPlaylists.Add(playlist);
+                SceneBuilder.Add<PlaylistController>(SceneBuilder.Child(controllers[i], audio), "startPlaylistName", playlists[i]);
+            }
+            SceneBuilder.Add<MasterAudio>(audio, "musicPlaylists", musicPlaylists);
+            SceneBuilder.Add<BgmController>(SceneBuilder.Child("Bgm", audio));
+
+            GameObject player = EngineHost.Prefab("SfxPlayer");
+            player.AddComponent<AudioSource>();
+            player.AddComponent<SfxPlayer>();
+            PrefabManager pool = SceneBuilder.Add<PrefabManager>(SceneBuilder.Child("SfxPlayerPool", audio),
+                "prefabs", new[] { player }, "preloadCounts", new[] { 4 });
+
+            GameObject sfx = SceneBuilder.Child("Sfx", audio);
+            SfxController controller = SceneBuilder.Add<SfxController>(sfx, "sfxPlayerPool", pool,
+                "swordHitSounds", Clips("SwordHit1", "SwordHit2", "SwordHit3"),
+                "crawlerReachedGoalSounds", Clips("GoalReached1", "GoalReached2"),
+                "buildingCreationSounds", ClipMap(sfx, "SilverKnightBuilding", "DarkKnightBuilding"),
+                "buildingUpgradeSounds", ClipMap(sfx, "SilverKnightBuilding", "DarkKnightBuilding"),
+                "defenderDeathSounds", ClipMap(sfx, "SilverKnight", "DarkKnight"),
+                "crawlerDeathSounds", ClipMap(sfx, "Goblin", "Orc"));
+            foreach (FieldInfo field in typeof(SfxController).GetFields(BindingFlags.Instance | BindingFlags.NonPublic)) {
+                if (field.FieldType == typeof(AudioClip)) {
+                    field.SetValue(controller, EngineHost.AudioClip(field.Name, 0.5f));
+                }
+            }
+        }
+
+        static AudioClip[] Clips(params string[] names) {
+            return System.Array.ConvertAll(names, name => EngineHost.AudioClip(name, 0.5f));
+        }
+
+        static AudioClipMap ClipMap(GameObject parent, params string[] ids) {
+            AudioClipMap.Entry[] entries = System.Array.ConvertAll(ids, id => new AudioClipMap.Entry { id = id, clip = EngineHost.AudioClip(id + "Sound", 0.5f) });
+            return SceneBuilder.Add<AudioClipMap>(SceneBuilder.Child("ClipMap", parent), "entries", entries);
+        }
+
+        /// <summary>Music and sound on/off buttons: each pair swaps on the notification its button posts.</summary>
+        static void SoundButtons(GameObject root, string layer) {
+            GameObject music = Button("MusicButton", root, 1, 1.6f, layer);
+            SceneBuilder.Add<PostNotificationsOnTouchReleasedInside>(music, "notificationsToPost", new[] { "TurnOffBgm", "ButtonClicked" });
+            SceneBuilder.Add<ScaleOnTouchedInside>(music, "scaleTarget", music.transform, "timeReferenceName", "SystemTime");
+            SceneBuilder.Add<ChangeSpriteOnBoundedTouch>(music, "sprite", Sprite(music, "MusicOn"),
+                "untouchedSpriteId", "MusicOn", "touchedSpriteId", "MusicOnPressed");
+            Toggle(music, "TurnOnBgm", "TurnOffBgm", true);
+
+            GameObject musicOff = Button("MusicOffButton", root, 1, 1.6f, layer);
+            SceneBuilder.Add<PostNotificationOnTouchReleasedInside>(musicOff, "notificationToPost", "TurnOnBgm");
+            SceneBuilder.Add<ButtonView>(musicOff, "sprite", Sprite(musicOff, "MusicOff"),
+                "normalSpriteId", "MusicOff", "pressedSpriteId", "MusicOffPressed");
+            SceneBuilder.Add<UpdateButtonViewOnBoundedTouchEvent>(musicOff, "buttonView", musicOff.GetComponent<ButtonView>());
+            Toggle(musicOff, "TurnOffBgm", "TurnOnBgm", false);
+
+            GameObject sound = Button("SoundButton", root, 0.5f, 1.6f, layer, false);
+            SceneBuilder.Add<PostNotificationOnTap>(sound, "notificationToPost", "TurnOffSfx");
+            Sprite(sound, "SoundOn");
+            Toggle(sound, "TurnOnSfx", "TurnOffSfx", true);
+
+            GameObject soundOff = Button("SoundOffButton", root, 0.5f, 1.6f, layer);
+            SceneBuilder.Add<PostNotificationOnTouchReleasedInside>(soundOff, "notificationToPost", "TurnOnSfx");
+            SceneBuilder.Add<SetTk2dColorOnBoundedTouch>(soundOff, "target", Sprite(soundOff, "SoundOff"), "pressedColor", Color.gray);
+            GameObject glow = SceneBuilder.Child("Glow", soundOff);
+            glow.SetActive(false);
+            SceneBuilder.Add<SetActiveOnBoundedTouchEvent>(soundOff, "items", new[] {
+                ActiveItem(BoundedTouchEvent.TOUCHED_INSIDE, true, glow),
+                ActiveItem(BoundedTouchEvent.TOUCH_RELEASED_INSIDE, false, glow),
+                ActiveItem(BoundedTouchEvent.TOUCHED_MOVED_OUTSIDE, false, glow) });
+            Toggle(soundOff, "TurnOffSfx", "TurnOnSfx", false);
+        }
+
+        static SetActiveOnBoundedTouchEvent.SetActiveItem ActiveItem(BoundedTouchEvent touchEvent, bool active, GameObject target) {
+            SetActiveOnBoundedTouchEvent.SetActiveItem item = new SetActiveOnBoundedTouchEvent.SetActiveItem();
+            EngineHost.SetField(item, "touchEvent", touchEvent);
+            EngineHost.SetField(item, "active", active);
+            EngineHost.SetField(item, "target", target);
+            return item;
+        }
+
+        static void Toggle(GameObject go, string activate, string deactivate, bool activatedByDefault) {
+            SceneBuilder.Add<ToggleActivateOnNotification>(go, "activateNotification", activate, "activateNotifications", new List<string>(),
+                "deactivateNotification", deactivate, "deactivateNotifications", new List<string>(), "activatedByDefault", activatedByDefault);
+        }
+
+        /// <summary>The build-structure tutorial: an overlay on its own modal layer, an arrow on the slot to build on.</summary>
+        static void TutorialOverlay(SceneBuilder scene) {
+            GameObject target = Place(scene.Root("BuildStructureTutorialTarget"), -0.5f, -0.5f, 0);
+            SceneBuilder.Add<TransformQueryResolver>(target, "queryId", "GetBuildStructureTutorialTarget");
+            GameObject tutorial = scene.Root("BuildStructureTutorial");
+            SceneBuilder.Add<BuildStructureTutorialHandler>(tutorial);
+            SceneBuilder.Add<SetPositionFromQueriedTransform>(SceneBuilder.Child("Arrow", tutorial), "queryId", "GetBuildStructureTutorialTarget");
+            GameObject ok = Button("OkButton", tutorial, 0, -1, TUTORIAL_INPUT_LAYER);
+            SceneBuilder.Add<PostNotificationsOnTouchReleasedInside>(ok, "notificationsToPost", new[] { "CloseBuildStructureTutorial", "ButtonClicked" });
+        }
+
+        /// <summary>A key that posts a notification while one of its layers is active.</summary>
+        public static void Shortcut(GameObject go, string layer, bool frequent, KeyCode key, string notification) {
+            SceneBuilder.Add<TouchInputProcessor>(go, "inputLayerNameList", new List<string> { layer }, "referenceCameraName", UI_CAMERA);
+            object[] fields = { "key", key, "notificationToPost", notification };
+            if (frequent) {
+                SceneBuilder.Add<PostFrequentNotificationOnKeyDown>(go, fields);
+            } else {
+                SceneBuilder.Add<PostNotificationOnKeyDown>(go, fields);
+            }
+        }
+
+        /// <summary>
+        /// The world camera under its mount: dragging, keys (WASD) and the mouse wheel pan the mount within the bounds,
+        /// shakes offset the camera. Placed at the level's start position on LevelLoaded.
+        /// </summary>
+        public static Camera WorldCameraRig(SceneBuilder scene, string layer, Bounds bounds) {
+            GameObject mount = scene.Root("WorldCameraMount");
+            GameObject go = SceneBuilder.Child(WORLD_CAMERA, mount);
+            Camera camera = SceneBuilder.Add<Camera>(go);
+            SceneBuilder.Add<CameraOrthoSizeSetter>(go);
+            SceneBuilder.Add<CameraQueryResolver>(go, "queryId", "GetWorldCamera");
+            SceneBuilder.Add<TouchInputProcessor>(go, "inputLayerNameList", new List<string> { layer }, "referenceCameraName", WORLD_CAMERA);
+            SceneBuilder.Add<TouchDrag>(go, "timeReferenceName", "WorldTime");
+            BoxCollider limits = SceneBuilder.Add<BoxCollider>(SceneBuilder.Child("PanningBounds", mount));
+            limits.center = bounds.center;
+            limits.size = bounds.size;
+            SceneBuilder.Add<CameraPanning>(go, "panTarget", mount.transform, "panningBoundsCollider", limits);
+            SceneBuilder.Add<WorldCameraShake>(go, "referenceCamera", camera, "shakeParameters", new List<ShakeParams> {
+                Shake("CrawlerReachedGoal", 0.3f, 0.2f, 20, false), Shake("FireProjectileCriticalImpact", 0.2f, 0.1f, 20, true) });
+
+            GameObject keys = SceneBuilder.Child("KeyboardScroll", mount);
+            SceneBuilder.Add<TouchInputProcessor>(keys, "inputLayerNameList", new List<string> { layer }, "referenceCameraName", WORLD_CAMERA);
+            SceneBuilder.Add<KeyboardMapScroller>(keys, "cameraPanning", go.GetComponent<CameraPanning>(), "timeReferenceName", "SystemTime");
+            GameObject wheel = SceneBuilder.Child("MouseWheelPan", mount);
+            SceneBuilder.Add<TouchInputProcessor>(wheel, "inputLayerNameList", new List<string> { layer }, "referenceCameraName", WORLD_CAMERA);
+            SceneBuilder.Add<PanCameraByMouseWheel>(wheel, "cameraPanning", go.GetComponent<CameraPanning>(), "timeReferenceName", "SystemTime");
+            return camera;
+        }
+
+        static ShakeParams Shake(string id, float duration, float range, float velocity, bool onlyIfVisible) {
+            ShakeParams shake = new ShakeParams();
+            EngineHost.SetField(shake, "notificationId", id);
+            EngineHost.SetField(shake, "duration", duration);
+            EngineHost.SetField(shake, "range", range);
+            EngineHost.SetField(shake, "velocity", velocity);
+            EngineHost.SetField(shake, "shakeOnlyIfVisible", onlyIfVisible);
+            return shake;
+        }
+
+        /// <summary>
+        /// A scene button seen by the UI camera: a touch processor on the layer, a box collider (0.3 units) at the
+        /// position, and a bounded touch (or tap) processor on it.
+        /// </summary>
+        public static GameObject Button(string name, GameObject parent, float x, float y, string layer, bool touch = true) {
+            GameObject go = Place(SceneBuilder.Child(name, parent), x, y, 0);
+            SceneBuilder.Add<TouchInputProcessor>(go, "inputLayerNameList", new List<string> { layer }, "referenceCameraName", UI_CAMERA);
+            BoxCollider box = SceneBuilder.Add<BoxCollider>(go);
+            box.size = new Vector3(0.3f, 0.3f, 1);
+            if (touch) {
+                SceneBuilder.Add<BoundedTouchProcessor>(go, "touchBounds", new Collider[] { box });
+            } else {
+                SceneBuilder.Add<BoundedTapProcessor>(go, "touchBounds", new Collider[] { box });
+            }
+            return go;
+        }
+
+        public static tk2dSprite Sprite(GameObject go, string spriteName) {
+            tk2dSprite sprite = go.GetComponent<tk2dSprite>() ?? SceneBuilder.Add<tk2dSprite>(go);
+            sprite.SetSprite(spriteName);
+            return sprite;
+        }
+
+        public static GameObject Place(GameObject go, float x, float y, float z) {
+            go.transform.position = new Vector3(x, y, z);
+            return go;
+        }
+
+        /// <summary>The screen pixel of an object's position as the named camera sees it.</summary>
+        public static Vector3 ScreenPoint(string cameraName, GameObject go) {
+            return GameObject.Find(cameraName).GetComponent<Camera>().WorldToScreenPoint(go.transform.position);
+        }
+    }
+}
