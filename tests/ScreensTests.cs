@@ -66,6 +66,143 @@ namespace Tests {
             Assert.Empty(pool.GetComponentsInChildren<SfxPlayer>());
         }
 
+        [Fact]
+        public void V10CameraShakesOnConfiguredNotificationsWhenTheirPositionIsOnScreen() {
+            Transform camera = WorldCamera().transform;
+            Run(0.1f);
+            PostWithFrequent("FireProjectileCriticalImpact", "Position", new Vector3(50, 0, 0));
+            Run(0.1f);
+            Assert.Equal(Vector3.zero, camera.localPosition);
+            FrequentNotifications.Post("CrawlerReachedGoal");
+            Run(0.1f);
+            Assert.NotEqual(Vector3.zero, camera.localPosition);
+            Assert.InRange(camera.localPosition.x, -0.1f, 0.1f);
+            Run(0.3f);
+            Assert.Equal(Vector3.zero, camera.localPosition);
+        }
+
+        [Fact]
+        public void V11DragKeysAndWheelPanTheCameraWithinItsBounds() {
+            Transform mount = WorldCamera().transform.parent;
+            Run(1.5f);
+            EngineHost.SetMouse(160, 240, true);
+            Run(0.1f);
+            EngineHost.SetMouse(120, 240, true);
+            Run(0.5f);
+            EngineHost.SetMouse(120, 240, false);
+            Run(0.5f);
+            Assert.Equal(1 / 3f, mount.position.x, 3);
+            Program.Run("key A");
+            Assert.Equal(1 / 3f - 4 * Program.FRAME_TIME, mount.position.x, 3);
+            EngineHost.SetAxis("Mouse ScrollWheel", 10);
+            Run(3);
+            Assert.Equal(4 - 2, mount.position.y, 3);
+        }
+
+        Camera WorldCamera() {
+            SceneBuilder scene = new SceneBuilder();
+            Camera camera = ScreensScene.WorldCameraRig(scene, TitleScene.TITLE_INPUT_LAYER, new Bounds(Vector3.zero, new Vector3(8, 8, 0)));
+            scene.Load();
+            return camera;
+        }
+
+        [Fact]
+        public void V12CameraRefitsWhenFullscreenChanges() {
+            Camera camera = GameObject.Find(ScreensScene.UI_CAMERA).GetComponent<Camera>();
+            Run(0.1f);
+            Assert.Equal(2, camera.orthographicSize);
+            Assert.Equal(1, camera.rect.width);
+            EngineHost.SetScreen(640, 480);
+            Screen.fullScreen = true;
+            Run(0.1f);
+            Screen.fullScreen = false;
+            EngineHost.SetScreen(320, 480);
+            Assert.Contains("ResolutionChanged", posted);
+            Assert.Equal(1, camera.orthographicSize);
+        }
+
+        [Fact]
+        public void V13KeyPostsItsNotificationOnlyWhileItsLayerIsActive() {
+            Run(0.1f);
+            Program.Run("key Return");
+            Assert.DoesNotContain("RequestPlayGame", posted);
+            Run(1.5f);
+            Program.Run("key Return");
+            Assert.Contains("RequestPlayGame", posted);
+        }
+
+        [Fact]
+        public void V14SceneButtonsPostOnReleaseInsideAndShowTheirPress() {
+            GameObject music = GameObject.Find("MusicButton"), sound = GameObject.Find("SoundButton");
+            Run(1.5f);
+            Program.Run("tap 10 10");
+            Assert.Empty(posted.Intersect(new[] { "TurnOffBgm", "TurnOnBgm", "TurnOffSfx", "TurnOnSfx" }));
+            Press(music, true);
+            Assert.Equal("MusicOnPressed", music.GetComponent<tk2dSprite>().CurrentSprite.name);
+            Run(0.5f);
+            Assert.True(music.transform.localScale.x > 1.05f);
+            Press(music, false);
+            Assert.Equal(new[] { "TurnOffBgm", "ButtonClicked" }, posted.Skip(posted.Count - 2));
+            Assert.False(music.activeSelf);
+
+            GameObject musicOff = GameObject.Find("MusicOffButton");
+            Press(musicOff, true);
+            Assert.Equal("MusicOffPressed", musicOff.GetComponent<tk2dSprite>().CurrentSprite.name);
+            Press(musicOff, false);
+            Assert.Equal("MusicOff", musicOff.GetComponent<tk2dSprite>().CurrentSprite.name);
+            Assert.Equal("TurnOnBgm", posted.Last());
+            Assert.True(music.activeSelf);
+
+            Tap(sound);
+            Assert.Equal("TurnOffSfx", posted.Last());
+            GameObject soundOff = GameObject.Find("SoundOffButton");
+            Press(soundOff, true);
+            Assert.True(soundOff.transform.Find("Glow").gameObject.activeSelf);
+            Assert.Equal(Color.gray, soundOff.GetComponent<tk2dSprite>().color);
+            Press(soundOff, false);
+            Assert.False(soundOff.transform.Find("Glow").gameObject.activeSelf);
+            Assert.Equal("TurnOnSfx", posted.Last());
+        }
+
+        static void Press(GameObject go, bool pressed) {
+            Vector3 p = ScreensScene.ScreenPoint(ScreensScene.UI_CAMERA, go);
+            EngineHost.SetMouse(p.x, p.y, pressed);
+            Run(Program.FRAME_TIME);
+        }
+
+        [Fact]
+        public void V16ModalTutorialLayerTakesTouchesFromTheLayersBelow() {
+            Run(1.5f);
+            Post("OpenBuildStructureTutorial");
+            Assert.Contains("PauseGame", posted);
+            Assert.Equal(ScreensScene.TUTORIAL_INPUT_LAYER, InputLayerSystem.GetInstance().TopLayer());
+            Assert.Equal(GameObject.Find("BuildStructureTutorialTarget").transform.position.x, GameObject.Find("Arrow").transform.position.x);
+            Tap(GameObject.Find("MusicButton"));
+            Assert.DoesNotContain("TurnOffBgm", posted);
+            Tap(GameObject.Find("OkButton"));
+            Assert.Contains("ResumeGame", posted);
+            Assert.Equal(TitleScene.TITLE_INPUT_LAYER, InputLayerSystem.GetInstance().TopLayer());
+            Tap(GameObject.Find("MusicButton"));
+            Assert.Contains("TurnOffBgm", posted);
+        }
+
+        [Fact]
+        public void V17BuildNumberShownAndPlatformObjectsStripped() {
+            Assert.Equal("Build1", GameObject.Find("BuildNumber").GetComponent<tk2dTextMesh>().text);
+            Assert.NotNull(GameObject.Find("PlatformObjects/TesterPanel"));
+            Run(0.1f);
+            Assert.Null(GameObject.Find("PlatformObjects/TesterPanel"));
+            Assert.Null(GameObject.Find("PlatformObjects/QuitButton"));
+            Assert.Null(GameObject.Find("PlatformObjects/WindowsOptions"));
+            Assert.NotNull(GameObject.Find("PlatformObjects/CreditsButton"));
+        }
+
+        static void PostWithFrequent(string id, string key, object value) {
+            NotificationInstance notification = FrequentNotifications.Start(id);
+            notification.AddParameter(key, value);
+            FrequentNotifications.Post(notification);
+        }
+
         static void PostWith(string id, string key, object value) {
             NotificationInstance notification = NotificationSystem.GetInstance().Start(id);
             notification.AddParameter(key, value);
