@@ -135,7 +135,11 @@ namespace Example {
             SceneBuilder.Add<TransformQueryResolver>(target, "queryId", "GetBuildStructureTutorialTarget");
             GameObject tutorial = scene.Root("BuildStructureTutorial");
             SceneBuilder.Add<BuildStructureTutorialHandler>(tutorial);
-            SceneBuilder.Add<SetPositionFromQueriedTransform>(SceneBuilder.Child("Arrow", tutorial), "queryId", "GetBuildStructureTutorialTarget");
+            SceneBuilder.Add<RendererSortingOrderSetter>(tutorial, "sortingOrder", 100);
+            SceneBuilder.Add<ColoredSprite>(Sprite(SceneBuilder.Child("Dim", tutorial), "Dim").gameObject, "color", new Color(0, 0, 0, 0.5f));
+            GameObject arrow = SceneBuilder.Child("Arrow", tutorial);
+            SceneBuilder.Add<SetPositionFromQueriedTransform>(arrow, "queryId", "GetBuildStructureTutorialTarget");
+            SceneBuilder.Add<WobbleScale>(Sprite(arrow, "Arrow").gameObject, "transformToScale", arrow.transform, "timeReference", "SystemTime");
             GameObject ok = Button("OkButton", tutorial, 0, -1, TUTORIAL_INPUT_LAYER);
             SceneBuilder.Add<PostNotificationsOnTouchReleasedInside>(ok, "notificationsToPost", new[] { "CloseBuildStructureTutorial", "ButtonClicked" });
         }

@@ -197,6 +197,39 @@ namespace Tests {
             Assert.NotNull(GameObject.Find("PlatformObjects/CreditsButton"));
         }
 
+        [Fact]
+        public void V18VisualHelpersWobbleTintSortFadeBlinkAndKill() {
+            Run(1.5f);
+            Post("OpenBuildStructureTutorial");
+            Run(0.25f);
+            Transform arrow = GameObject.Find("Arrow").transform;
+            Assert.True(arrow.localScale.x > 1.02f);
+            tk2dSprite dim = GameObject.Find("Dim").GetComponent<tk2dSprite>();
+            Assert.Equal(new Color(0, 0, 0, 0.5f), dim.color);
+            Assert.Equal(100, dim.sortingOrder);
+
+            GameObject fading = EngineHost.Prefab("Fading");
+            SceneBuilder.Add<FadeThenKill>(fading, "sprite", fading.AddComponent<tk2dSprite>(), "fadeDuration", 0.5f);
+            GameObject timed = EngineHost.Prefab("Timed");
+            SceneBuilder.Add<BlinkingSprite>(timed, "sprite", timed.AddComponent<tk2dSprite>());
+            SceneBuilder.Add<TimedKill>(timed, "duration", 0.5f, "timeReferenceName", "SystemTime");
+            GameObject pool = new GameObject("Pool");
+            PrefabManager prefabs = SceneBuilder.Add<PrefabManager>(pool, "prefabs", new[] { fading, timed });
+            GameObject fade = prefabs.Request("Fading");
+            fade.GetComponent<FadeThenKill>().Init();
+            GameObject blink = prefabs.Request("Timed");
+            blink.GetComponent<TimedKill>().Reset();
+            blink.GetComponent<BlinkingSprite>().Init();
+            blink.GetComponent<BlinkingSprite>().StartBlink();
+            Run(0.15f);
+            Assert.InRange(blink.GetComponent<tk2dSprite>().color.a, 0.1f, 0.49f);
+            Run(0.1f);
+            Assert.Equal(2, pool.GetComponentsInChildren<SwarmItem>().Length);
+            Assert.InRange(fade.GetComponent<tk2dSprite>().color.a, 0.2f, 0.8f);
+            Run(0.5f);
+            Assert.Empty(pool.GetComponentsInChildren<SwarmItem>());
+        }
+
         static void PostWithFrequent(string id, string key, object value) {
             NotificationInstance notification = FrequentNotifications.Start(id);
             notification.AddParameter(key, value);

@@ -11,6 +11,11 @@ namespace Game {
         private void Awake() {
             Assertion.Assert(unitAttributeDataList.Length > 0);
             Assertion.Assert(unitDataList.Length > 0);
+            Common.Query.QuerySystem.RegisterResolver("GetUnitDetailsViewDataManager", (request, result) => result.Set(this));
+        }
+
+        private void OnDestroy() {
+            Common.Query.QuerySystem.RemoveResolver("GetUnitDetailsViewDataManager");
         }
 
         /// <summary>
