@@ -91,6 +91,7 @@ namespace Example {
             SceneBuilder.Add<ChangeSpriteOnBoundedTouch>(music, "sprite", Sprite(music, "MusicOn"),
                 "untouchedSpriteId", "MusicOn", "touchedSpriteId", "MusicOnPressed");
             Toggle(music, "TurnOnBgm", "TurnOffBgm", true);
+            Tooltip(root, music, "Music on/off", layer);
 
             GameObject musicOff = Button("MusicOffButton", root, 1, 1.6f, layer);
             SceneBuilder.Add<PostNotificationOnTouchReleasedInside>(musicOff, "notificationToPost", "TurnOnBgm");
@@ -114,6 +115,24 @@ namespace Example {
                 ActiveItem(BoundedTouchEvent.TOUCH_RELEASED_INSIDE, false, glow),
                 ActiveItem(BoundedTouchEvent.TOUCHED_MOVED_OUTSIDE, false, glow) });
             Toggle(soundOff, "TurnOffSfx", "TurnOnSfx", false);
+        }
+
+        /// <summary>A tooltip shown while the pointer hovers the target's collider.</summary>
+        public static GameObject Tooltip(GameObject parent, GameObject target, string text, string layer) {
+            GameObject tooltip = SceneBuilder.Child(target.name + "Tooltip", parent);
+            SceneBuilder.Add<tk2dTextMesh>(tooltip).text = text;
+            GameObject hover = SceneBuilder.Child("Hover", target);
+            SceneBuilder.Add<TouchInputProcessor>(hover, "inputLayerNameList", new List<string> { layer }, "referenceCameraName", UI_CAMERA);
+            SceneBuilder.Add<HoverProcessor>(hover, "bounds", new Collider[] { target.GetComponent<Collider>() });
+            SceneBuilder.Add<SetActiveOnHover>(hover, "hoverItems", new[] { HoverItem(true, tooltip) }, "unhoverItems", new[] { HoverItem(false, tooltip) });
+            return hover;
+        }
+
+        static SetActiveOnHover.ActivateItem HoverItem(bool active, GameObject target) {
+            SetActiveOnHover.ActivateItem item = new SetActiveOnHover.ActivateItem();
+            EngineHost.SetField(item, "active", active);
+            EngineHost.SetField(item, "target", target);
+            return item;
         }
 
         static SetActiveOnBoundedTouchEvent.SetActiveItem ActiveItem(BoundedTouchEvent touchEvent, bool active, GameObject target) {

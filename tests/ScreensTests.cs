@@ -171,6 +171,25 @@ namespace Tests {
         }
 
         [Fact]
+        public void V15TooltipShowsOnHoverAndHidesOnLeaveOrWhenALayerAboveTakesFocus() {
+            GameObject tooltip = GameObject.Find("SoundButtons").transform.Find("MusicButtonTooltip").gameObject;
+            Run(1.5f);
+            Assert.False(tooltip.activeSelf);
+            Vector3 p = ScreensScene.ScreenPoint(ScreensScene.UI_CAMERA, GameObject.Find("MusicButton"));
+            EngineHost.SetMouse(p.x, p.y, false);
+            Run(0.1f);
+            Assert.True(tooltip.activeSelf);
+            EngineHost.SetMouse(10, 10, false);
+            Run(0.1f);
+            Assert.False(tooltip.activeSelf);
+            EngineHost.SetMouse(p.x, p.y, false);
+            Run(0.1f);
+            Post("OpenBuildStructureTutorial");
+            Run(0.1f);
+            Assert.False(tooltip.activeSelf);
+        }
+
+        [Fact]
         public void V16ModalTutorialLayerTakesTouchesFromTheLayersBelow() {
             Run(1.5f);
             Post("OpenBuildStructureTutorial");
