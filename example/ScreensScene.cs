@@ -91,7 +91,9 @@ namespace Example {
             SceneBuilder.Add<ChangeSpriteOnBoundedTouch>(music, "sprite", Sprite(music, "MusicOn"),
                 "untouchedSpriteId", "MusicOn", "touchedSpriteId", "MusicOnPressed");
             Toggle(music, "TurnOnBgm", "TurnOffBgm", true);
-            Tooltip(root, music, "Music on/off", layer);
+            GameObject tooltip = SceneBuilder.Child("MusicButtonTooltip", root);
+            SceneBuilder.Add<tk2dTextMesh>(tooltip).text = "Music on/off";
+            Tooltip(music, tooltip, layer);
 
             GameObject musicOff = Button("MusicOffButton", root, 1, 1.6f, layer);
             SceneBuilder.Add<PostNotificationOnTouchReleasedInside>(musicOff, "notificationToPost", "TurnOnBgm");
@@ -118,9 +120,7 @@ namespace Example {
         }
 
         /// <summary>A tooltip shown while the pointer hovers the target's collider.</summary>
-        public static GameObject Tooltip(GameObject parent, GameObject target, string text, string layer) {
-            GameObject tooltip = SceneBuilder.Child(target.name + "Tooltip", parent);
-            SceneBuilder.Add<tk2dTextMesh>(tooltip).text = text;
+        public static GameObject Tooltip(GameObject target, GameObject tooltip, string layer) {
             GameObject hover = SceneBuilder.Child("Hover", target);
             SceneBuilder.Add<TouchInputProcessor>(hover, "inputLayerNameList", new List<string> { layer }, "referenceCameraName", UI_CAMERA);
             SceneBuilder.Add<HoverProcessor>(hover, "bounds", new Collider[] { target.GetComponent<Collider>() });
