@@ -1,4 +1,4 @@
-using Mistbind;
+using Velnotra;
 using UnityEngine;
 
 namespace Game

@@ -1,8 +1,8 @@
 using Common.Fsm;
 using Common.Notification;
-using Mistbind;
+using Velnotra;
 using UnityEngine;
-using Mistbind.SimpleSql;
+using Velnotra.SimpleSql;
 
 namespace Game
 {
@@ -156,7 +156,7 @@ namespace Game
 		
 		private void CheckTouchStart(FsmState owner)
 		{
-			if (Input.GetMouseButtonDown(0))
+			if (UnityEngine.Input.GetMouseButtonDown(0))
 			{
 				owner.SendEvent(TOUCH_STARTED);
 			}
@@ -168,11 +168,11 @@ namespace Game
 		/// </summary>
 		private void TouchDownUpdate(FsmState owner)
 		{
-			if (Input.GetMouseButtonUp(0))
+			if (UnityEngine.Input.GetMouseButtonUp(0))
 			{
 				owner.SendEvent(TOUCH_ENDED);
 			}
-			else if (Input.GetMouseButton(0))
+			else if (UnityEngine.Input.GetMouseButton(0))
 			{
 				touchProcessor.RecordTouch(TouchPhase.Moved);
 			}
@@ -211,7 +211,7 @@ namespace Game
 				session.RestartSession();
 				UnityThreadHelper.CreateThread(delegate
 				{
-					MistbindUtils.ExecuteTransaction(database, session);
+					VelnotraUtils.ExecuteTransaction(database, session);
 				});
 				break;
 			
@@ -221,7 +221,7 @@ namespace Game
 				saveLevelStarted.Init();
 				UnityThreadHelper.CreateThread(delegate
 				{
-					MistbindUtils.ExecuteTransaction(database, saveLevelStarted);
+					VelnotraUtils.ExecuteTransaction(database, saveLevelStarted);
 				});
 				break;
 			}

@@ -1,5 +1,5 @@
 using Common.Query;
-using Mistbind;
+using Velnotra;
 using UnityEngine;
 
 namespace Game

@@ -1,7 +1,7 @@
 using Common.Fsm;
 using Common.Fsm.Action;
 using Common.Utils;
-using Mistbind;
+using Velnotra;
 using UnityEngine;
 
 namespace Game
@@ -138,7 +138,7 @@ namespace Game
 			
 			// Binds to the session id current when the worker runs.
 			dumpTransaction.Init(recordSession.SessionEntityId, dump);
-			MistbindUtils.ExecuteTransaction(database, dumpTransaction);
+			VelnotraUtils.ExecuteTransaction(database, dumpTransaction);
 			
 			dumping = false;
 		}
@@ -151,8 +151,8 @@ namespace Game
 			newData.Init(
 				touchPhase,
 				timePassed,
-				Input.mousePosition.x,
-				Input.mousePosition.y);
+				UnityEngine.Input.mousePosition.x,
+				UnityEngine.Input.mousePosition.y);
 			buffer.Add(newData);
 		}
 		

@@ -85,6 +85,9 @@ namespace UnityEngine {
 
         /// <summary>Ends the host's frame loop.</summary>
         public static void Quit() { EngineHost.QuitRequested = true; }
+
+        /// <summary>The folder where the game keeps its files between runs.</summary>
+        public static string persistentDataPath { get { return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "TowerDefenceData")).FullName; } }
     }
 
     public static class SystemInfo {
