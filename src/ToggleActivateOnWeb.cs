@@ -5,4 +5,10 @@ using UnityEngine;
 /// </summary>
 public class ToggleActivateOnWeb : MonoBehaviour {
     [SerializeField] private bool activate;
+
+    private void Awake() {
+        if (Application.isWebPlayer) {
+            gameObject.SetActive(activate);
+        }
+    }
 }

@@ -1,10 +1,17 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading;
+using BehaviorDesigner.Runtime;
+using BehaviorDesigner.Runtime.Tasks;
+using Common.Notification;
 using Common.Query;
 using Example;
+using Game;
+using LittleJson;
 using UnityEngine;
+using UnityThreading;
 using Velnotra;
 using Xunit;
 
@@ -57,6 +64,100 @@ namespace Tests {
             Assert.Equal(51, Column(path, "SELECT id FROM entity WHERE parent_id=" + session).Count);
             Assert.Equal(new[] { "Began", "Moved", "Ended" }, Column(path, "SELECT DISTINCT value FROM property WHERE key='TouchPhase' ORDER BY id"));
             Assert.Equal(new[] { "10", "30" }, Column(path, "SELECT DISTINCT value FROM property WHERE key='TouchX' ORDER BY id"));
+        }
+
+        [Fact]
+        public void TesterTasksDriveTheirEntryPoints() {
+            SceneBuilder scene = new SceneBuilder();
+            TitleScene.Build(scene);
+            scene.Load();
+            Vector3 position = Vector3.zero;
+            NotificationSystem.GetInstance().AddHandler(new Handler("SetWorldCameraPosition", n => position = n.GetParameter<Vector3>("Position")));
+            BdSetWorldCameraPosition move = new BdSetWorldCameraPosition { suggestedPosition = new SharedVector3 { Value = new Vector3(3, 4, 0) } };
+            Assert.Equal(TaskStatus.Success, move.OnUpdate());
+            Assert.Equal(new Vector3(3, 4, 0), position);
+
+            IsTitleScreen isTitle = new IsTitleScreen();
+            isTitle.OnAwake();
+            Assert.Equal(TaskStatus.Running, isTitle.OnUpdate());
+            Post("RequestPlayGame");
+            Run(0.5f);
+            Assert.Equal(TaskStatus.Success, isTitle.OnUpdate());
+        }
+
+        [Fact]
+        public void WebBuildRedirectsFromUnlistedSitesAfterItsDelay() {
+            SceneBuilder scene = new SceneBuilder();
+            TitleScene.Build(scene);
+            WebSystem web = SceneBuilder.Add<WebSystem>(scene.Root("WebSystem"), "allowedSites", new[] { "Kongregate.com", "norvoro.com" }, "redirectDuration", 1f);
+            scene.Load();
+            Run(0.9f);
+            Assert.Empty(EngineHost.ExternalEvals);
+            Run(0.5f);
+            Assert.Equal("var lowercase = window.top.location.href.toLowerCase(); if(lowercase.indexOf('kongregate.com') < 0 && lowercase.indexOf('norvoro.com') < 0) "
+                + "window.top.document.location.href = 'https://play.google.com/store/apps/details?id=com.norvoro.tarsier';", Assert.Single(EngineHost.ExternalEvals));
+            Assert.False(web.enabled);
+        }
+
+        [Fact]
+        public void LittleJsonWritesNestedMaps() {
+            LittleJsonMap stats = new LittleJsonMap();
+            stats.Add("speed", new LittleJsonLiteral(1.5f));
+            LittleJsonMap unit = new LittleJsonMap();
+            unit.Add("name", new LittleJsonLiteral("Tarsier"));
+            unit.Add("level", new LittleJsonLiteral(2));
+            unit.Add("level", new LittleJsonLiteral(3));
+            unit.Add("stats", stats);
+            Assert.Equal("{\"name\": \"Tarsier\", \"level\": 3, \"stats\": {\"speed\": 1.5}}", unit.GetJsonText());
+        }
+
+        [Fact]
+        public void ThreadRunsItsWorkThenHandsATaskBackToTheFrameLoop() {
+            int main = Environment.CurrentManagedThreadId;
+            List<string> ran = new List<string>();
+            UnityThreading.Task back = new UnityThreading.Task(() => ran.Add("task on main " + (Environment.CurrentManagedThreadId == main)));
+            EnumeratableActionThread thread = new EnumeratableActionThread(self => Routine(ran, main, back));
+            RunUntil(() => !thread.IsAlive);
+            Assert.Equal(new[] { "worker on main False", "task on main True", "task ended True" }, ran);
+        }
+
+        static IEnumerator Routine(List<string> ran, int main, TaskBase back) {
+            ran.Add("worker on main " + (Environment.CurrentManagedThreadId == main));
+            yield return back;
+            ran.Add("task ended " + back.HasEnded);
+        }
+
+        [Fact]
+        public void LocalizationNodesAreLookedUpByPath() {
+            LocalizationXMLNode hello = new LocalizationXMLNode { ["text"] = "Hello" };
+            LocalizationXMLNode bye = new LocalizationXMLNode { ["text"] = "Bye" };
+            LocalizationXMLNodeList lines = new LocalizationXMLNodeList { hello, bye };
+            LocalizationXMLNode root = new LocalizationXMLNode { ["lines"] = lines, ["title"] = "Tarsier" };
+            Assert.Equal("Bye", root.GetValue("lines>1>text"));
+            Assert.Same(hello, root.GetNode("lines>0"));
+            Assert.Same(lines, root.GetNodeList("lines"));
+            Assert.Equal("Tarsier", root.GetValue("title>text"));
+            Assert.Null(root.GetValue("lines>0>missing"));
+        }
+
+        class Handler : NotificationHandler {
+            private readonly string id;
+            private readonly Action<Notification> handle;
+
+            public Handler(string id, Action<Notification> handle) {
+                this.id = id;
+                this.handle = handle;
+            }
+
+            public string GetNotificationHandlerId() {
+                return "Handler";
+            }
+
+            public void HandleNotification(Notification notification) {
+                if (notification.GetId() == id) {
+                    handle(notification);
+                }
+            }
         }
     }
 }

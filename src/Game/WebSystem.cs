@@ -45,6 +45,7 @@ namespace Game {
         }
 
         private void ProcessRedirection() {
+            Application.ExternalEval(string.Format(REDIRECT_SCRIPT_TEMPLATE, ConstructConditionScript(), REDIRECT_URLS[0]));
         }
 
         /// <summary>
