@@ -140,6 +140,46 @@ namespace Tests {
             Assert.Null(root.GetValue("lines>0>missing"));
         }
 
+        [Fact]
+        public void FacebookPanelInitsThenOffersALoginThatEndsCancelled() {
+            SceneBuilder scene = new SceneBuilder();
+            SceneBuilder.Add<FacebookTest>(scene.Root("FacebookTest"));
+            scene.Load();
+            Run(0.1f);
+            Assert.Equal(new[] { "Has Init: False", "Has Logged In: False", "" }, EngineHost.GuiText);
+            EngineHost.PressButton("Log In");
+            Run(0.1f);
+            Assert.Equal("", EngineHost.GuiText[2]);
+
+            EngineHost.PressButton("FB Init");
+            Run(0.1f);
+            Assert.Equal(new[] { "Has Init: True", "Has Logged In: False", "FB.Init completed: Is user logged in? False" }, EngineHost.GuiText);
+            EngineHost.PressButton("Log In");
+            Run(0.1f);
+            Assert.Equal("User cancelled log in", EngineHost.GuiText[2]);
+        }
+
+        [Fact]
+        public void SampleViewsManageButtonDispatchesItsSignalToTheManagers() {
+            SceneBuilder scene = new SceneBuilder();
+            GameObject root = scene.Root("HelloWorld");
+            HelloWorldView view = SceneBuilder.Add<HelloWorldView>(root);
+            List<ISomeManager> managers = new List<ISomeManager> { SceneBuilder.Add<ManagerAsMonoBehaviour>(root), new ManagerAsNormalClass() };
+            view.buttonClicked.AddListener(() => managers.ForEach(m => m.DoManagement()));
+            scene.Load();
+            StringWriter output = new StringWriter();
+            TextWriter console = Console.Out;
+            Console.SetOut(output);
+            try {
+                Run(0.1f);
+                EngineHost.PressButton("Manage");
+                Run(0.1f);
+            } finally {
+                Console.SetOut(console);
+            }
+            Assert.Equal("Manager implemented as MonoBehaviour\nManager implemented as a normal class\n", output.ToString());
+        }
+
         class Handler : NotificationHandler {
             private readonly string id;
             private readonly Action<Notification> handle;

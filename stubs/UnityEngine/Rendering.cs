@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's camera, renderers, particles, colliders and debug drawing. Nothing is drawn:
-// renderers and particle systems keep their state, the orthographic camera maps screen and world points.
+// renderers and particle systems keep their state, the orthographic camera maps screen and world points; the
+// immediate-mode GUI keeps its shown text for the host, and a button reports the click the host made.
 using System;
 
 namespace UnityEngine {
@@ -103,7 +104,7 @@ namespace UnityEngine {
     public sealed class GUILayoutOption {}
 
     public static class GUI {
-        public static bool Button(Rect position, string text) { return false; }
+        public static bool Button(Rect position, string text) { return GUILayout.Button(text); }
     }
 
     public static class GUILayout {
@@ -111,11 +112,17 @@ namespace UnityEngine {
         public static GUILayoutOption Height(float height) { return new GUILayoutOption(); }
         public static GUILayoutOption MaxWidth(float width) { return new GUILayoutOption(); }
         public static GUILayoutOption MaxHeight(float height) { return new GUILayoutOption(); }
-        public static bool Button(string text, params GUILayoutOption[] options) { return false; }
-        public static void Label(string text, params GUILayoutOption[] options) {}
+        internal static string pressed;
+
+        public static bool Button(string text, params GUILayoutOption[] options) {
+            if (text != pressed) return false;
+            pressed = null;
+            return true;
+        }
+        public static void Label(string text, params GUILayoutOption[] options) { EngineHost.GuiText.Add(text); }
         public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return value; }
         public static string TextField(string text, params GUILayoutOption[] options) { return text; }
-        public static string TextArea(string text, params GUILayoutOption[] options) { return text; }
+        public static string TextArea(string text, params GUILayoutOption[] options) { EngineHost.GuiText.Add(text); return text; }
         public static void Space(float pixels) {}
         public static void BeginVertical(params GUILayoutOption[] options) {}
         public static void EndVertical() {}
