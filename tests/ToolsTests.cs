@@ -50,6 +50,7 @@ namespace Tests {
             QuerySystem.RegisterResolver("GetCurrentLevel", (request, result) => result.Set("Level1"));
             Func<string, List<string>> names = name => Column(path, "SELECT id FROM entity WHERE name='" + name + "'");
 
+            Run(0.1f);
             Post("RequestPlayGame");
             RunUntil(() => names("RecordSession").Count == 1);
             EngineHost.SetMouse(10, 20, true);
@@ -79,6 +80,7 @@ namespace Tests {
 
             IsTitleScreen isTitle = new IsTitleScreen();
             isTitle.OnAwake();
+            Run(0.1f);
             Assert.Equal(TaskStatus.Running, isTitle.OnUpdate());
             Post("RequestPlayGame");
             Run(0.5f);
