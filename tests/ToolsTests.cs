@@ -68,6 +68,32 @@ namespace Tests {
         }
 
         [Fact]
+        public void FailedTransactionLeavesNothingAndValuesAreStoredAsGiven() {
+            string path = Path.Combine(Application.persistentDataPath, "ToolsTest.db");
+            File.Delete(path);
+            Database database = new Velnotra.SimpleSql.SimpleSqlDatabase(SceneBuilder.Add<GameDatabaseManager>(new GameObject("Database"),
+                "databaseFile", "ToolsTest.db", "schema", Resources.Load("Data/InputRecordSchema", typeof(TextAsset))));
+            Assert.Throws<InvalidOperationException>(() => VelnotraUtils.ExecuteTransaction(database, new Failing()));
+            VelnotraUtils.ExecuteTransaction(database, new Saving());
+            Assert.Equal(new[] { "it's", null }, Column(path, "SELECT value FROM property ORDER BY id"));
+            Assert.Equal(new[] { "1" }, Column(path, "SELECT sequence_no FROM custom_sequence"));
+        }
+
+        class Failing : TransactionAdapter {
+            public override void Execute(Connection conn) {
+                InputRecorderUtils.GetNextEntityId(conn);
+                throw new InvalidOperationException();
+            }
+        }
+
+        class Saving : TransactionAdapter {
+            public override void Execute(Connection conn) {
+                InputRecorderUtils.InsertProperty(conn, 1, "Quote", "it's");
+                InputRecorderUtils.InsertProperty(conn, 1, "Empty", null);
+            }
+        }
+
+        [Fact]
         public void TesterTasksDriveTheirEntryPoints() {
             SceneBuilder scene = new SceneBuilder();
             TitleScene.Build(scene);
