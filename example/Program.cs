@@ -19,6 +19,7 @@ namespace Example {
             SceneBuilder scene = new SceneBuilder();
             TitleScene.Build(scene);
             ScreensScene.Build(scene);
+            ToolsScene.Build(scene);
             scene.Load();
 
             string line;
