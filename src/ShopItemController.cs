@@ -78,6 +78,10 @@ public class ShopItemController : MonoBehaviour
         {
             this.actions[i].Execute(this.itemNode.State);
         }
+        foreach(ShopItemBehaviour behaviour in this.GetComponents<ShopItemBehaviour>())
+        {
+            behaviour.OnStateChange(this.itemNode.State);
+        }
     }
     
     private void OnEnable()

@@ -30,6 +30,10 @@ namespace Tests {
         static void ResetSingletons() {
             SetStatic(typeof(Common.Time.TimeReferencePool), "instance", null);
             SetStatic(typeof(GameVariablesComponent), "instance", null);
+            foreach (string field in new[] { "onBillerReady", "onTransactionsRestored", "onPurchaseCancelled", "onPurchaseFailed", "onPurchaseCompleteEvent" }) {
+                SetStatic(typeof(Unibiller), field, null);
+            }
+            Unibiller.Paid = false;
         }
 
         static void SetStatic(System.Type type, string field, object value) {

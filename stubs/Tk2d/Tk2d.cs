@@ -28,6 +28,8 @@ public class tk2dTextMesh : Renderer {
     public Color color { get { return m_Color; } set { m_Color = value; } }
     public int maxChars { get { return m_MaxChars; } set { m_MaxChars = value; } }
 
+    public void SetText(string text) { m_Text = text; }
+
     public void Commit() {}
 }
 
