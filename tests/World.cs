@@ -6,6 +6,7 @@ using Example;
 using Game;
 using Game.Input;
 using UnityEngine;
+using strange.extensions.context.impl;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -34,6 +35,8 @@ namespace Tests {
                 SetStatic(typeof(Unibiller), field, null);
             }
             Unibiller.Paid = false;
+            SetStatic(typeof(SignalContext), "current", null);
+            ((IList)typeof(SignalContext).GetField("pending", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
         }
 
         static void SetStatic(System.Type type, string field, object value) {
