@@ -20,6 +20,7 @@ namespace Example {
             TitleScene.Build(scene);
             ScreensScene.Build(scene);
             ToolsScene.Build(scene);
+            ShopScene.Build(scene);
             scene.Load();
 
             string line;
