@@ -54,7 +54,7 @@ namespace UnityEngine {
         static void CopyFields(object from, object to, Dictionary<object, object> map) {
             for (Type t = from.GetType(); t != null && t != typeof(Object); t = t.BaseType) {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-                    if (f.IsInitOnly || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false))) continue;
+                    if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false))) continue;
                     f.SetValue(to, Copy(f.GetValue(from), map));
                 }
             }
