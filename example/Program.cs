@@ -19,6 +19,9 @@ namespace Example {
             SceneBuilder scene = new SceneBuilder();
             TitleScene.Build(scene);
             CombatScene.Level(scene);
+            ScreensScene.Build(scene);
+            ToolsScene.Build(scene);
+            ShopScene.Build(scene);
             scene.Load();
 
             string line;
