@@ -13,7 +13,6 @@ namespace Example {
     /// (by unit type) and unit views (by unit name) UnitManager serves, and the level end screens.
     /// </summary>
     public static class CombatScene {
-        public const string WORLD_CAMERA = "WorldCamera";
         public const string BUILDING_INPUT_LAYER = "BuildingInputLayer";
 
         static readonly string[] EFFECTS = {
@@ -34,7 +33,7 @@ namespace Example {
             PathManager pathManager = SceneBuilder.Add<PathManager>(scene.Root("PathManager"));
             GameObject slot = EngineHost.Prefab("EmptySlot");
             SceneBuilder.Add<TouchInputProcessor>(slot, "inputLayerName", BUILDING_INPUT_LAYER,
-                "inputLayerNameList", new List<string>(), "referenceCameraName", WORLD_CAMERA);
+                "inputLayerNameList", new List<string>(), "referenceCameraName", ScreensScene.WORLD_CAMERA);
             SceneBuilder.Add<BoundedTapProcessor>(slot, "touchBounds", new Collider[] { SceneBuilder.Add<BoxCollider>(slot) });
             SceneBuilder.Add<EmptySlot>(slot);
             GameObject road = EngineHost.Prefab("Road");
@@ -67,7 +66,9 @@ namespace Example {
             SceneBuilder.Add<LevelData>(processor, "preloader", SceneBuilder.Add<LevelPreloader>(processor));
             SceneBuilder.Add<LevelProgression>(processor, "levelProgressionXml", Data("LevelProgression"));
 
-            Build(scene, unitManager);
+            Camera camera = ScreensScene.WorldCameraRig(scene, BUILDING_INPUT_LAYER, parser.TileMapBounds);
+            SceneBuilder.Add<Camera2DVisibleBounds>(camera.gameObject);
+            Build(scene, unitManager, camera);
             List<string> buildings = new List<string>();
             foreach (AgXmlNode building in Nodes("Buildings")) {
                 buildings.Add(building.GetAttribute("id"));
@@ -84,11 +85,7 @@ namespace Example {
         }
 
         /// <summary>Adds the combat managers; the level's UnitManager is the one defenders are requested from.</summary>
-        public static void Build(SceneBuilder scene, UnitManager unitManager) {
-            GameObject camera = scene.Root(WORLD_CAMERA);
-            SceneBuilder.Add<Camera>(camera);
-            SceneBuilder.Add<Camera2DVisibleBounds>(camera);
-            SceneBuilder.Add<CameraQueryResolver>(camera, "queryId", "GetWorldCamera");
+        public static void Build(SceneBuilder scene, UnitManager unitManager, Camera camera) {
             GameObject hudCamera = scene.Root("WorldHudCamera");
             SceneBuilder.Add<Camera>(hudCamera);
             SceneBuilder.Add<CameraQueryResolver>(hudCamera, "queryId", "GetWorldHudCamera");
@@ -140,7 +137,7 @@ namespace Example {
             GameObject indicator = EngineHost.Prefab("OutOfViewIndicator");
             SceneBuilder.Add<CrawlerOutOfViewIndicator>(indicator, "view", SceneBuilder.Child("Arrow", indicator));
             SceneBuilder.Add<CrawlerOutOfViewManager>(scene.Root("CrawlerOutOfViewManager"), "worldCamera",
-                camera.GetComponent<Camera>(), "prefabManager", Pool(scene.Root("OutOfViewPool"), indicator));
+                camera, "prefabManager", Pool(scene.Root("OutOfViewPool"), indicator));
 
             GameObject complete = scene.Root("LevelComplete");
             GameObject completeRoot = SceneBuilder.Child("LevelCompleteRoot", complete);
@@ -164,7 +161,7 @@ namespace Example {
         public static BuildingPool BuildingPool(SceneBuilder scene, TextAsset buildingData, params string[] buildingIds) {
             GameObject building = EngineHost.Prefab("Building");
             SceneBuilder.Add<TouchInputProcessor>(building, "inputLayerName", BUILDING_INPUT_LAYER,
-                "inputLayerNameList", new List<string>(), "referenceCameraName", WORLD_CAMERA);
+                "inputLayerNameList", new List<string>(), "referenceCameraName", ScreensScene.WORLD_CAMERA);
             SceneBuilder.Add<BoundedTouchProcessor>(building, "touchBounds",
                 new Collider[] { SceneBuilder.Add<BoxCollider>(building) });
             SceneBuilder.Add<SphereCollider>(building);

@@ -298,15 +298,17 @@ namespace Tests {
 
         [Fact]
         public void C12ACrawlerOutOfViewGetsAnArrowAtTheScreenEdge() {
-            Find<Camera>("WorldCamera").orthographicSize = 0.3f;
-            Find<Camera>("WorldCamera").transform.position = new Vector3(0, -0.7f, -10);
+            Transform mount = GameObject.Find("WorldCameraMount").transform;
             Crawler crawler = Spawn("Critter");
+            Run(0.1f);
+            Find<Camera>("WorldCamera").orthographicSize = 0.3f;
+            mount.position = new Vector3(0, -0.7f, 0);
             Run(2f);
             GameObject arrow = GameObject.Find("OutOfViewPool").GetComponentsInChildren<CrawlerOutOfViewIndicator>().Single()
                 .transform.Find("Arrow").gameObject;
             Assert.True(arrow.activeSelf);
             Assert.Equal(-1, arrow.transform.localScale.y);
-            Find<Camera>("WorldCamera").transform.position = crawler.transform.position;
+            mount.position = crawler.transform.position;
             Run(0.1f);
             Assert.False(arrow.activeSelf);
         }
