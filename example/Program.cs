@@ -18,6 +18,7 @@ namespace Example {
             FrequentNotifications.AddHandler(new NotificationPrinter("frequent"));
             SceneBuilder scene = new SceneBuilder();
             TitleScene.Build(scene);
+            LevelScene.Build(scene);
             scene.Load();
 
             string line;

@@ -1,0 +1,63 @@
+using Game;
+using UnityEngine;
+
+namespace Example {
+    /// <summary>
+    /// The level select screen with the first level's comics, and the level scene: the map baked from the Tiled file,
+    /// the managers the game finds by name, the unit pools, and the level processor that loads a level from data.
+    /// </summary>
+    public static class LevelScene {
+        public const string COMICS_INPUT_LAYER = "ComicsInputLayer";
+
+        public static void Build(SceneBuilder scene) {
+            GameObject select = scene.Root("LevelSelect");
+            GameObject comics = Comics(select);
+            SceneBuilder.Add<LevelSelectManager>(select, "levelComics", new[] { comics, null, null });
+            for (int level = 1; level <= 3; ++level) {
+                SceneBuilder.Add<LevelButton>(SceneBuilder.Child("Level" + level, select), "level", level,
+                    "area", new Rect(70 * level - 40, 200, 60, 60));
+            }
+            SceneBuilder.Add<InputLayer>(SceneBuilder.Child(COMICS_INPUT_LAYER, scene.Root("LevelInputLayers")));
+            SceneBuilder.Add<LevelProgressDataManager>(scene.Root("LevelProgressDataManager"),
+                "levelProgressionXml", Data("LevelProgression"));
+        }
+
+        public static TextAsset Data(string name) {
+            return (TextAsset)Resources.Load("Data/" + name, typeof(TextAsset));
+        }
+
+        /// <summary>Three comic pages, inactive until the level select plays them.</summary>
+        static GameObject Comics(GameObject parent) {
+            GameObject comics = SceneBuilder.Child("Comics", parent);
+            comics.SetActive(false);
+            ComicPage[] pages = new ComicPage[3];
+            for (int i = 0; i < pages.Length; ++i) {
+                GameObject page = SceneBuilder.Child("ComicPage" + (i + 1), comics);
+                pages[i] = new ComicPage();
+                EngineHost.SetField(pages[i], "comicSprite", SceneBuilder.Add<tk2dSprite>(SceneBuilder.Child("Comic", page)));
+                EngineHost.SetField(pages[i], "textPanelSprite", SceneBuilder.Add<tk2dSprite>(SceneBuilder.Child("Panel", page)));
+                EngineHost.SetField(pages[i], "textMesh", SceneBuilder.Add<tk2dTextMesh>(SceneBuilder.Child("Text", page)));
+            }
+            ComicsBehaviour behaviour = SceneBuilder.Add<ComicsBehaviour>(comics, "pages", pages,
+                "coverSprite", SceneBuilder.Add<tk2dSprite>(SceneBuilder.Child("Cover", comics)));
+            SceneBuilder.Add<ComicsController>(comics, "behaviour", behaviour, "inputLayerName", COMICS_INPUT_LAYER,
+                "levelNumberToLoad", 1, "nextButton", SceneBuilder.Child("Next", comics),
+                "previousButton", SceneBuilder.Child("Previous", comics), "skipButton", SceneBuilder.Child("Skip", comics));
+            return comics;
+        }
+    }
+
+    /// <summary>A level button: a tap inside its screen rectangle calls SelectLevel, as the button's click does in the scene.</summary>
+    public class LevelButton : MonoBehaviour {
+        [SerializeField] private int level;
+        [SerializeField] private Rect area;
+
+        private void Update() {
+            Vector3 tap = UnityEngine.Input.mousePosition;
+            if (UnityEngine.Input.GetMouseButtonUp(0) && tap.x >= area.x && tap.x < area.x + area.width
+                && tap.y >= area.y && tap.y < area.y + area.height) {
+                transform.parent.GetComponent<LevelSelectManager>().SelectLevel(level);
+            }
+        }
+    }
+}
