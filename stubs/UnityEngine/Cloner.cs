@@ -66,7 +66,7 @@ namespace UnityEngine {
             if (value is Object) return map.TryGetValue(value, out object mapped) ? mapped : value;
             if (value is Array array) {
                 Array copy = (Array)array.Clone();
-                for (int i = 0; i < copy.Length; ++i) copy.SetValue(Copy(array.GetValue(i), map) ?? Blank(array.GetType().GetElementType()), i);
+                for (int i = 0; i < copy.Length; ++i) copy.SetValue(Copy(array.GetValue(i), map), i);
                 return copy;
             }
             if (value is IList list && value.GetType().IsGenericType) {
@@ -75,24 +75,11 @@ namespace UnityEngine {
                 return copy;
             }
             if (value.GetType().IsDefined(typeof(SerializableAttribute), false)) {
-                object copy = Create(value.GetType());
+                object copy = Activator.CreateInstance(value.GetType(), true);
                 CopyFields(value, copy, map);
                 return copy;
             }
             return value;
-        }
-
-        /// <summary>The engine's serializer keeps no null of a serializable class: an empty array slot comes back blank.</summary>
-        static object Blank(Type type) {
-            bool serializable = type.IsClass && !type.IsAbstract && type.Assembly != typeof(string).Assembly && !typeof(Object).IsAssignableFrom(type)
-                && type.IsDefined(typeof(SerializableAttribute), false);
-            return serializable ? Create(type) : null;
-        }
-
-        /// <summary>By the type's own parameterless constructor, or with none run when it has none.</summary>
-        static object Create(Type type) {
-            return type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes) != null
-                ? Activator.CreateInstance(type, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
         }
     }
 }
