@@ -18,6 +18,9 @@ namespace Example {
             FrequentNotifications.AddHandler(new NotificationPrinter("frequent"));
             SceneBuilder scene = new SceneBuilder();
             TitleScene.Build(scene);
+            ScreensScene.Build(scene);
+            ToolsScene.Build(scene);
+            ShopScene.Build(scene);
             LevelScene.Build(scene);
             scene.Load();
 

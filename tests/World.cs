@@ -31,6 +31,10 @@ namespace Tests {
         static void ResetSingletons() {
             SetStatic(typeof(Common.Time.TimeReferencePool), "instance", null);
             SetStatic(typeof(GameVariablesComponent), "instance", null);
+            foreach (string field in new[] { "onBillerReady", "onTransactionsRestored", "onPurchaseCancelled", "onPurchaseFailed", "onPurchaseCompleteEvent" }) {
+                SetStatic(typeof(Unibiller), field, null);
+            }
+            Unibiller.Paid = false;
             SetStatic(typeof(SignalContext), "current", null);
             ((IList)typeof(SignalContext).GetField("pending", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
         }

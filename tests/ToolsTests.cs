@@ -1,0 +1,231 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using BehaviorDesigner.Runtime;
+using BehaviorDesigner.Runtime.Tasks;
+using Common.Notification;
+using Common.Query;
+using Example;
+using Game;
+using LittleJson;
+using UnityEngine;
+using UnityThreading;
+using Velnotra;
+using Xunit;
+
+namespace Tests {
+    public class ToolsTests : World {
+        /// <summary>Runs frames until the condition holds (worker threads finish between them).</summary>
+        static void RunUntil(Func<bool> done) {
+            for (int i = 0; i < 500 && !done(); ++i) {
+                EngineHost.Frame(Program.FRAME_TIME);
+                Thread.Sleep(5);
+            }
+            Assert.True(done());
+        }
+
+        static List<string> Column(string path, string sql) {
+            Connection conn = new Connection(path);
+            conn.Open();
+            QueryReader reader = conn.ExecuteQuery(sql);
+            List<string> values = new List<string>();
+            while (reader.Read()) {
+                values.Add(reader.GetString(0));
+            }
+            conn.Close();
+            return values;
+        }
+
+        [Fact]
+        public void InputRecorderWritesSessionTouchPhasesAndLevelStart() {
+            // The level scene is not built here: the title scene runs, and the test posts LevelStarted as a level would.
+            string path = Path.Combine(Application.persistentDataPath, ToolsScene.INPUT_RECORD_DATABASE);
+            File.Delete(path);
+            SceneBuilder scene = new SceneBuilder();
+            TitleScene.Build(scene);
+            ToolsScene.Build(scene);
+            scene.Load();
+            QuerySystem.RegisterResolver("GetCurrentLevel", (request, result) => result.Set("Level1"));
+            Func<string, List<string>> names = name => Column(path, "SELECT id FROM entity WHERE name='" + name + "'");
+
+            Run(0.1f);
+            Post("RequestPlayGame");
+            RunUntil(() => names("RecordSession").Count == 1);
+            EngineHost.SetMouse(10, 20, true);
+            EngineHost.Frames(49, Program.FRAME_TIME);
+            EngineHost.SetMouse(30, 40, false);
+            RunUntil(() => names("TouchEvent").Count == 50);
+            Post("LevelStarted");
+            RunUntil(() => names("LevelStarted").Count == 1);
+
+            string session = names("RecordSession")[0];
+            Assert.Equal(new[] { "1", "320", "Level1" }, Column(path, "SELECT value FROM property WHERE key IN ('ScreenWidth','BuildNumber','LevelName') ORDER BY value"));
+            Assert.Equal(51, Column(path, "SELECT id FROM entity WHERE parent_id=" + session).Count);
+            Assert.Equal(new[] { "Began", "Moved", "Ended" }, Column(path, "SELECT DISTINCT value FROM property WHERE key='TouchPhase' ORDER BY id"));
+            Assert.Equal(new[] { "10", "30" }, Column(path, "SELECT DISTINCT value FROM property WHERE key='TouchX' ORDER BY id"));
+        }
+
+        [Fact]
+        public void FailedTransactionLeavesNothingAndValuesAreStoredAsGiven() {
+            string path = Path.Combine(Application.persistentDataPath, "ToolsTest.db");
+            File.Delete(path);
+            Database database = new Velnotra.SimpleSql.SimpleSqlDatabase(SceneBuilder.Add<GameDatabaseManager>(new GameObject("Database"),
+                "databaseFile", "ToolsTest.db", "schema", Resources.Load("Data/InputRecordSchema", typeof(TextAsset))));
+            Assert.Throws<InvalidOperationException>(() => VelnotraUtils.ExecuteTransaction(database, new Failing()));
+            VelnotraUtils.ExecuteTransaction(database, new Saving());
+            Assert.Equal(new[] { "it's", null }, Column(path, "SELECT value FROM property ORDER BY id"));
+            Assert.Equal(new[] { "1" }, Column(path, "SELECT sequence_no FROM custom_sequence"));
+        }
+
+        class Failing : TransactionAdapter {
+            public override void Execute(Connection conn) {
+                InputRecorderUtils.GetNextEntityId(conn);
+                throw new InvalidOperationException();
+            }
+        }
+
+        class Saving : TransactionAdapter {
+            public override void Execute(Connection conn) {
+                InputRecorderUtils.InsertProperty(conn, 1, "Quote", "it's");
+                InputRecorderUtils.InsertProperty(conn, 1, "Empty", null);
+            }
+        }
+
+        [Fact]
+        public void TesterTasksDriveTheirEntryPoints() {
+            SceneBuilder scene = new SceneBuilder();
+            TitleScene.Build(scene);
+            scene.Load();
+            Vector3 position = Vector3.zero;
+            NotificationSystem.GetInstance().AddHandler(new Handler("SetWorldCameraPosition", n => position = n.GetParameter<Vector3>("Position")));
+            BdSetWorldCameraPosition move = new BdSetWorldCameraPosition { suggestedPosition = new SharedVector3 { Value = new Vector3(3, 4, 0) } };
+            Assert.Equal(TaskStatus.Success, move.OnUpdate());
+            Assert.Equal(new Vector3(3, 4, 0), position);
+
+            IsTitleScreen isTitle = new IsTitleScreen();
+            isTitle.OnAwake();
+            Run(0.1f);
+            Assert.Equal(TaskStatus.Running, isTitle.OnUpdate());
+            Post("RequestPlayGame");
+            Run(0.5f);
+            Assert.Equal(TaskStatus.Success, isTitle.OnUpdate());
+        }
+
+        [Fact]
+        public void WebBuildRedirectsFromUnlistedSitesAfterItsDelay() {
+            SceneBuilder scene = new SceneBuilder();
+            TitleScene.Build(scene);
+            WebSystem web = SceneBuilder.Add<WebSystem>(scene.Root("WebSystem"), "allowedSites", new[] { "Kongregate.com", "norvoro.com" }, "redirectDuration", 1f);
+            scene.Load();
+            Run(0.9f);
+            Assert.Empty(EngineHost.ExternalEvals);
+            Run(0.5f);
+            Assert.Equal("var lowercase = window.top.location.href.toLowerCase(); if(lowercase.indexOf('kongregate.com') < 0 && lowercase.indexOf('norvoro.com') < 0) "
+                + "window.top.document.location.href = 'https://play.google.com/store/apps/details?id=com.norvoro.tarsier';", Assert.Single(EngineHost.ExternalEvals));
+            Assert.False(web.enabled);
+        }
+
+        [Fact]
+        public void LittleJsonWritesNestedMaps() {
+            LittleJsonMap stats = new LittleJsonMap();
+            stats.Add("speed", new LittleJsonLiteral(1.5f));
+            LittleJsonMap unit = new LittleJsonMap();
+            unit.Add("name", new LittleJsonLiteral("Tarsier"));
+            unit.Add("level", new LittleJsonLiteral(2));
+            unit.Add("level", new LittleJsonLiteral(3));
+            unit.Add("stats", stats);
+            Assert.Equal("{\"name\": \"Tarsier\", \"level\": 3, \"stats\": {\"speed\": 1.5}}", unit.GetJsonText());
+        }
+
+        [Fact]
+        public void ThreadRunsItsWorkThenHandsATaskBackToTheFrameLoop() {
+            int main = Environment.CurrentManagedThreadId;
+            List<string> ran = new List<string>();
+            UnityThreading.Task back = new UnityThreading.Task(() => ran.Add("task on main " + (Environment.CurrentManagedThreadId == main)));
+            EnumeratableActionThread thread = new EnumeratableActionThread(self => Routine(ran, main, back));
+            RunUntil(() => !thread.IsAlive);
+            Assert.Equal(new[] { "worker on main False", "task on main True", "task ended True" }, ran);
+        }
+
+        static IEnumerator Routine(List<string> ran, int main, TaskBase back) {
+            ran.Add("worker on main " + (Environment.CurrentManagedThreadId == main));
+            yield return back;
+            ran.Add("task ended " + back.HasEnded);
+        }
+
+        [Fact]
+        public void LocalizationNodesAreLookedUpByPath() {
+            LocalizationXMLNode hello = new LocalizationXMLNode { ["text"] = "Hello" };
+            LocalizationXMLNode bye = new LocalizationXMLNode { ["text"] = "Bye" };
+            LocalizationXMLNodeList lines = new LocalizationXMLNodeList { hello, bye };
+            LocalizationXMLNode root = new LocalizationXMLNode { ["lines"] = lines, ["title"] = "Tarsier" };
+            Assert.Equal("Bye", root.GetValue("lines>1>text"));
+            Assert.Same(hello, root.GetNode("lines>0"));
+            Assert.Same(lines, root.GetNodeList("lines"));
+            Assert.Equal("Tarsier", root.GetValue("title>text"));
+            Assert.Null(root.GetValue("lines>0>missing"));
+        }
+
+        [Fact]
+        public void FacebookPanelInitsThenOffersALoginThatEndsCancelled() {
+            SceneBuilder scene = new SceneBuilder();
+            SceneBuilder.Add<FacebookTest>(scene.Root("FacebookTest"));
+            scene.Load();
+            Run(0.1f);
+            Assert.Equal(new[] { "Has Init: False", "Has Logged In: False", "" }, EngineHost.GuiText);
+            EngineHost.PressButton("Log In");
+            Run(0.1f);
+            Assert.Equal("", EngineHost.GuiText[2]);
+
+            EngineHost.PressButton("FB Init");
+            Run(0.1f);
+            Assert.Equal(new[] { "Has Init: True", "Has Logged In: False", "FB.Init completed: Is user logged in? False" }, EngineHost.GuiText);
+            EngineHost.PressButton("Log In");
+            Run(0.1f);
+            Assert.Equal("User cancelled log in", EngineHost.GuiText[2]);
+        }
+
+        [Fact]
+        public void SampleViewsManageButtonDispatchesItsSignalToTheManagers() {
+            SceneBuilder scene = new SceneBuilder();
+            GameObject root = scene.Root("HelloWorld");
+            HelloWorldView view = SceneBuilder.Add<HelloWorldView>(root);
+            List<ISomeManager> managers = new List<ISomeManager> { SceneBuilder.Add<ManagerAsMonoBehaviour>(root), new ManagerAsNormalClass() };
+            view.buttonClicked.AddListener(() => managers.ForEach(m => m.DoManagement()));
+            scene.Load();
+            StringWriter output = new StringWriter();
+            TextWriter console = Console.Out;
+            Console.SetOut(output);
+            try {
+                Run(0.1f);
+                EngineHost.PressButton("Manage");
+                Run(0.1f);
+            } finally {
+                Console.SetOut(console);
+            }
+            Assert.Equal("Manager implemented as MonoBehaviour\nManager implemented as a normal class\n", output.ToString());
+        }
+
+        class Handler : NotificationHandler {
+            private readonly string id;
+            private readonly Action<Notification> handle;
+
+            public Handler(string id, Action<Notification> handle) {
+                this.id = id;
+                this.handle = handle;
+            }
+
+            public string GetNotificationHandlerId() {
+                return "Handler";
+            }
+
+            public void HandleNotification(Notification notification) {
+                if (notification.GetId() == id) {
+                    handle(notification);
+                }
+            }
+        }
+    }
+}
