@@ -18,6 +18,7 @@ namespace Example {
             FrequentNotifications.AddHandler(new NotificationPrinter("frequent"));
             SceneBuilder scene = new SceneBuilder();
             TitleScene.Build(scene);
+            CombatScene.Level(scene);
             ScreensScene.Build(scene);
             ToolsScene.Build(scene);
             ShopScene.Build(scene);
