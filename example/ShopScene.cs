@@ -3,8 +3,9 @@ using UnityEngine;
 
 namespace Example {
     /// <summary>
-    /// The boot scene's shop: item data, spell data and unit upgrades, the shop screen with its items and purchase
-    /// confirmation, the in-app store screen with its confirmation, and the soft-currency safety check.
+    /// The boot scene's shop: item data, the item tree, spell data and unit upgrades, the shop screen with its items,
+    /// purchase confirmation and spell upgrade panel, the in-app store screen with its confirmation, and the
+    /// soft-currency safety check.
     /// </summary>
     public static class ShopScene {
         public const string SHOP_INPUT_LAYER = "ShopInputLayer";
@@ -21,21 +22,61 @@ namespace Example {
             }
 
             SceneBuilder.Add<ShopItemDataManager>(scene.Root("ShopItemDataManager"), "shopItemXml", Data("ShopItems"));
+            SceneBuilder.Add<ShopItemTree>(scene.Root("ShopItemTree"), "xmlFile", Data("ShopItemTree"));
+            SceneBuilder.Add<ShopManager>(scene.Root("ShopManager"));
             SceneBuilder.Add<NonConsumablePowerUpDataManager>(scene.Root("NonConsumablePowerUpDataManager"), "xmlFile", Data("Spells"));
             SceneBuilder.Add<UnitUpgradesManager>(scene.Root("UnitUpgradesManager"));
             SceneBuilder.Add<SafetyChecker>(scene.Root("SafetyChecker"));
 
             GameObject shop = scene.Root("Shop");
             GameObject view = SceneBuilder.Child("ShopView", shop);
+            Item(view, "SilverKnightLifegift", 1);
+            ShopItemController fireblast = Item(view, "Fireblast2", 0);
+            Item(view, "Fireblast3", -1);
             tk2dSprite overlay = SceneBuilder.Add<tk2dSprite>(SceneBuilder.Child("ShopOverlay", shop));
             overlay.color = Color.black;
             SceneBuilder.Add<ShopScreen>(shop, "view", view, "inputLayer", shopLayer,
                 "aboveMaskInputLayerName", SHOP_ABOVE_MASK_INPUT_LAYER, "overlaySprite", overlay);
 
-            BuildInAppStore(scene);
+            GameObject popups = scene.Root("ShopPopups");
+            PurchaseConfirmation(SceneBuilder.Child("PurchaseConfirmation", popups));
+            InAppStore(scene);
         }
 
-        static void BuildInAppStore(SceneBuilder scene) {
+        /// <summary>
+        /// A shop item: a lock shown while locked, a price and a buy button hidden once bought, a mark shown then.
+        /// </summary>
+        static ShopItemController Item(GameObject view, string itemId, float y) {
+            GameObject item = SceneBuilder.Child(itemId + "Item", view);
+            tk2dTextMesh price = SceneBuilder.Add<tk2dTextMesh>(SceneBuilder.Child(itemId + "Price", item));
+            GameObject locked = SceneBuilder.Child(itemId + "Lock", item);
+            SceneBuilder.Add<tk2dSprite>(locked).SetSprite("Lock");
+            GameObject bought = SceneBuilder.Child(itemId + "Bought", item);
+            SceneBuilder.Add<tk2dSprite>(bought).SetSprite("Bought");
+            bought.SetActive(false);
+            ShopItemController controller = SceneBuilder.Add<ShopItemController>(item, "itemId", itemId, "priceLabel", price,
+                "actions", new[] { StateAction("LOCKED", ShopItemStateAction.ShopItemAction.ACTIVATE, locked) });
+            SceneBuilder.Add<HideOnItemStateChange>(item, "targets", new[] { locked }, "stateAsString", "UNLOCKED");
+            SceneBuilder.Add<HideWhenBought>(item, "targets", new[] { price.gameObject });
+            SceneBuilder.Add<ShowOnItemStateChange>(item, "targets", new[] { bought }, "stateAsString", "PURCHASED");
+            return controller;
+        }
+
+        static ShopItemStateAction StateAction(string state, ShopItemStateAction.ShopItemAction action, params GameObject[] targets) {
+            ShopItemStateAction stateAction = new ShopItemStateAction();
+            EngineHost.SetField(stateAction, "stateToExecute", state);
+            EngineHost.SetField(stateAction, "action", action);
+            EngineHost.SetField(stateAction, "targets", targets);
+            return stateAction;
+        }
+
+        static void PurchaseConfirmation(GameObject confirmation) {
+            SceneBuilder.Add<PurchaseConfirmation>(confirmation, "inputLayerName", CONFIRMATION_INPUT_LAYER,
+                "descriptionLabel", SceneBuilder.Add<tk2dTextMesh>(SceneBuilder.Child("PurchaseDescription", confirmation)),
+                "priceLabel", SceneBuilder.Add<tk2dTextMesh>(SceneBuilder.Child("PurchasePrice", confirmation)));
+        }
+
+        static void InAppStore(SceneBuilder scene) {
             InAppItem[] products = { new InAppItem(), new InAppItem() };
             EngineHost.SetField(products[0], "productId", "Shards100");
             EngineHost.SetField(products[0], "softCurrencyValue", 100);
@@ -45,7 +86,8 @@ namespace Example {
 
             GameObject store = scene.Root("InAppPurchases");
             GameObject view = SceneBuilder.Child("InAppPurchasesView", store);
-            tk2dTextMesh price = SceneBuilder.Add<tk2dTextMesh>(SceneBuilder.Child("Shards100Price", view));
+            GameObject shards = SceneBuilder.Child("Shards100Button", view);
+            tk2dTextMesh price = SceneBuilder.Add<tk2dTextMesh>(SceneBuilder.Child("Shards100Price", shards));
             tk2dUnibillPriceSetter priceSetter = SceneBuilder.Add<tk2dUnibillPriceSetter>(price.gameObject, "productId", "Shards100", "tk2dText", price);
             SceneBuilder.Add<InAppPurchaseController>(store, "view", view, "inputLayerName", IN_APP_INPUT_LAYER);
             SceneBuilder.Add<UnibillItemsController>(store, "priceSetters", new[] { priceSetter });

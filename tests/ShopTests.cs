@@ -1,4 +1,5 @@
 using Common.Notification;
+using Common.Query;
 using Example;
 using Game;
 using Game.Input;
@@ -24,9 +25,9 @@ namespace Tests {
             NotificationSystem.GetInstance().Post(notification);
         }
 
-        /// <summary>A child of a scene root, found even while it is inactive.</summary>
+        /// <summary>An object under a scene root, found even while it is inactive.</summary>
         static GameObject Find(string root, string child) {
-            return GameObject.Find(root).transform.Find(child).gameObject;
+            return System.Array.Find(GameObject.Find(root).GetComponentsInChildren<Transform>(true), t => t.name == child).gameObject;
         }
 
         static string TopLayer() {
@@ -77,6 +78,85 @@ namespace Tests {
         public void InAppPricesAreShownWithoutDecimalsOnceBillingIsReady() {
             Assert.Contains("StandardPurchasingInitialized", posted);
             Assert.Equal("$1", Find("InAppPurchases", "InAppPurchasesView").GetComponentsInChildren<tk2dTextMesh>(true)[0].text);
+        }
+    
+        static ShopItemState State(string itemId) {
+            QuerySystem.Start("GetShopItemNode").AddParameter("ShopItemId", itemId);
+            return QuerySystem.Complete<ShopItemNode>().State;
+        }
+
+        static int Shards() {
+            return QuerySystem.Query<int>("GetSoftCurrencyCount");
+        }
+
+        /// <summary>Deposits shards, opens the shop, and asks to buy the item as its buy button would.</summary>
+        void OpenShopAndBuy(int shards, string itemId) {
+            Post("DepositSoftCurrency", "ResourceValue", shards, "ActorDescription", "Test");
+            Post("RequestOpenShop");
+            Run(0.6f);
+            Buy(itemId);
+        }
+
+        static void Buy(string itemId) {
+            Post("RequestPurchase", "ShopItemController", Find("Shop", itemId + "Item").GetComponent<ShopItemController>());
+        }
+
+        [Fact]
+        public void BuyingAnAffordableItemPostsItsEffectAndWithdrawsItsPrice() {
+            OpenShopAndBuy(150, "SilverKnightLifegift");
+            Assert.True(Find("ShopPopups", "PurchaseDescription").activeInHierarchy);
+            Assert.Equal("100", Find("ShopPopups", "PurchasePrice").GetComponent<tk2dTextMesh>().text);
+            Assert.Equal(ShopScene.CONFIRMATION_INPUT_LAYER, TopLayer());
+
+            Post("RequestConfirmPurchase");
+            Assert.Equal(new[] { "Lifegift", "WithdrawSoftCurrency" }, posted.GetRange(posted.IndexOf("DoPurchase") + 1, 2));
+            Assert.Equal(50, Shards());
+            Assert.Same(ShopItemState.PURCHASED, State("SilverKnightLifegift"));
+            Assert.False(Find("ShopPopups", "PurchaseDescription").activeInHierarchy);
+            Assert.Equal(ShopScene.SHOP_ABOVE_MASK_INPUT_LAYER, TopLayer());
+        }
+    
+        [Fact]
+        public void PurchasesAreRefusedWhenDeclinedOrUnaffordable() {
+            OpenShopAndBuy(150, "SilverKnightLifegift");
+            Post("RequestClosePurchaseConfirmation");
+            Assert.Contains("DeclinedPurchase", posted);
+            Assert.Equal(ShopScene.SHOP_ABOVE_MASK_INPUT_LAYER, TopLayer());
+
+            Buy("Fireblast2");
+            Assert.Equal("OpenNotEnoughSoftCurrency", posted[posted.Count - 1]);
+            Assert.False(Find("ShopPopups", "PurchaseConfirmation").activeSelf);
+            Assert.DoesNotContain("DoPurchase", posted);
+            Assert.Equal(150, Shards());
+            Assert.Same(ShopItemState.UNLOCKED, State("SilverKnightLifegift"));
+        }
+
+        [Fact]
+        public void ItemVisualsFollowTheirState() {
+            OpenShopAndBuy(600, "Fireblast2");
+            Assert.False(Find("Shop", "Fireblast2Lock").activeSelf);
+            Assert.True(Find("Shop", "Fireblast3Lock").activeSelf);
+            Post("RequestConfirmPurchase");
+            Assert.False(Find("Shop", "Fireblast2Price").activeSelf);
+            Assert.True(Find("Shop", "Fireblast2Bought").activeSelf);
+
+            // The next level was unlocked while its controller listened to nothing; reopening the shop shows it.
+            Post("RequestCloseShop");
+            Run(0.6f);
+            Post("RequestOpenShop");
+            Run(0.6f);
+            Assert.False(Find("Shop", "Fireblast3Lock").activeSelf);
+        }
+
+        [Fact]
+        public void ShardsAtTheThresholdAreFlaggedAsTamperedAfterTheWait() {
+            Post("DepositSoftCurrency", "ResourceValue", 99999, "ActorDescription", "Test");
+            Run(301);
+            Post("DepositSoftCurrency", "ResourceValue", 1, "ActorDescription", "Test");
+            Run(299);
+            Assert.DoesNotContain("PersistentDataTampered", posted);
+            Run(1.5f);
+            Assert.Contains("PersistentDataTampered", posted);
         }
     }
 }
