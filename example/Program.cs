@@ -18,6 +18,8 @@ namespace Example {
             FrequentNotifications.AddHandler(new NotificationPrinter("frequent"));
             SceneBuilder scene = new SceneBuilder();
             TitleScene.Build(scene);
+            ScreensScene.Build(scene);
+            ToolsScene.Build(scene);
             ShopScene.Build(scene);
             scene.Load();
 

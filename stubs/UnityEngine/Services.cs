@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's runtime services (Time, Input fed by the host, Screen, Application, SystemInfo,
-// Debug to the console, Resources read from the game's Resources folder, TextAsset, AudioClip, LayerMask).
+// Debug to the console, Resources read from the game's Resources folder, TextAsset, AudioClip, AudioSource, LayerMask).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -83,8 +83,16 @@ namespace UnityEngine {
     public static class Application {
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
 
+        public static bool isWebPlayer { get { return platform == RuntimePlatform.WebGLPlayer; } }
+
+        /// <summary>Would run the script in the hosting web page; there is none, so the host keeps it (EngineHost.ExternalEvals).</summary>
+        public static void ExternalEval(string script) { EngineHost.ExternalEvals.Add(script); }
+
         /// <summary>Ends the host's frame loop.</summary>
         public static void Quit() { EngineHost.QuitRequested = true; }
+
+        /// <summary>The folder where the game keeps its files between runs.</summary>
+        public static string persistentDataPath { get { return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "TowerDefenceData")).FullName; } }
     }
 
     public static class SystemInfo {
@@ -118,6 +126,14 @@ namespace UnityEngine {
         }
 
         public float length { get { return clipLength; } }
+    }
+
+    /// <summary>Plays nothing: it keeps the clip and volume and prints what it is asked to play.</summary>
+    public class AudioSource : Behaviour {
+        public AudioClip clip;
+        public float volume = 1;
+
+        public void Play() { Debug.Log("sound " + clip.name + " at volume " + volume); }
     }
 
     /// <summary>Loads the files shipped in the game's Resources folder (copied beside the program).</summary>
