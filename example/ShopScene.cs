@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Game;
 using UnityEngine;
 
@@ -33,12 +34,16 @@ namespace Example {
             Item(view, "SilverKnightLifegift", 1);
             ShopItemController fireblast = Item(view, "Fireblast2", 0);
             Item(view, "Fireblast3", -1);
+            GameObject spellIcon = ScreensScene.Button("FireblastIcon", fireblast.gameObject, -0.9f, 0, SHOP_ABOVE_MASK_INPUT_LAYER);
+            ScreensScene.Sprite(spellIcon, "FireblastIcon");
+            SceneBuilder.Add<OpenSpellUpgradeOnTouchReleased>(spellIcon, "spellId", "Fireblast", "shopItemController", fireblast);
             tk2dSprite overlay = SceneBuilder.Add<tk2dSprite>(SceneBuilder.Child("ShopOverlay", shop));
             overlay.color = Color.black;
             SceneBuilder.Add<ShopScreen>(shop, "view", view, "inputLayer", shopLayer,
                 "aboveMaskInputLayerName", SHOP_ABOVE_MASK_INPUT_LAYER, "overlaySprite", overlay);
 
             GameObject popups = scene.Root("ShopPopups");
+            SpellUpgradePanel(SceneBuilder.Child("SpellUpgradePanel", popups));
             PurchaseConfirmation(SceneBuilder.Child("PurchaseConfirmation", popups));
             InAppStore(scene);
         }
@@ -47,18 +52,21 @@ namespace Example {
         /// A shop item: a lock shown while locked, a price and a buy button hidden once bought, a mark shown then.
         /// </summary>
         static ShopItemController Item(GameObject view, string itemId, float y) {
-            GameObject item = SceneBuilder.Child(itemId + "Item", view);
+            GameObject item = ScreensScene.Place(SceneBuilder.Child(itemId + "Item", view), 0, y, 0);
             tk2dTextMesh price = SceneBuilder.Add<tk2dTextMesh>(SceneBuilder.Child(itemId + "Price", item));
             GameObject locked = SceneBuilder.Child(itemId + "Lock", item);
-            SceneBuilder.Add<tk2dSprite>(locked).SetSprite("Lock");
+            ScreensScene.Sprite(locked, "Lock");
             GameObject bought = SceneBuilder.Child(itemId + "Bought", item);
-            SceneBuilder.Add<tk2dSprite>(bought).SetSprite("Bought");
+            ScreensScene.Sprite(bought, "Bought");
             bought.SetActive(false);
+            GameObject buy = ScreensScene.Button(itemId + "BuyButton", item, 0.9f, y, SHOP_ABOVE_MASK_INPUT_LAYER);
+            ScreensScene.Sprite(buy, "BuyButton");
             ShopItemController controller = SceneBuilder.Add<ShopItemController>(item, "itemId", itemId, "priceLabel", price,
                 "actions", new[] { StateAction("LOCKED", ShopItemStateAction.ShopItemAction.ACTIVATE, locked) });
             SceneBuilder.Add<HideOnItemStateChange>(item, "targets", new[] { locked }, "stateAsString", "UNLOCKED");
-            SceneBuilder.Add<HideWhenBought>(item, "targets", new[] { price.gameObject });
+            SceneBuilder.Add<HideWhenBought>(item, "targets", new[] { buy, price.gameObject });
             SceneBuilder.Add<ShowOnItemStateChange>(item, "targets", new[] { bought }, "stateAsString", "PURCHASED");
+            SceneBuilder.Add<RequestPurchaseOnTouchRelease>(buy, "itemController", controller);
             return controller;
         }
 
@@ -70,10 +78,29 @@ namespace Example {
             return stateAction;
         }
 
+        /// <summary>The spell's upgrade pips, shown when its icon is touched, until the shop closes.</summary>
+        static void SpellUpgradePanel(GameObject panel) {
+            SpellLevelToggle[] toggles = new SpellLevelToggle[3];
+            for (int i = 0; i < toggles.Length; ++i) {
+                GameObject pip = ScreensScene.Place(SceneBuilder.Child("FireblastLevel" + (i + 2), panel), i * 0.5f - 0.5f, -1, 0);
+                toggles[i] = SceneBuilder.Add<SpellLevelToggle>(pip, "sprite", ScreensScene.Sprite(pip, "UpgradeOff"));
+            }
+            SpellLevelView levelView = SceneBuilder.Add<SpellLevelView>(panel, "toggles", toggles,
+                "spellLevelShopIds", new[] { "Fireblast2", "Fireblast3", "Fireblast4" });
+            SceneBuilder.Add<SpellUpgradeShopItem>(panel, "rootShopItemId", "Fireblast2", "levelView", levelView);
+            SceneBuilder.Add<ToggleActivateOnNotification>(panel, "activateNotification", "OpenSpellUpgradePanel",
+                "activateNotifications", new List<string>(), "deactivateNotification", "RequestCloseShop",
+                "deactivateNotifications", new List<string>(), "activatedByDefault", false);
+        }
+
         static void PurchaseConfirmation(GameObject confirmation) {
             SceneBuilder.Add<PurchaseConfirmation>(confirmation, "inputLayerName", CONFIRMATION_INPUT_LAYER,
                 "descriptionLabel", SceneBuilder.Add<tk2dTextMesh>(SceneBuilder.Child("PurchaseDescription", confirmation)),
                 "priceLabel", SceneBuilder.Add<tk2dTextMesh>(SceneBuilder.Child("PurchasePrice", confirmation)));
+            GameObject confirm = ScreensScene.Button("ConfirmPurchaseButton", confirmation, 0.8f, -1, CONFIRMATION_INPUT_LAYER);
+            SceneBuilder.Add<PostNotificationOnTouchReleasedInside>(confirm, "notificationToPost", "RequestConfirmPurchase");
+            GameObject decline = ScreensScene.Button("DeclinePurchaseButton", confirmation, -0.8f, -1, CONFIRMATION_INPUT_LAYER);
+            SceneBuilder.Add<PostNotificationOnTouchReleasedInside>(decline, "notificationToPost", "RequestClosePurchaseConfirmation");
         }
 
         static void InAppStore(SceneBuilder scene) {
@@ -86,7 +113,8 @@ namespace Example {
 
             GameObject store = scene.Root("InAppPurchases");
             GameObject view = SceneBuilder.Child("InAppPurchasesView", store);
-            GameObject shards = SceneBuilder.Child("Shards100Button", view);
+            GameObject shards = ScreensScene.Button("Shards100Button", view, 0, 1, IN_APP_INPUT_LAYER);
+            SceneBuilder.Add<InitiatePurchaseOnBoundedTouch>(shards, "productId", "Shards100", "itemSpriteId", "Shards100Icon");
             tk2dTextMesh price = SceneBuilder.Add<tk2dTextMesh>(SceneBuilder.Child("Shards100Price", shards));
             tk2dUnibillPriceSetter priceSetter = SceneBuilder.Add<tk2dUnibillPriceSetter>(price.gameObject, "productId", "Shards100", "tk2dText", price);
             SceneBuilder.Add<InAppPurchaseController>(store, "view", view, "inputLayerName", IN_APP_INPUT_LAYER);
@@ -94,7 +122,11 @@ namespace Example {
 
             GameObject confirmation = scene.Root("InAppPurchaseConfirmation");
             GameObject success = SceneBuilder.Child("InAppSuccessView", confirmation);
+            GameObject ok = ScreensScene.Button("InAppSuccessOkButton", success, 0, -1, IN_APP_CONFIRMATION_INPUT_LAYER);
+            SceneBuilder.Add<PostNotificationOnTouchReleasedInside>(ok, "notificationToPost", "CloseInAppPurchaseConfirmation");
             GameObject fail = SceneBuilder.Child("InAppFailView", confirmation);
+            GameObject failOk = ScreensScene.Button("InAppFailOkButton", fail, 0, -1, IN_APP_CONFIRMATION_INPUT_LAYER);
+            SceneBuilder.Add<PostNotificationOnTouchReleasedInside>(failOk, "notificationToPost", "CloseFailedInAppPurchase");
             ProductSpriteMapping mapping = new ProductSpriteMapping();
             EngineHost.SetField(mapping, "productId", "Shards100");
             EngineHost.SetField(mapping, "spriteId", "Shards100Icon");

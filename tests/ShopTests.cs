@@ -1,3 +1,4 @@
+using System.Globalization;
 using Common.Notification;
 using Common.Query;
 using Example;
@@ -8,9 +9,12 @@ using Xunit;
 
 namespace Tests {
     public class ShopTests : World {
+        static readonly string[] ROOTS = { "Shop", "ShopPopups", "InAppPurchases", "InAppPurchaseConfirmation" };
+
         public ShopTests() {
             SceneBuilder scene = new SceneBuilder();
             TitleScene.Build(scene);
+            ScreensScene.Build(scene);
             ShopScene.Build(scene);
             scene.Load();
             // The title screen has opened (and popped its lock layer) before the shop is used.
@@ -25,13 +29,45 @@ namespace Tests {
             NotificationSystem.GetInstance().Post(notification);
         }
 
-        /// <summary>An object under a scene root, found even while it is inactive.</summary>
-        static GameObject Find(string root, string child) {
-            return System.Array.Find(GameObject.Find(root).GetComponentsInChildren<Transform>(true), t => t.name == child).gameObject;
+        /// <summary>An object of the shop's scene roots, found even while it is inactive.</summary>
+        static GameObject Find(string name) {
+            foreach (string root in ROOTS) {
+                Transform found = System.Array.Find(GameObject.Find(root).GetComponentsInChildren<Transform>(true), t => t.name == name);
+                if (found != null) {
+                    return found.gameObject;
+                }
+            }
+            return null;
+        }
+
+        static void Tap(string button) {
+            Vector3 point = ScreensScene.ScreenPoint(ScreensScene.UI_CAMERA, Find(button));
+            Program.Run(string.Format(CultureInfo.InvariantCulture, "tap {0} {1}", point.x, point.y));
         }
 
         static string TopLayer() {
             return InputLayerSystem.GetInstance().TopLayer();
+        }
+
+        static ShopItemState State(string itemId) {
+            QuerySystem.Start("GetShopItemNode").AddParameter("ShopItemId", itemId);
+            return QuerySystem.Complete<ShopItemNode>().State;
+        }
+
+        static int Shards() {
+            return QuerySystem.Query<int>("GetSoftCurrencyCount");
+        }
+
+        static void Deposit(int shards) {
+            Post("DepositSoftCurrency", "ResourceValue", shards, "ActorDescription", "Test");
+        }
+
+        /// <summary>Deposits shards, opens the shop, and taps the item's buy button.</summary>
+        static void OpenShopAndBuy(int shards, string itemId) {
+            Deposit(shards);
+            Post("RequestOpenShop");
+            Run(0.6f);
+            Tap(itemId + "BuyButton");
         }
 
         [Fact]
@@ -40,15 +76,62 @@ namespace Tests {
             Run(0.2f);
             Assert.Equal("LockInputLayer", TopLayer());
             Run(0.4f);
-            Assert.True(Find("Shop", "ShopView").activeSelf);
+            Assert.True(Find("ShopView").activeSelf);
             Assert.Equal(ShopScene.SHOP_ABOVE_MASK_INPUT_LAYER, TopLayer());
             Assert.Contains("ShopOpened", posted);
 
             Post("RequestCloseShop");
             Run(0.6f);
-            Assert.False(Find("Shop", "ShopView").activeSelf);
+            Assert.False(Find("ShopView").activeSelf);
             Assert.Equal(TitleScene.TITLE_INPUT_LAYER, TopLayer());
             Assert.Equal("ShopClosed", posted[posted.Count - 1]);
+        }
+
+        [Fact]
+        public void BuyingAnAffordableItemPostsItsEffectAndWithdrawsItsPrice() {
+            OpenShopAndBuy(150, "SilverKnightLifegift");
+            Assert.True(Find("PurchaseConfirmation").activeSelf);
+            Assert.Equal("100", Find("PurchasePrice").GetComponent<tk2dTextMesh>().text);
+            Assert.Equal(ShopScene.CONFIRMATION_INPUT_LAYER, TopLayer());
+
+            Tap("ConfirmPurchaseButton");
+            Assert.Equal(new[] { "Lifegift", "WithdrawSoftCurrency" }, posted.GetRange(posted.IndexOf("DoPurchase") + 1, 2));
+            Assert.Equal(50, Shards());
+            Assert.Same(ShopItemState.PURCHASED, State("SilverKnightLifegift"));
+            Assert.False(Find("PurchaseConfirmation").activeSelf);
+            Assert.Equal(ShopScene.SHOP_ABOVE_MASK_INPUT_LAYER, TopLayer());
+        }
+
+        [Fact]
+        public void PurchasesAreRefusedWhenDeclinedOrUnaffordable() {
+            OpenShopAndBuy(150, "SilverKnightLifegift");
+            Tap("DeclinePurchaseButton");
+            Assert.Contains("DeclinedPurchase", posted);
+            Assert.Equal(ShopScene.SHOP_ABOVE_MASK_INPUT_LAYER, TopLayer());
+
+            Tap("Fireblast2BuyButton");
+            Assert.Equal("OpenNotEnoughSoftCurrency", posted[posted.Count - 1]);
+            Assert.False(Find("PurchaseConfirmation").activeSelf);
+            Assert.DoesNotContain("DoPurchase", posted);
+            Assert.Equal(150, Shards());
+            Assert.Same(ShopItemState.UNLOCKED, State("SilverKnightLifegift"));
+        }
+
+        [Fact]
+        public void ItemVisualsFollowTheirState() {
+            OpenShopAndBuy(600, "Fireblast2");
+            Assert.False(Find("Fireblast2Lock").activeSelf);
+            Assert.True(Find("Fireblast3Lock").activeSelf);
+            Tap("ConfirmPurchaseButton");
+            Assert.False(Find("Fireblast2BuyButton").activeSelf);
+            Assert.True(Find("Fireblast2Bought").activeSelf);
+
+            // The next level was unlocked while its controller listened to nothing; reopening the shop shows it.
+            Post("RequestCloseShop");
+            Run(0.6f);
+            Post("RequestOpenShop");
+            Run(0.6f);
+            Assert.False(Find("Fireblast3Lock").activeSelf);
         }
 
         [Fact]
@@ -62,97 +145,78 @@ namespace Tests {
         }
 
         [Fact]
+        public void SpellUpgradePanelShowsTheLevelsBought() {
+            Deposit(200);
+            Post("RequestOpenShop");
+            Run(0.6f);
+            Tap("FireblastIcon");
+            Assert.Contains("OpenSpellUpgradePanel", posted);
+            Assert.True(Find("SpellUpgradePanel").activeSelf);
+            Assert.Equal("UpgradeOff", Find("FireblastLevel2").GetComponent<tk2dSprite>().CurrentSprite.name);
+
+            Tap("Fireblast2BuyButton");
+            Tap("ConfirmPurchaseButton");
+            Assert.Equal("UpgradeOn", Find("FireblastLevel2").GetComponent<tk2dSprite>().CurrentSprite.name);
+            Assert.Equal("UpgradeOff", Find("FireblastLevel3").GetComponent<tk2dSprite>().CurrentSprite.name);
+        }
+
+        [Fact]
         public void InAppStoreOpensRestoresTransactionsAndCloses() {
             bool restored = false;
             Unibiller.onTransactionsRestored += success => restored = success;
             Post("OpenInAppPurchases");
-            Assert.True(Find("InAppPurchases", "InAppPurchasesView").activeSelf);
+            Assert.True(Find("InAppPurchasesView").activeSelf);
             Assert.Equal(ShopScene.IN_APP_INPUT_LAYER, TopLayer());
             Assert.True(restored);
             Post("CloseInAppPurchases");
-            Assert.False(Find("InAppPurchases", "InAppPurchasesView").activeSelf);
+            Assert.False(Find("InAppPurchasesView").activeSelf);
             Assert.Equal(TitleScene.TITLE_INPUT_LAYER, TopLayer());
         }
-    
+
+        [Fact]
+        public void UnpaidInAppPurchaseEndsCancelledWithoutShards() {
+            Post("OpenInAppPurchases");
+            Tap("Shards100Button");
+            Assert.Equal(new[] { "InAppPurchaseInitiated", "InAppPurchaseCancelled" }, posted.GetRange(posted.Count - 2, 2));
+            Assert.True(Find("InAppFailView").activeSelf);
+            Assert.Equal("Purchase Cancelled", Find("InAppFailedTitle").GetComponent<tk2dTextMesh>().text);
+            Tap("InAppFailOkButton");
+            Assert.False(Find("InAppFailView").activeSelf);
+            Assert.Equal(ShopScene.IN_APP_INPUT_LAYER, TopLayer());
+            Assert.DoesNotContain("DepositSoftCurrency", posted);
+            Assert.Equal(0, Shards());
+        }
+
+        [Fact]
+        public void PaidInAppPurchaseIsConfirmedThenDepositsShardsAndIsHonoured() {
+            string honoured = null;
+            Find("InAppPurchaseConfirmation").GetComponent<InAppPurchaseConfirmation>().honoredSignal.AddListener(receipt => honoured = receipt);
+            Unibiller.Paid = true;
+            Post("OpenInAppPurchases");
+            Tap("Shards100Button");
+            Assert.True(Find("InAppSuccessView").activeSelf);
+            Assert.Equal("100 Shards", Find("InAppDescription").GetComponent<tk2dTextMesh>().text);
+            Assert.Equal("Shards100Icon", Find("InAppItemSprite").GetComponent<tk2dSprite>().CurrentSprite.name);
+            Assert.Equal(0, Shards());
+
+            Tap("InAppSuccessOkButton");
+            Assert.Equal(100, Shards());
+            Assert.False(string.IsNullOrEmpty(honoured));
+            Assert.Contains("InAppPurchaseConfirmed", posted);
+            Assert.Equal(ShopScene.IN_APP_INPUT_LAYER, TopLayer());
+        }
+
         [Fact]
         public void InAppPricesAreShownWithoutDecimalsOnceBillingIsReady() {
             Assert.Contains("StandardPurchasingInitialized", posted);
-            Assert.Equal("$1", Find("InAppPurchases", "InAppPurchasesView").GetComponentsInChildren<tk2dTextMesh>(true)[0].text);
-        }
-    
-        static ShopItemState State(string itemId) {
-            QuerySystem.Start("GetShopItemNode").AddParameter("ShopItemId", itemId);
-            return QuerySystem.Complete<ShopItemNode>().State;
-        }
-
-        static int Shards() {
-            return QuerySystem.Query<int>("GetSoftCurrencyCount");
-        }
-
-        /// <summary>Deposits shards, opens the shop, and asks to buy the item as its buy button would.</summary>
-        void OpenShopAndBuy(int shards, string itemId) {
-            Post("DepositSoftCurrency", "ResourceValue", shards, "ActorDescription", "Test");
-            Post("RequestOpenShop");
-            Run(0.6f);
-            Buy(itemId);
-        }
-
-        static void Buy(string itemId) {
-            Post("RequestPurchase", "ShopItemController", Find("Shop", itemId + "Item").GetComponent<ShopItemController>());
-        }
-
-        [Fact]
-        public void BuyingAnAffordableItemPostsItsEffectAndWithdrawsItsPrice() {
-            OpenShopAndBuy(150, "SilverKnightLifegift");
-            Assert.True(Find("ShopPopups", "PurchaseDescription").activeInHierarchy);
-            Assert.Equal("100", Find("ShopPopups", "PurchasePrice").GetComponent<tk2dTextMesh>().text);
-            Assert.Equal(ShopScene.CONFIRMATION_INPUT_LAYER, TopLayer());
-
-            Post("RequestConfirmPurchase");
-            Assert.Equal(new[] { "Lifegift", "WithdrawSoftCurrency" }, posted.GetRange(posted.IndexOf("DoPurchase") + 1, 2));
-            Assert.Equal(50, Shards());
-            Assert.Same(ShopItemState.PURCHASED, State("SilverKnightLifegift"));
-            Assert.False(Find("ShopPopups", "PurchaseDescription").activeInHierarchy);
-            Assert.Equal(ShopScene.SHOP_ABOVE_MASK_INPUT_LAYER, TopLayer());
-        }
-    
-        [Fact]
-        public void PurchasesAreRefusedWhenDeclinedOrUnaffordable() {
-            OpenShopAndBuy(150, "SilverKnightLifegift");
-            Post("RequestClosePurchaseConfirmation");
-            Assert.Contains("DeclinedPurchase", posted);
-            Assert.Equal(ShopScene.SHOP_ABOVE_MASK_INPUT_LAYER, TopLayer());
-
-            Buy("Fireblast2");
-            Assert.Equal("OpenNotEnoughSoftCurrency", posted[posted.Count - 1]);
-            Assert.False(Find("ShopPopups", "PurchaseConfirmation").activeSelf);
-            Assert.DoesNotContain("DoPurchase", posted);
-            Assert.Equal(150, Shards());
-            Assert.Same(ShopItemState.UNLOCKED, State("SilverKnightLifegift"));
-        }
-
-        [Fact]
-        public void ItemVisualsFollowTheirState() {
-            OpenShopAndBuy(600, "Fireblast2");
-            Assert.False(Find("Shop", "Fireblast2Lock").activeSelf);
-            Assert.True(Find("Shop", "Fireblast3Lock").activeSelf);
-            Post("RequestConfirmPurchase");
-            Assert.False(Find("Shop", "Fireblast2Price").activeSelf);
-            Assert.True(Find("Shop", "Fireblast2Bought").activeSelf);
-
-            // The next level was unlocked while its controller listened to nothing; reopening the shop shows it.
-            Post("RequestCloseShop");
-            Run(0.6f);
-            Post("RequestOpenShop");
-            Run(0.6f);
-            Assert.False(Find("Shop", "Fireblast3Lock").activeSelf);
+            Assert.Equal("$1", Find("Shards100Price").GetComponent<tk2dTextMesh>().text);
         }
 
         [Fact]
         public void ShardsAtTheThresholdAreFlaggedAsTamperedAfterTheWait() {
-            Post("DepositSoftCurrency", "ResourceValue", 99999, "ActorDescription", "Test");
+            Deposit(99999);
             Run(301);
-            Post("DepositSoftCurrency", "ResourceValue", 1, "ActorDescription", "Test");
+            Deposit(1);
             Run(299);
             Assert.DoesNotContain("PersistentDataTampered", posted);
             Run(1.5f);
