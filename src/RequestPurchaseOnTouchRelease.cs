@@ -22,11 +22,13 @@ public class RequestPurchaseOnTouchRelease : MonoBehaviour
         BoundedTouchProcessor processor = this.GetComponent<BoundedTouchProcessor>();
         // GetComponent is not null-checked here; RequireComponent ensures the processor is
         // present.
-        processor.AddTouchReleasedInsideAction(delegate()
+        processor.AddTouchReleasedInsideAction(RequestPurchase);
+    }
+
+    public void RequestPurchase()
         {
             NotificationInstance notification = this.notifSystem.Begin("RequestPurchase");
             notification.AddParameter("ShopItemController", this.itemController);
             this.notifSystem.Post(notification);
-        });
-    }
+        }
 }

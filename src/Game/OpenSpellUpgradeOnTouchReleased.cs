@@ -18,9 +18,11 @@ namespace Game
             // Add an action on touch release.
             BoundedTouchProcessor touchProcessor = this.GetComponent<BoundedTouchProcessor>();
             Assertion.AssertNotNull(touchProcessor);
-            // The closure captures this component, so spellId and shopItemController are read at
-            // release time, not at Awake.
-            touchProcessor.AddTouchReleasedInsideAction(delegate()
+            // spellId and shopItemController are read at release time, not at Awake.
+            touchProcessor.AddTouchReleasedInsideAction(OpenSpellUpgrade);
+        }
+
+        public void OpenSpellUpgrade()
             {
                 // Build the notification.
                 Common.Notification.NotificationInstance notifInstance =
@@ -33,7 +35,6 @@ namespace Game
                 
                 // Post the notification.
                 Common.Notification.NotificationSystem.GetInstance().Post(notifInstance);
-            });
-        }
+            }
     }
 }
