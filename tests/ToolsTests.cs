@@ -13,6 +13,7 @@ using LittleJson;
 using UnityEngine;
 using UnityThreading;
 using Velnotra;
+using strange.extensions.context.impl;
 using Xunit;
 
 namespace Tests {
@@ -192,8 +193,10 @@ namespace Tests {
             SceneBuilder scene = new SceneBuilder();
             GameObject root = scene.Root("HelloWorld");
             HelloWorldView view = SceneBuilder.Add<HelloWorldView>(root);
-            List<ISomeManager> managers = new List<ISomeManager> { SceneBuilder.Add<ManagerAsMonoBehaviour>(root), new ManagerAsNormalClass() };
-            view.buttonClicked.AddListener(() => managers.ForEach(m => m.DoManagement()));
+            DoManagementSignal doManagement = new DoManagementSignal();
+            doManagement.AddListener(SceneBuilder.Add<ManagerAsMonoBehaviour>(root).DoManagement);
+            doManagement.AddListener(new ManagerAsNormalClass().DoManagement);
+            view.buttonClicked.AddListener(doManagement.Dispatch);
             scene.Load();
             StringWriter output = new StringWriter();
             TextWriter console = Console.Out;
@@ -206,6 +209,71 @@ namespace Tests {
                 Console.SetOut(console);
             }
             Assert.Equal("Manager implemented as MonoBehaviour\nManager implemented as a normal class\n", output.ToString());
+        }
+
+        const string GAME_SCHEMA =
+            "CREATE TABLE shop_item_tree(id INTEGER PRIMARY KEY AUTOINCREMENT, player_id INTEGER NOT NULL, parent_id INTEGER, text_id TEXT NOT NULL, "
+            + "state TEXT NOT NULL, notify_on_load TEXT NOT NULL DEFAULT 'Y', timestamp TEXT);"
+            + "CREATE TABLE soft_currency_log(id INTEGER PRIMARY KEY AUTOINCREMENT, profile_id INTEGER NOT NULL, action TEXT NOT NULL, "
+            + "value INTEGER NOT NULL, actor_desc TEXT NOT NULL, timestamp TEXT);"
+            + "INSERT INTO shop_item_tree(player_id, text_id, state) VALUES(0, 'Freeze1', 'x'), (0, 'Freeze2', 'y');";
+
+        /// <summary>The scene of the SQL commands' version: a context view with the game's database, and the test views.</summary>
+        static string DatabaseScene() {
+            string path = Path.Combine(Application.persistentDataPath, "ToolsTest.db");
+            File.Delete(path);
+            SceneBuilder scene = new SceneBuilder();
+            GameObject context = scene.Root("Database");
+            SceneBuilder.Add<GameDatabaseManager>(context, "databaseFile", "ToolsTest.db", "schema", EngineHost.TextAsset("GameSchema", GAME_SCHEMA));
+            SceneBuilder.Add<SqlContextView>(context);
+            SceneBuilder.Add<TesterView>(scene.Root("Tester"));
+            SceneBuilder.Add<DatabaseTestView>(scene.Root("DatabaseTest"));
+            scene.Load();
+            return path;
+        }
+
+        [Fact]
+        public void DatabaseTestViewLeavesAtOnceItsMediatorLogsADepositAndAWithdrawal() {
+            string path = DatabaseScene();
+            Assert.Null(GameObject.Find("DatabaseTest"));
+            Run(0.1f);
+            Assert.Empty(Column(path, "SELECT action FROM soft_currency_log"));
+
+            DatabaseTestMediator mediator = new GameObject("Mediator").AddComponent<DatabaseTestMediator>();
+            mediator.addSoftCurrencyLog = new AddSoftCurrencyLogSignal();
+            mediator.OnRegister();
+            Assert.Equal(new[] { "DEPOSIT 12345 Test Actor", "WITHDRAW 54321 Test Actor" },
+                Column(path, "SELECT action || ' ' || value || ' ' || actor_desc FROM soft_currency_log ORDER BY id"));
+        }
+
+        [Fact]
+        public void TesterViewClearsThePurchasesAFrameAfterRegistering() {
+            string path = DatabaseScene();
+            EngineHost.Frame(Program.FRAME_TIME);
+            Assert.Equal(2, Column(path, "SELECT text_id FROM shop_item_tree").Count);
+            EngineHost.Frame(Program.FRAME_TIME);
+            Assert.Empty(Column(path, "SELECT text_id FROM shop_item_tree"));
+        }
+
+        /// <summary>A context of the SQL commands' version, as a desktop build would bind them.</summary>
+        class SqlContext : SignalContext {
+            public SqlContext(MonoBehaviour view) : base(view) {
+            }
+
+            protected override void mapBindings() {
+                commandBinder.Bind<StartSignal>().To<DatabaseStartCommand>().Once();
+                commandBinder.Bind<UpgradeDatabaseSignal>().To<NullCommand>().Once();
+                commandBinder.Bind<AddSoftCurrencyLogSignal>().To<AddSoftCurrencyLogCommand>();
+                commandBinder.Bind<ClearPurchasesSignal>().To<ClearPurchasesCommand>();
+                mediationBinder.Bind<TesterView>().To<TesterMediator>();
+                mediationBinder.Bind<DatabaseTestView>().To<DatabaseTestMediator>();
+            }
+        }
+
+        class SqlContextView : MonoBehaviour {
+            void Awake() {
+                new SqlContext(this);
+            }
         }
 
         class Handler : NotificationHandler {
