@@ -84,7 +84,6 @@ namespace UnityThreading {
 
         public void Start() {
             thread = new Thread(Run);
-            thread.IsBackground = true;
             thread.Start();
         }
 
