@@ -98,7 +98,17 @@ namespace Tests {
         public void TesterTasksDriveTheirEntryPoints() {
             SceneBuilder scene = new SceneBuilder();
             TitleScene.Build(scene);
+            ScreensScene.Build(scene);
+            SceneBuilder.Add<LevelSelectManager>(scene.Root("LevelSelect"));
+            GameObject selector = ScreensScene.Button("WarriorDetails", scene.Root("DefenseCamp"), 0, 0, TitleScene.TITLE_INPUT_LAYER);
+            SceneBuilder.Add<UnitDetailsSelector>(selector, "unitId", "Warrior");
             scene.Load();
+            QuerySystem.RegisterResolver("GetMaxLevel", (request, result) => result.Set(2));
+            Assert.Equal(TaskStatus.Success, new BdSelectLevel { levelNumber = new SharedInt { Value = 2 } }.OnUpdate());
+            Assert.Equal(new[] { "SetCurrentLevel", "RequestLoadLevel" }, posted.GetRange(posted.Count - 2, 2));
+            Assert.Equal(TaskStatus.Success, new ShowUnitDetails { unitDetailGoName = "WarriorDetails" }.OnUpdate());
+            Assert.Equal("ShowUnitDetails", posted[posted.Count - 1]);
+
             Vector3 position = Vector3.zero;
             NotificationSystem.GetInstance().AddHandler(new Handler("SetWorldCameraPosition", n => position = n.GetParameter<Vector3>("Position")));
             BdSetWorldCameraPosition move = new BdSetWorldCameraPosition { suggestedPosition = new SharedVector3 { Value = new Vector3(3, 4, 0) } };
