@@ -160,7 +160,7 @@ public class BuildingSelector : MonoBehaviour, NotificationHandler {
 		// disabling the selector activates or deactivates the touch processor.
 		UpdateStateDueToResource();
 		
-		BoundedTouchProcessor touchProcessor = GetComponent<BoundedTouchProcessor>();
+		touchProcessor = GetComponent<BoundedTouchProcessor>();
 		
 		Assertion.AssertNotNull(touchProcessor);
 		Assertion.AssertNotEmpty(enabledUnitSprite);
@@ -184,6 +184,8 @@ public class BuildingSelector : MonoBehaviour, NotificationHandler {
 		}
 	}
 	
+	public void TryCreateBuilding() { OnClick(); }
+
 	/// <summary>
 	/// Triggers a creation of a new building on the tap location.
 	/// </summary>

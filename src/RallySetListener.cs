@@ -230,7 +230,15 @@ public class RallySetListener : BaseBehaviour, NotificationHandler {
 	private void ProcessInput() {
 		// Only a release of the primary button or touch is handled.
 		if (Input.GetMouseButtonUp(0)) {
-			Vector3 worldPos = touchProcessor.ReferenceCamera.ScreenToWorldPoint(Input.mousePosition);
+			ProcessRallyPosition(touchProcessor.ReferenceCamera.ScreenToWorldPoint(Input.mousePosition));
+		}
+	}
+
+	/// <summary>
+	/// Validates a raw (unsnapped) world position as the rally and applies it, or shows it as wrong.
+	/// </summary>
+	public void ProcessRallyPosition(Vector3 worldPos) {
+		{
 
 			// This call also rewrites rallyPosition and rallyPointsToBuilding, so it has to run
 			// before the check below reads them.

@@ -9,6 +9,8 @@ public class RallySetter : BaseBehaviour {
 		processor.AddTouchReleasedInsideAction(ChangeToSetRallyInputState);
 	}
 	
+	public void StartSetRally() { ChangeToSetRallyInputState(); }
+
 	/// <summary>
 	/// Changes to set rally input state.
 	/// </summary>

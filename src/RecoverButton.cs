@@ -89,7 +89,7 @@ public class RecoverButton : NotificationHandlerComponent
         fsm.Start(STATE_IDLE);
     }
 
-    void OnTap()
+    public void OnTap()
     {
         fsm.SendEvent(EVENT_TAPPED);
     }

@@ -47,6 +47,11 @@ public class TimeScaler : MonoBehaviour, NotificationHandler
 		} );
 	}
 
+	public void ToggleTimeScale ()
+	{
+		fsm.SendEvent ( EVENT_TAPPED );
+	}
+
 	private void OnDestroy ()
 	{
 		NotificationSystem.GetInstance ().RemoveHandler ( this );

@@ -358,6 +358,15 @@ public class UnlimitedPowerUpButton : MonoBehaviour, NotificationHandler
 				break;
 			}
 
+			case "ExecuteUnlimitedPowerUp": {
+				// A key press (ExecutePowerUpOnKey) works as a press and release on the button it names.
+				if (powerUpName.Equals(notification.GetParameter<string>("PowerUpName"))) {
+					fsm.SendEvent(EVENT_TOUCHED_INSIDE);
+					fsm.SendEvent(EVENT_TOUCH_RELEASED_INSIDE);
+				}
+				break;
+			}
+
 			case "TargetSelected": {
 				if (fsm.GetCurrentState() == waitForExecution) {
 					fsm.SendEvent(EVENT_EXECUTED);

@@ -30,7 +30,7 @@ namespace Game
 
 		private void ProcessInput()
 		{
-			if (Input.GetKeyDown(this.key))
+			if (UnityEngine.Input.GetKeyDown(this.key))
 			{
 				// Built with Start and then posted, so the parameter travels with the
 				// notification.
