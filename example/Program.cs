@@ -22,6 +22,7 @@ namespace Example {
             ScreensScene.Build(scene);
             ToolsScene.Build(scene);
             ShopScene.Build(scene);
+            LevelScene.Build(scene);
             scene.Load();
 
             string line;
