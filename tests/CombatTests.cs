@@ -211,6 +211,7 @@ namespace Tests {
             Assert.Equal(225, Find<ResourceBank>("WorldResourceBank").ResourceCount);
             Assert.Contains("WorldResourceChanged", posted);
             Assert.Contains("UnitDied", posted);
+            Assert.Equal("5", GameObject.Find("AcquiredResourcePool").GetComponentsInChildren<tk2dTextMesh>(true).Single().text);
             Assert.Empty(Find<CrawlerManager>("CrawlerManager").GetComponentsInChildren<Crawler>());
             Run(6f);
             Assert.False(crawler.gameObject.activeSelf);
