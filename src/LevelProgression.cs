@@ -105,8 +105,10 @@ public class LevelProgression : MonoBehaviour, NotificationHandler
 				StartCoroutine(LoadLevel());
 				break;
 			case "MoveToNextLevel":
-				Assertion.Assert(currentLevelNumber < levelNames.Count, "No level after " + currentLevelNumber);
-				++currentLevelNumber;
+				// The last level of the list stays current.
+				if (currentLevelNumber < levelNames.Count) {
+					++currentLevelNumber;
+				}
 				break;
 			case "RequestOpenLevelSelect":
 				ReclaimObjects();
