@@ -1,8 +1,14 @@
+using System.Linq;
+using Common.Math;
 using Common.Notification;
 using Common.Query;
 using Example;
 using Game;
+using Game.CrawlerNamespace;
 using Game.Input;
+using Game.Tile;
+using Game.Unit;
+using JalnoRix.AStar;
 using UnityEngine;
 using Xunit;
 
@@ -12,12 +18,27 @@ namespace Tests {
             SceneBuilder scene = new SceneBuilder();
             TitleScene.Build(scene);
             LevelScene.Build(scene);
+            CombatScene.Level(scene);
             scene.Load();
             Run(1);
         }
 
         static void SelectLevel(int level) {
             Utils.GetRequiredComponent<LevelSelectManager>("LevelSelect").SelectLevel(level);
+        }
+
+        static void LoadLevel(int level) {
+            Program.Run("post SetCurrentLevel LevelNumber=" + level);
+            Post("RequestLoadLevel");
+        }
+
+        static bool HasPath(Vector3 position) {
+            QuerySystem.Start("HasPath").AddParameter("WorldPosition", position);
+            return QuerySystem.Complete<bool>();
+        }
+
+        static int Pooled(string pool, string prefab) {
+            return GameObject.Find(pool).GetComponentsInChildren<Transform>(true).Count(t => t.name == prefab + "(Clone)");
         }
 
         static void PostLevelCompleted(string levelName) {
@@ -37,8 +58,9 @@ namespace Tests {
             Assert.Equal(LevelScene.COMICS_INPUT_LAYER, InputLayerSystem.GetInstance().TopLayer());
             Assert.DoesNotContain("RequestLoadLevel", posted);
 
+            int start = posted.Count;
             Program.Run("tap 50 230");
-            Assert.Equal(new[] { "SetCurrentLevel", "RequestLoadLevel" }, posted.GetRange(posted.Count - 2, 2));
+            Assert.Equal(new[] { "SetCurrentLevel", "RequestLoadLevel" }, posted.GetRange(start, 2));
         }
 
         [Fact]
@@ -71,9 +93,116 @@ namespace Tests {
                 Run(0.6f);
             }
             Run(0.6f);
-            Assert.Equal(new[] { "ComicsWillLoadLevel", "SetCurrentLevel", "RequestLoadLevel" }, posted.GetRange(posted.Count - 3, 3));
+            int end = posted.IndexOf("ComicsWillLoadLevel");
+            Assert.Equal(new[] { "SetCurrentLevel", "RequestLoadLevel" }, posted.GetRange(end + 1, 2));
+            Assert.Equal(1, QuerySystem.Query<int>("GetCurrentLevelNumber"));
+            Assert.Contains("LevelStarted", posted);
             Assert.Null(GameObject.Find("Comics"));
             Assert.NotEqual(LevelScene.COMICS_INPUT_LAYER, InputLayerSystem.GetInstance().TopLayer());
+        }
+    
+
+        [Fact]
+        public void LoadingALevelReadsItsDataAnnouncesItOnBothChannelsThenStartsIt() {
+            int start = posted.Count;
+            LoadLevel(1);
+            Assert.Equal(new[] { "SetCurrentLevel", "RequestLoadLevel", "DisableUnlimitedPowerUps", "LevelLoaded", "LevelLoaded" },
+                posted.GetRange(start, 5));
+            Assert.DoesNotContain("LevelStarted", posted);
+            Run(0.1f);
+            Assert.True(posted.IndexOf("OpenBuildStructureTutorial") < posted.IndexOf("LevelStarted"));
+            Assert.Equal("Level1", QuerySystem.Query<string>("GetCurrentLevel"));
+            Assert.Equal(1, QuerySystem.Query<int>("GetCurrentLevelNumber"));
+            LevelData data = Utils.GetRequiredComponent<LevelData>("LevelProcessor");
+            Assert.Equal(220, data.InitialResource);
+            Assert.Equal("Runner", data.Waves[1].GetSpawnAt(1).UnitId);
+            Assert.Equal(4, Pooled("UnitViews", "Critter"));
+            Assert.Equal(4, Pooled("UnitViews", "Runner"));
+            Assert.Equal(8, Pooled("Units", "Crawler"));
+
+            LoadLevel(2);
+            Run(0.1f);
+            Assert.Equal(250, data.InitialResource);
+            Assert.Equal("Level2", QuerySystem.Query<string>("GetCurrentLevel"));
+            Assert.Equal(4, Pooled("UnitViews", "Runner"));
+        }
+
+        [Fact]
+        public void PathQueriesAnswerOnTheShippedMap() {
+            LoadLevel(1);
+            Run(0.1f);
+            PathManager paths = LevelObjectsManager.GetInstance().PathManager;
+            TileMapDimension dimension = LevelObjectsManager.GetInstance().TileMapDimension;
+            Assert.True(HasPath(dimension.ResolveTileCenterWorldPosition(2, 3)));
+            Assert.False(HasPath(dimension.ResolveTileCenterWorldPosition(0, 0)));
+            QuerySystem.Start("GetPathTile").AddParameter("WorldPosition", dimension.ResolveTileCenterWorldPosition(7, 8));
+            Assert.Equal(new IntVector2(7, 8), QuerySystem.Complete<PathTile>().TilePosition);
+
+            PathTile start = paths.ResolveStartTile("START_1");
+            PathTile goal = paths.ResolveGoalTile("GOAL_1");
+            Assert.Equal(new IntVector2(2, 0), start.TilePosition);
+            Assert.Equal(new IntVector2(3, 14), goal.TilePosition);
+            AStarPath<PathTile> path = new AStarPath<PathTile>();
+            paths.QueryPath(path, start, goal, CrawlerReachability.GetInstance());
+            Assert.True(path.Reachable);
+            Assert.Same(goal, path.GetDestination());
+            int steps = 0;
+            for (path.RestartPath(); path.HasMorePath(); path.NextPath()) {
+                ++steps;
+            }
+            Assert.Equal(24, steps);
+
+            Assert.False(paths.IsReachable(new IntVector2(2, 10), CrawlerReachability.GetInstance()));
+            Assert.True(paths.IsReachable(new IntVector2(3, 10), CrawlerReachability.GetInstance()));
+            Assert.False(paths.IsReachable(new IntVector2(0, 0), CrawlerReachability.GetInstance()));
+            Assert.Equal(8, paths.GetPathTileWeight(start.TilePosition));
+        }
+
+        [Fact]
+        public void UnitsAndBuildingsAreDefinedByTheShippedData() {
+            UnitManager units = Utils.GetRequiredComponent<UnitManager>("UnitManager");
+            UnitData mage = units.GetUnitData("FireMage");
+            Assert.Same(UnitType.RANGED, mage.Type);
+            Assert.Same(DealDamageType.ON_IMPACT, mage.DealDamageType);
+            Assert.Equal("DefenderFireMageAttacked", mage.NotificationOnAttack);
+            Assert.Equal(18, mage.GetLevelData(4).Damage);
+            QuerySystem.Start("GetUnitData").AddParameter("UnitId", "Vulture");
+            UnitData vulture = QuerySystem.Complete<UnitData>();
+            Assert.True(vulture.IsFlying() && vulture.IsCrawler());
+            Assert.Equal(2, units.GetUnitData("Tank").PlayerLifeDamage);
+
+            GameObject critter = units.Request("Critter", Vector3.zero);
+            Assert.Equal("Crawler(Clone)", critter.name);
+            Assert.Equal(30, critter.GetComponent<Unit>().LevelData.Life);
+            Assert.NotNull(critter.transform.FindChild("Critter(Clone)").GetComponent<UnitView>());
+
+            Game.Building.BuildingDataPool buildings = new Game.Building.BuildingDataPool(LevelScene.Data("Buildings").text);
+            Assert.Equal("FrostMageBuilding", buildings.GetByUnitId("FrostMage").Id);
+            Assert.Equal(130, buildings.Get("SilverKnightBuilding").GetLevelData(4).UpgradePrice);
+        }
+
+        [Fact]
+        public void TheTiledMapIsBakedIntoSlotsRoadsMarkersAndThePathTable() {
+            TileMap map = TmxReader.Read(LevelScene.Data("Map").text);
+            Assert.Equal(new[] { 10, 15, 32, 32 }, new[] { map.Width, map.Height, map.TileWidth, map.TileHeight });
+            TileLayer view = map.GetLayer("PathView");
+            int roads = Enumerable.Range(0, 150).Count(i => view.GetValueAt(i % 10, i / 10) == TileDescription.PATH_VIEW.IntValue);
+            TiledObject cameraStart = map.GetObjectGroup("Objects").GetObjectWithName("CameraStartPosition");
+            Assert.Equal(cameraStart.CenterPosition, cameraStart.CenterPosition);
+            Assert.Equal(new IntVector2(144, 224), cameraStart.TopLeftPosition);
+
+            TileMapParser parser = Utils.GetRequiredComponent<TileMapParser>("TileMapParser");
+            Assert.Equal(4, GameObject.Find("MapObjects").GetComponentsInChildren<EmptySlot>().Length);
+            Assert.Equal(roads, parser.TileMapBatcher.transform.childCount);
+            Transform mini = parser.MiniMapBatcher.transform;
+            Assert.Equal(roads, mini.childCount);
+            Assert.Equal(0.25f, mini.GetChild(0).GetComponent<tk2dSprite>().color.a);
+            Assert.Equal(LayerMask.NameToLayer("Minimap"), mini.GetChild(0).gameObject.layer);
+            Assert.NotNull(GameObject.Find("EnemyStart").transform.FindChild("EnemyStart(Clone)"));
+            Assert.Equal(parser.TileMapDimension.ResolveWorldPosition(new IntVector2(160, 240)), parser.GetMapObjectWorldCenter("CameraStartPosition"));
+            Assert.Equal(new Vector3(parser.TileMapDimension.Right, parser.TileMapDimension.Top, 0), parser.TileMapBounds.max);
+            Assert.True(parser.IsInsideMap(parser.TileMapDimension.ResolveTileCenterWorldPosition(7, 8)));
+            Assert.False(parser.IsInsideMap(parser.TileMapDimension.ResolveTileCenterWorldPosition(2, 0)));
         }
     }
 }
