@@ -82,6 +82,16 @@ namespace Tests {
             Assert.Equal("2", GameObject.Find("DatabaseBootstrap").GetComponent<DatabaseBootstrap>().Entries.GetValue("MaxLevel"));
             SelectLevel(2);
             Assert.Contains("RequestLoadLevel", posted);
+
+            // A game's variables may override the saved max level.
+            EngineHost.SetField(GameVariablesComponent.GetInstance(), "variables", TitleScene.Variables(
+                "MaxAvailableLevel", "3", "OverrideMaxLevel", "true", "MaxLevel", "3"));
+            GameObject manager = new GameObject("LevelProgressDataManager");
+            manager.SetActive(false);
+            SceneBuilder.Add<LevelProgressDataManager>(manager, "levelProgressionXml", LevelScene.Data("LevelProgression"));
+            manager.SetActive(true);
+            Run(0.1f);
+            Assert.Equal(3, QuerySystem.Query<int>("GetMaxLevel"));
         }
 
         [Fact]
@@ -156,6 +166,13 @@ namespace Tests {
             Assert.True(paths.IsReachable(new IntVector2(3, 10), CrawlerReachability.GetInstance()));
             Assert.False(paths.IsReachable(new IntVector2(0, 0), CrawlerReachability.GetInstance()));
             Assert.Equal(8, paths.GetPathTileWeight(start.TilePosition));
+
+            Utils.GetRequiredComponent<BuildingPool>("BuildingPool").CreateBuilding("SilverKnightBuilding",
+                GameObject.Find("MapObjects").GetComponentsInChildren<EmptySlot>()[1]);
+            Run(0.5f);
+            IntVector2 guarded = Object.FindObjectOfType<Defender>().SelfTileTransform.TilePosition;
+            Assert.True(paths.HasPath(guarded));
+            Assert.True(paths.GetPathTileWeight(guarded) >= 8);
         }
 
         [Fact]
