@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Game;
 using UnityEngine;
 
@@ -13,10 +14,15 @@ namespace Example {
             GameObject select = scene.Root("LevelSelect");
             GameObject comics = Comics(select);
             SceneBuilder.Add<LevelSelectManager>(select, "levelComics", new[] { comics, null, null });
+            // The buttons show while the level select is open, until a level loads.
+            GameObject buttons = SceneBuilder.Child("LevelButtons", select);
             for (int level = 1; level <= 3; ++level) {
-                SceneBuilder.Add<LevelButton>(SceneBuilder.Child("Level" + level, select), "level", level,
+                SceneBuilder.Add<LevelButton>(SceneBuilder.Child("Level" + level, buttons), "level", level,
                     "area", new Rect(70 * level - 40, 200, 60, 60));
             }
+            SceneBuilder.Add<ToggleActivateOnNotification>(select, "target", buttons, "activateNotification", "OpenLevelSelect",
+                "deactivateNotification", "RequestLoadLevel", "activateNotifications", new List<string>(),
+                "deactivateNotifications", new List<string>(), "activatedByDefault", false);
             SceneBuilder.Add<InputLayer>(SceneBuilder.Child(COMICS_INPUT_LAYER, scene.Root("LevelInputLayers")));
             SceneBuilder.Add<LevelProgressDataManager>(scene.Root("LevelProgressDataManager"),
                 "levelProgressionXml", Data("LevelProgression"));
@@ -56,7 +62,7 @@ namespace Example {
             Vector3 tap = UnityEngine.Input.mousePosition;
             if (UnityEngine.Input.GetMouseButtonUp(0) && tap.x >= area.x && tap.x < area.x + area.width
                 && tap.y >= area.y && tap.y < area.y + area.height) {
-                transform.parent.GetComponent<LevelSelectManager>().SelectLevel(level);
+                Utils.GetRequiredComponent<LevelSelectManager>("LevelSelect").SelectLevel(level);
             }
         }
     }
