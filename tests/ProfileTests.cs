@@ -96,24 +96,20 @@ namespace Tests {
 
         [Fact]
         public void P5_MaxLevelIsReadSavedAndBroadcast() {
-            // Stands for LevelProgressDataManager's resolver, which answers from the same entry.
-            QuerySystem.RegisterResolver("GetMaxLevel", (request, result) => result.Set(int.Parse(Entries().GetValue("MaxLevel"))));
+            LevelScene.Build(scene);
             GameObject go = scene.Root("Unlockable");
             GameObject target = SceneBuilder.Child("Target", go);
-            SceneBuilder.Add<ActivateOnMaxLevelReached>(go, "levelToCheck", 2, "target", target);
-            Boot();
+            SceneBuilder.Add<ActivateOnMaxLevelReached>(go, "levelToCheck", 3, "target", target);
+            scene.Load();
+            Entries().SetValue(PlayerProfileProperty.MAX_LEVEL, "2");
+            Run(0.1f);
+            Assert.Equal(2, QuerySystem.Query<int>("GetMaxLevel"));
             Assert.False(target.activeSelf);
 
-            new SaveMaxLevelSignal().Dispatch(2);
-            Assert.Equal("2", Entries().GetValue(PlayerProfileProperty.MAX_LEVEL));
+            NotificationSystem.GetInstance().Post("LevelCompleted", n => n.AddParameter("LevelName", "Level2"));
+            Assert.Equal("3", Entries().GetValue(PlayerProfileProperty.MAX_LEVEL));
             Assert.True(target.activeSelf);
-            Assert.Equal("2", Text("MaxLevel"));
-
-            Entries().SetValue(PlayerProfileProperty.MAX_LEVEL, "1");
-            ResultWrapper<int> maxLevel = new ResultWrapper<int>();
-            new GetMaxLevelSignal().Dispatch(maxLevel);
-            Assert.Equal(1, maxLevel.Value);
-            Assert.False(target.activeSelf);
+            Assert.Equal("3", Text("MaxLevel"));
         }
 
         [Fact]
