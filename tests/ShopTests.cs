@@ -1,4 +1,5 @@
 using System.Globalization;
+using System.Linq;
 using Common.Notification;
 using Common.Query;
 using Example;
@@ -8,12 +9,16 @@ using UnityEngine;
 using Xunit;
 
 namespace Tests {
-    public class ShopTests : World {
+    /// <summary>The boot scene with the shop (and, when asked, the level's combat world).</summary>
+    public abstract class ShopWorld : World {
         static readonly string[] ROOTS = { "Shop", "ShopPopups", "InAppPurchases", "InAppPurchaseConfirmation" };
 
-        public ShopTests() {
+        protected ShopWorld(bool level) {
             SceneBuilder scene = new SceneBuilder();
             TitleScene.Build(scene);
+            if (level) {
+                CombatScene.Level(scene);
+            }
             ScreensScene.Build(scene);
             ShopScene.Build(scene);
             scene.Load();
@@ -21,7 +26,7 @@ namespace Tests {
             Run(0.6f);
         }
 
-        static void Post(string id, params object[] parameters) {
+        protected static void Post(string id, params object[] parameters) {
             NotificationInstance notification = NotificationSystem.GetInstance().Start(id);
             for (int i = 0; i < parameters.Length; i += 2) {
                 notification.AddParameter((string)parameters[i], parameters[i + 1]);
@@ -30,7 +35,7 @@ namespace Tests {
         }
 
         /// <summary>An object of the shop's scene roots, found even while it is inactive.</summary>
-        static GameObject Find(string name) {
+        protected static GameObject Find(string name) {
             foreach (string root in ROOTS) {
                 Transform found = System.Array.Find(GameObject.Find(root).GetComponentsInChildren<Transform>(true), t => t.name == name);
                 if (found != null) {
@@ -40,34 +45,40 @@ namespace Tests {
             return null;
         }
 
-        static void Tap(string button) {
+        protected static void Tap(string button) {
             Vector3 point = ScreensScene.ScreenPoint(ScreensScene.UI_CAMERA, Find(button));
             Program.Run(string.Format(CultureInfo.InvariantCulture, "tap {0} {1}", point.x, point.y));
         }
 
-        static string TopLayer() {
+        protected static string TopLayer() {
             return InputLayerSystem.GetInstance().TopLayer();
         }
 
-        static ShopItemState State(string itemId) {
+        protected static ShopItemState State(string itemId) {
             QuerySystem.Start("GetShopItemNode").AddParameter("ShopItemId", itemId);
             return QuerySystem.Complete<ShopItemNode>().State;
         }
 
-        static int Shards() {
+        protected static int Shards() {
             return QuerySystem.Query<int>("GetSoftCurrencyCount");
         }
 
-        static void Deposit(int shards) {
+        protected static void Deposit(int shards) {
             Post("DepositSoftCurrency", "ResourceValue", shards, "ActorDescription", "Test");
         }
 
         /// <summary>Deposits shards, opens the shop, and taps the item's buy button.</summary>
-        static void OpenShopAndBuy(int shards, string itemId) {
+        protected static void OpenShopAndBuy(int shards, string itemId) {
             Deposit(shards);
             Post("RequestOpenShop");
             Run(0.6f);
             Tap(itemId + "BuyButton");
+        }
+
+    }
+
+    public class ShopTests : ShopWorld {
+        public ShopTests() : base(false) {
         }
 
         [Fact]
@@ -221,6 +232,27 @@ namespace Tests {
             Assert.DoesNotContain("PersistentDataTampered", posted);
             Run(1.5f);
             Assert.Contains("PersistentDataTampered", posted);
+        }
+    }
+
+    public class UnitUpgradeTests : ShopWorld {
+        public UnitUpgradeTests() : base(true) {
+        }
+
+        [Fact]
+        public void BoughtUpgradesRaiseTheStatsOfDefendersCreatedAfterThem() {
+            Program.Run("post SetCurrentLevel LevelNumber=1");
+            Post("RequestLoadLevel");
+            Run(0.2f);
+            EmptySlot[] slots = GameObject.Find("MapObjects").GetComponentsInChildren<EmptySlot>();
+            BuildingPool buildings = Utils.GetComponent<BuildingPool>("BuildingPool");
+            buildings.CreateBuilding("SilverKnightBuilding", slots[0]);
+            OpenShopAndBuy(150, "SilverKnightLifegift");
+            Tap("ConfirmPurchaseButton");
+            buildings.CreateBuilding("SilverKnightBuilding", slots[1]);
+
+            Life[] lives = GameObject.Find("UnitManager").GetComponentsInChildren<Defender>().Select(d => d.GetComponent<Life>()).ToArray();
+            Assert.Equal(new[] { 60, 60, 75, 75 }, lives.Select(life => life.MaxHp));
         }
     }
 }
