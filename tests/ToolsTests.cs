@@ -41,25 +41,26 @@ namespace Tests {
 
         [Fact]
         public void InputRecorderWritesSessionTouchPhasesAndLevelStart() {
-            // The level scene is not built here: the title scene runs, and the test posts LevelStarted as a level would.
             string path = Path.Combine(Application.persistentDataPath, ToolsScene.INPUT_RECORD_DATABASE);
             File.Delete(path);
             SceneBuilder scene = new SceneBuilder();
             TitleScene.Build(scene);
+            CombatScene.Level(scene);
+            LevelScene.Build(scene);
             ToolsScene.Build(scene);
             scene.Load();
-            QuerySystem.RegisterResolver("GetCurrentLevel", (request, result) => result.Set("Level1"));
             Func<string, List<string>> names = name => Column(path, "SELECT id FROM entity WHERE name='" + name + "'");
 
             Run(0.1f);
             Post("RequestPlayGame");
             RunUntil(() => names("RecordSession").Count == 1);
+            Program.Run("post SetCurrentLevel LevelNumber=1");
+            Post("RequestLoadLevel");
+            RunUntil(() => names("LevelStarted").Count == 1);
             EngineHost.SetMouse(10, 20, true);
             EngineHost.Frames(49, Program.FRAME_TIME);
             EngineHost.SetMouse(30, 40, false);
             RunUntil(() => names("TouchEvent").Count == 50);
-            Post("LevelStarted");
-            RunUntil(() => names("LevelStarted").Count == 1);
 
             string session = names("RecordSession")[0];
             Assert.Equal(new[] { "1", "320", "Level1" }, Column(path, "SELECT value FROM property WHERE key IN ('ScreenWidth','BuildNumber','LevelName') ORDER BY value"));
@@ -99,22 +100,11 @@ namespace Tests {
             SceneBuilder scene = new SceneBuilder();
             TitleScene.Build(scene);
             ScreensScene.Build(scene);
-            SceneBuilder.Add<LevelSelectManager>(scene.Root("LevelSelect"));
+            ShopScene.Build(scene);
+            LevelScene.Build(scene);
             GameObject selector = ScreensScene.Button("WarriorDetails", scene.Root("DefenseCamp"), 0, 0, TitleScene.TITLE_INPUT_LAYER);
             SceneBuilder.Add<UnitDetailsSelector>(selector, "unitId", "Warrior");
             scene.Load();
-            QuerySystem.RegisterResolver("GetMaxLevel", (request, result) => result.Set(2));
-            Assert.Equal(TaskStatus.Success, new BdSelectLevel { levelNumber = new SharedInt { Value = 2 } }.OnUpdate());
-            Assert.Equal(new[] { "SetCurrentLevel", "RequestLoadLevel" }, posted.GetRange(posted.Count - 2, 2));
-            Assert.Equal(TaskStatus.Success, new ShowUnitDetails { unitDetailGoName = "WarriorDetails" }.OnUpdate());
-            Assert.Equal("ShowUnitDetails", posted[posted.Count - 1]);
-
-            Vector3 position = Vector3.zero;
-            NotificationSystem.GetInstance().AddHandler(new Handler("SetWorldCameraPosition", n => position = n.GetParameter<Vector3>("Position")));
-            BdSetWorldCameraPosition move = new BdSetWorldCameraPosition { suggestedPosition = new SharedVector3 { Value = new Vector3(3, 4, 0) } };
-            Assert.Equal(TaskStatus.Success, move.OnUpdate());
-            Assert.Equal(new Vector3(3, 4, 0), position);
-
             IsTitleScreen isTitle = new IsTitleScreen();
             isTitle.OnAwake();
             Run(0.1f);
@@ -122,6 +112,23 @@ namespace Tests {
             Post("RequestPlayGame");
             Run(0.5f);
             Assert.Equal(TaskStatus.Success, isTitle.OnUpdate());
+
+            Assert.Equal(TaskStatus.Success, new ShowUnitDetails { unitDetailGoName = "WarriorDetails" }.OnUpdate());
+            Assert.Equal("ShowUnitDetails", posted[^1]);
+            Post("RequestOpenShop");
+            Run(0.5f);
+            Assert.Equal(TaskStatus.Success, new BdOpenSpellUpgrade { actor = new SharedTransform { Value = GameObject.Find("FireblastIcon").transform } }.OnUpdate());
+            Assert.Equal("OpenSpellUpgradePanel", posted[^1]);
+            Assert.Equal(TaskStatus.Success, new BdRequestPurchase { actor = new SharedGameObject { Value = GameObject.Find("Fireblast2BuyButton") } }.OnUpdate());
+            Assert.Contains("RequestPurchase", posted);
+            Assert.Equal(TaskStatus.Success, new BdSelectLevel { levelNumber = new SharedInt { Value = 1 } }.OnUpdate());
+            Assert.True(GameObject.Find("Comics").activeInHierarchy);
+
+            Vector3 position = Vector3.zero;
+            NotificationSystem.GetInstance().AddHandler(new Handler("SetWorldCameraPosition", n => position = n.GetParameter<Vector3>("Position")));
+            BdSetWorldCameraPosition move = new BdSetWorldCameraPosition { suggestedPosition = new SharedVector3 { Value = new Vector3(3, 4, 0) } };
+            Assert.Equal(TaskStatus.Success, move.OnUpdate());
+            Assert.Equal(new Vector3(3, 4, 0), position);
         }
 
         [Fact]
@@ -177,6 +184,37 @@ namespace Tests {
             Assert.Same(lines, root.GetNodeList("lines"));
             Assert.Equal("Tarsier", root.GetValue("title>text"));
             Assert.Null(root.GetValue("lines>0>missing"));
+        }
+
+        [Fact]
+        public void WaveSetGeneratorRunsAGenerationAFrameAndReportsTheFittestSet() {
+            UnityEngine.Random.seed = 5;
+            SceneBuilder scene = new SceneBuilder();
+            WaveSetGenerator generator = SceneBuilder.Add<WaveSetGenerator>(scene.Root("WaveSetGenerator"), "unitsXml", Resources.Load("Data/Units", typeof(TextAsset)));
+            scene.Load();
+            // The fields start empty: Start throws at the first one and starts nothing.
+            EngineHost.PressButton("Start");
+            Assert.Throws<FormatException>(() => EngineHost.Frame(Program.FRAME_TIME));
+            Run(0.1f);
+            Assert.Equal("", EngineHost.GuiText[^1]);
+
+            string[] typed = { "spawnDataCountRaw", "6", "targetUniqueCountRaw", "6", "startUnitCountRaw", "40", "endUnitCountRaw", "40",
+                "startTotalValueRaw", "200", "endTotalValueRaw", "200" };
+            for (int i = 0; i < typed.Length; i += 2) {
+                EngineHost.SetField(generator, typed[i], typed[i + 1]);
+            }
+            EngineHost.PressButton("Start");
+            EngineHost.Frames(2, Program.FRAME_TIME);
+            Assert.StartsWith("Generation 1\n", EngineHost.GuiText[^1]);
+            Assert.DoesNotContain("Found fittest", EngineHost.GuiText[^1]);
+            // A non-numeric field leaves the running search as it was.
+            EngineHost.SetField(generator, "endUnitCountRaw", "x");
+            EngineHost.PressButton("Start");
+            Assert.Throws<FormatException>(() => EngineHost.Frame(Program.FRAME_TIME));
+            Run(0.2f);
+            string report = EngineHost.GuiText[^1];
+            Assert.StartsWith("Generation 3\n", report);
+            Assert.EndsWith("\nTotal Value: 200\nUnit Count: 40\nUnique Count: 6\n\nFound fittest!!!", report);
         }
 
         [Fact]
