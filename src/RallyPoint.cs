@@ -1,4 +1,5 @@
 using JalnoRix.AStar;
+using JalnoRix.AStar.Service;
 using Common.Math;
 using UnityEngine;
 using Common.Query;

@@ -11,3 +11,4 @@ namespace Game.Achievements { }
 namespace Game.Facebook { }
 namespace Game.UI.Menu { }
 namespace Tweaker.Core { }
+namespace JalnoRix.AStar.Service { }
