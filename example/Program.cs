@@ -20,6 +20,7 @@ namespace Example {
             TitleScene.Build(scene);
             CombatScene.Level(scene);
             ScreensScene.Build(scene);
+            ScreensScene.Level(scene);
             ToolsScene.Build(scene);
             ShopScene.Build(scene);
             LevelScene.Build(scene);

@@ -6,11 +6,11 @@ using UnityEngine;
 namespace Example {
     /// <summary>
     /// The screens and presentation of the boot scene: the UI camera, music and sound effects, the sound buttons,
-    /// keyboard shortcuts and the tutorial overlay; and the world camera rig a level scene adds.
+    /// keyboard shortcuts and the tutorial overlay; and what the level scene gains (Level).
     /// </summary>
     public static class ScreensScene {
         public const string UI_CAMERA = "UiCamera";
-        public const string WORLD_CAMERA = "WorldCamera";
+        public const string WORLD_CAMERA = CombatScene.WORLD_CAMERA;
         public const string TUTORIAL_INPUT_LAYER = "TutorialInputLayer";
 
         public static void Build(SceneBuilder scene) {
@@ -175,31 +175,77 @@ namespace Example {
         }
 
         /// <summary>
-        /// The world camera under its mount: dragging, keys (WASD) and the mouse wheel pan the mount within the bounds,
-        /// shakes offset the camera. Placed at the level's start position on LevelLoaded.
+        /// Additions to the level scene: the world camera pans and shakes, the level end screens' buttons post, some
+        /// effects are sprite animations or stop their loop by themselves, a torch flickers at random intervals; and the unit
+        /// info screen, which reads the unit data.
         /// </summary>
-        public static Camera WorldCameraRig(SceneBuilder scene, string layer, Bounds bounds) {
+        public static void Level(SceneBuilder scene) {
+            WorldCameraRig(scene, CombatScene.BUILDING_INPUT_LAYER);
+            UnitInfoScene.Build(scene);
+            Transform complete = scene.Find("LevelComplete").transform.Find("LevelCompleteRoot");
+            Post(Button(complete.Find("Continue").gameObject, 0, -1.2f, LevelCompleteManager.LAYER_NAME), "GoToNextLevelRequested");
+            Transform fail = scene.Find("LevelFail").transform.Find("LevelFailRoot");
+            Post(Button(fail.Find("Replay").gameObject, -0.5f, -1.2f, LevelFailManager.LAYER_NAME), "ReplayLevelRequested");
+            Post(Button(fail.Find("ToLevelSelect").gameObject, 0.5f, -1.2f, LevelFailManager.LAYER_NAME), "OpenLevelSelectTapped");
+
+            GameObject[] effects = (GameObject[])typeof(PrefabManager).GetField("prefabs", BindingFlags.Instance | BindingFlags.NonPublic)
+                .GetValue(scene.Find("EffectsManager").GetComponent<PrefabManager>());
+            foreach (GameObject effect in effects) {
+                if (effect.name.Contains("Sprite") || effect.name == "RedSkull") {
+                    Object.DestroyImmediate(effect.GetComponent<Effect>());
+                    SceneBuilder.Add<SpriteHitEffect>(effect, "animator", Animator(effect), "clipName", "Play");
+                } else if (effect.name == "HealAreaVfx") {
+                    SceneBuilder.Add<CFX_AutoStopLoopedEffect>(effect).effectDuration = 0.8f;
+                    SceneBuilder.Add<CFX_Demo_Translate>(effect, "speed", 0.2f, "rotation", Vector3.zero, "axis", Vector3.up);
+                    SceneBuilder.Add<CFX_InspectorHelp>(effect, "Title", "Heal area", "HelpText", "Stops its loop after effectDuration.");
+                }
+            }
+            GameObject torch = Place(scene.Root("Torch"), 0.3f, 0.6f, 0);
+            SceneBuilder.Add<PlayEffectAtRandomInterval>(torch, "minIntervalTime", 0.5f, "maxIntervalTime", 2f,
+                "effect", SceneBuilder.Add<SpriteEffect>(torch, "animator", Animator(torch), "clipName", "Play"));
+        }
+
+        /// <summary>A child sprite animator with one "Play" clip of six frames at 12 fps, played once.</summary>
+        static tk2dSpriteAnimator Animator(GameObject parent) {
+            GameObject go = SceneBuilder.Child("Animation", parent);
+            go.SetActive(false);
+            tk2dSpriteAnimation library = new tk2dSpriteAnimation();
+            library.clips = new[] { new tk2dSpriteAnimationClip { name = "Play", fps = 12, frames = new tk2dSpriteAnimationFrame[6],
+                wrapMode = tk2dSpriteAnimationClip.WrapMode.Once } };
+            Sprite(go, parent.name);
+            return SceneBuilder.Add<tk2dSpriteAnimator>(go, "Library", library);
+        }
+
+        static GameObject Post(GameObject button, string notification) {
+            SceneBuilder.Add<PostNotificationsOnTouchReleasedInside>(button, "notificationsToPost", new[] { notification, "ButtonClicked" });
+            return button;
+        }
+
+        /// <summary>
+        /// The level's world camera goes under a mount: dragging, keys (WASD) and the mouse wheel pan the mount over the
+        /// map and its surroundings (the bounds collider), shakes offset the camera. Placed at the map's start position
+        /// on LevelLoaded.
+        /// </summary>
+        static void WorldCameraRig(SceneBuilder scene, string layer) {
             GameObject mount = scene.Root("WorldCameraMount");
-            GameObject go = SceneBuilder.Child(WORLD_CAMERA, mount);
-            Camera camera = SceneBuilder.Add<Camera>(go);
+            GameObject go = scene.Find(WORLD_CAMERA);
+            go.transform.parent = mount.transform;
             SceneBuilder.Add<CameraOrthoSizeSetter>(go);
-            SceneBuilder.Add<CameraQueryResolver>(go, "queryId", "GetWorldCamera");
             SceneBuilder.Add<TouchInputProcessor>(go, "inputLayerNameList", new List<string> { layer }, "referenceCameraName", WORLD_CAMERA);
-            SceneBuilder.Add<TouchDrag>(go, "timeReferenceName", "WorldTime");
-            BoxCollider limits = SceneBuilder.Add<BoxCollider>(SceneBuilder.Child("PanningBounds", mount));
-            limits.center = bounds.center;
-            limits.size = bounds.size;
-            SceneBuilder.Add<CameraPanning>(go, "panTarget", mount.transform, "panningBoundsCollider", limits);
-            SceneBuilder.Add<WorldCameraShake>(go, "referenceCamera", camera, "shakeParameters", new List<ShakeParams> {
-                Shake("CrawlerReachedGoal", 0.3f, 0.2f, 20, false), Shake("FireProjectileCriticalImpact", 0.2f, 0.1f, 20, true) });
+            SceneBuilder.Add<TouchDrag>(go, "timeReferenceName", "SystemTime");
+            BoxCollider limits = SceneBuilder.Add<BoxCollider>(scene.Root("WorldCameraBounds"));
+            limits.size = new Vector3(4, 6, 0);
+            CameraPanning panning = SceneBuilder.Add<CameraPanning>(go, "panTarget", mount.transform, "panningBoundsCollider", limits);
+            SceneBuilder.Add<WorldCamera>(go, "cameraPanning", panning);
+            SceneBuilder.Add<WorldCameraShake>(go, "referenceCamera", go.GetComponent<Camera>(), "shakeParameters", new List<ShakeParams> {
+                Shake("CrawlerReachedGoal", 0.3f, 0.2f, 20, false), Shake("RequestShockEffect", 0.2f, 0.1f, 20, true) });
 
             GameObject keys = SceneBuilder.Child("KeyboardScroll", mount);
             SceneBuilder.Add<TouchInputProcessor>(keys, "inputLayerNameList", new List<string> { layer }, "referenceCameraName", WORLD_CAMERA);
-            SceneBuilder.Add<KeyboardMapScroller>(keys, "cameraPanning", go.GetComponent<CameraPanning>(), "timeReferenceName", "SystemTime");
+            SceneBuilder.Add<KeyboardMapScroller>(keys, "cameraPanning", panning, "timeReferenceName", "SystemTime");
             GameObject wheel = SceneBuilder.Child("MouseWheelPan", mount);
             SceneBuilder.Add<TouchInputProcessor>(wheel, "inputLayerNameList", new List<string> { layer }, "referenceCameraName", WORLD_CAMERA);
-            SceneBuilder.Add<PanCameraByMouseWheel>(wheel, "cameraPanning", go.GetComponent<CameraPanning>(), "timeReferenceName", "SystemTime");
-            return camera;
+            SceneBuilder.Add<PanCameraByMouseWheel>(wheel, "cameraPanning", panning, "timeReferenceName", "SystemTime");
         }
 
         static ShakeParams Shake(string id, float duration, float range, float velocity, bool onlyIfVisible) {
@@ -217,7 +263,11 @@ namespace Example {
         /// position, and a bounded touch (or tap) processor on it.
         /// </summary>
         public static GameObject Button(string name, GameObject parent, float x, float y, string layer, bool touch = true) {
-            GameObject go = Place(SceneBuilder.Child(name, parent), x, y, 0);
+            return Button(SceneBuilder.Child(name, parent), x, y, layer, touch);
+        }
+
+        public static GameObject Button(GameObject go, float x, float y, string layer, bool touch = true) {
+            Place(go, x, y, 0);
             SceneBuilder.Add<TouchInputProcessor>(go, "inputLayerNameList", new List<string> { layer }, "referenceCameraName", UI_CAMERA);
             BoxCollider box = SceneBuilder.Add<BoxCollider>(go);
             box.size = new Vector3(0.3f, 0.3f, 1);

@@ -193,7 +193,7 @@ public class UnitDetailsView : MonoBehaviour {
     /// Crawlers show the plain display name. Levels 1 to 4 add a numeral, e.g. level 2 gives "Name
     /// II". Any other level leaves levelText null, so the result is the name followed by a space.
     /// </summary>
-    private string ResolveUnitName(UnitData unitData, int level) {
+    public static string ResolveUnitName(UnitData unitData, int level) {
         if (unitData.IsCrawler()) {
             return unitData.DisplayName;
         }

@@ -67,46 +67,6 @@ namespace Tests {
         }
 
         [Fact]
-        public void V10CameraShakesOnConfiguredNotificationsWhenTheirPositionIsOnScreen() {
-            Transform camera = WorldCamera().transform;
-            Run(0.1f);
-            PostWithFrequent("FireProjectileCriticalImpact", "Position", new Vector3(50, 0, 0));
-            Run(0.1f);
-            Assert.Equal(Vector3.zero, camera.localPosition);
-            FrequentNotifications.Post("CrawlerReachedGoal");
-            Run(0.1f);
-            Assert.NotEqual(Vector3.zero, camera.localPosition);
-            Assert.InRange(camera.localPosition.x, -0.1f, 0.1f);
-            Run(0.3f);
-            Assert.Equal(Vector3.zero, camera.localPosition);
-        }
-
-        [Fact]
-        public void V11DragKeysAndWheelPanTheCameraWithinItsBounds() {
-            Transform mount = WorldCamera().transform.parent;
-            Run(1.5f);
-            EngineHost.SetMouse(160, 240, true);
-            Run(0.1f);
-            EngineHost.SetMouse(120, 240, true);
-            Run(0.5f);
-            EngineHost.SetMouse(120, 240, false);
-            Run(0.5f);
-            Assert.Equal(1 / 3f, mount.position.x, 3);
-            Program.Run("key A");
-            Assert.Equal(1 / 3f - 4 * Program.FRAME_TIME, mount.position.x, 3);
-            EngineHost.SetAxis("Mouse ScrollWheel", 10);
-            Run(3);
-            Assert.Equal(4 - 2, mount.position.y, 3);
-        }
-
-        Camera WorldCamera() {
-            SceneBuilder scene = new SceneBuilder();
-            Camera camera = ScreensScene.WorldCameraRig(scene, TitleScene.TITLE_INPUT_LAYER, new Bounds(Vector3.zero, new Vector3(8, 8, 0)));
-            scene.Load();
-            return camera;
-        }
-
-        [Fact]
         public void V12CameraRefitsWhenFullscreenChanges() {
             Camera camera = GameObject.Find(ScreensScene.UI_CAMERA).GetComponent<Camera>();
             Run(0.1f);
@@ -259,6 +219,149 @@ namespace Tests {
             NotificationInstance notification = NotificationSystem.GetInstance().Start(id);
             notification.AddParameter(key, value);
             NotificationSystem.GetInstance().Post(notification);
+        }
+    }
+
+    /// <summary>The level scene with the screens' additions, level 1 loaded and its tutorial closed.</summary>
+    public class ScreensLevelTests : World {
+        public ScreensLevelTests() {
+            SceneBuilder scene = new SceneBuilder();
+            TitleScene.Build(scene);
+            CombatScene.Level(scene);
+            ScreensScene.Build(scene);
+            ScreensScene.Level(scene);
+            scene.Load();
+            Run(0.1f);
+            Post("FadeOutToGamePlayStarted");
+            Run(0.6f);
+            Post("RequestLoadLevel");
+            InputLayerSystem.GetInstance().Push(CombatScene.BUILDING_INPUT_LAYER);
+            Run(0.1f);
+            Post("CloseBuildStructureTutorial");
+        }
+
+        static PlaylistController Playing() {
+            return GameObject.Find("Audio").GetComponentsInChildren<PlaylistController>().SingleOrDefault(c => c.CurrentClip != null);
+        }
+
+        static void Tap(GameObject go) {
+            Vector3 p = ScreensScene.ScreenPoint(ScreensScene.UI_CAMERA, go);
+            Program.Run("tap " + p.x + " " + p.y);
+        }
+
+        static void PostWith(string id, string key, object value, bool frequent = false) {
+            NotificationInstance notification = frequent ? FrequentNotifications.Start(id) : NotificationSystem.GetInstance().Start(id);
+            notification.AddParameter(key, value);
+            if (frequent) {
+                FrequentNotifications.Post(notification);
+            } else {
+                NotificationSystem.GetInstance().Post(notification);
+            }
+        }
+
+        [Fact]
+        public void V6LevelCompleteShowsStarsCountsShardsFiresAndContinues() {
+            Post("LevelCompleted");
+            Run(1.1f);
+            Transform root = GameObject.Find("LevelCompleteRoot").transform;
+            Assert.True(root.Find("Firework").GetComponent<ParticleSystem>().isPlaying);
+            Assert.True(root.Find("Star3Sprite").gameObject.activeSelf);
+            Run(0.4f);
+            tk2dTextMesh shards = root.Find("ShardsText").GetComponent<tk2dTextMesh>();
+            Assert.StartsWith("+", shards.text);
+            Assert.NotEqual("+75", shards.text);
+            Assert.False(root.Find("Continue").gameObject.activeSelf);
+            Run(1);
+            Assert.Equal("+75", shards.text);
+            Tap(root.Find("Continue").gameObject);
+            Assert.Contains("GoToNextLevelRequested", posted);
+            Assert.Contains("MoveToNextLevel", posted);
+        }
+
+        [Fact]
+        public void V6LevelFailedFadesInItsButtonsAndReplayRestarts() {
+            PostWith("LevelFailed", "LevelName", "Level1");
+            Run(2);
+            Transform root = GameObject.Find("LevelFailRoot").transform;
+            Tap(root.Find("Replay").gameObject);
+            Assert.Contains("ReplayLevelRequested", posted);
+            Assert.Contains("RestartLevel", posted);
+        }
+
+        [Fact]
+        public void V7MusicFollowsTheLevelBattleBossFailedAndCompleted() {
+            Assert.Equal("BattlePlaylistController", Playing().name);
+            PostWith("LevelFailed", "LevelName", "Level1");
+            Assert.Equal("LevelFailedPlaylistController", Playing().name);
+            Run(3);
+            Assert.Null(Playing());
+            // The data has three levels: the fifth level's number is answered as its progression would.
+            Common.Query.QuerySystem.RegisterResolver("GetCurrentLevelNumber", (request, result) => result.Set(5));
+            Post("LevelLoaded");
+            Assert.Equal("BossController", Playing().name);
+            Post("LevelCompleted");
+            Assert.Equal("LevelCompletedPlaylistController", Playing().name);
+            Post("FinalLevelCompleted");
+            Run(0.6f);
+            Assert.Equal("NonBattlePlaylistController", Playing().name);
+        }
+
+        [Fact]
+        public void V9EffectsPlayPerNotificationAsSpritesOrStoppingLoops() {
+            GameObject effects = GameObject.Find("EffectsManager");
+            PostWith("DestroyerDied", "Position", new Vector3(0.2f, 0.2f, 0), true);
+            SpriteHitEffect hit = effects.GetComponentsInChildren<SpriteHitEffect>().Single();
+            Assert.InRange((hit.transform.position - new Vector3(0.2f, 0.2f, 0)).x, -0.11f, 0.11f);
+            Assert.True(hit.transform.Find("Animation").gameObject.activeSelf);
+            PostWith("RequestHealAreaEffect", "Position", Vector3.zero, true);
+            GameObject heal = effects.GetComponentsInChildren<CFX_AutoStopLoopedEffect>().Single().gameObject;
+            heal.GetComponent<ParticleSystem>().Play();
+            Run(0.6f);
+            Assert.False(hit.transform.Find("Animation").gameObject.activeSelf);
+            Assert.True(heal.transform.position.y > 0);
+            Run(0.3f);
+            Assert.False(heal.GetComponent<ParticleSystem>().isPlaying);
+            Assert.False(heal.GetComponent<CFX_Demo_Translate>().enabled);
+            Run(0.2f);
+            Assert.Empty(effects.GetComponentsInChildren<Effect>());
+        }
+
+        [Fact]
+        public void V10CameraShakesOnConfiguredNotificationsWhenTheirPositionIsOnScreen() {
+            Transform camera = GameObject.Find(ScreensScene.WORLD_CAMERA).transform;
+            PostWith("RequestShockEffect", "Position", new Vector3(50, 0, 0), true);
+            Run(0.1f);
+            Assert.Equal(Vector3.zero, camera.localPosition);
+            PostWith("RequestShockEffect", "Position", camera.position, true);
+            Run(0.1f);
+            Assert.NotEqual(Vector3.zero, camera.localPosition);
+            Assert.InRange(camera.localPosition.x, -0.1f, 0.1f);
+            Run(0.3f);
+            Assert.Equal(Vector3.zero, camera.localPosition);
+        }
+
+        [Fact]
+        public void V11CameraStartsAtTheMapsStartAndPansByDragKeysAndWheelWithinBounds() {
+            Transform mount = GameObject.Find("WorldCameraMount").transform;
+            Vector3 start = GameObject.Find("CameraStartPosition").transform.position;
+            Assert.Equal(start.x, mount.position.x, 3);
+            EngineHost.SetMouse(160, 240, true);
+            Run(0.1f);
+            EngineHost.SetMouse(130, 240, true);
+            Run(0.5f);
+            EngineHost.SetMouse(130, 240, false);
+            Run(0.5f);
+            float x = mount.position.x;
+            Assert.Equal(start.x + 30 / 120f, x, 3);
+            Program.Run("key A");
+            Assert.True(mount.position.x < x);
+            EngineHost.SetAxis("Mouse ScrollWheel", 10);
+            Run(3);
+            float top = mount.position.y;
+            EngineHost.SetAxis("Mouse ScrollWheel", 10);
+            Run(3);
+            Assert.Equal(1, top, 3);
+            Assert.Equal(1, mount.position.y, 3);
         }
     }
 }

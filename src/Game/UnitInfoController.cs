@@ -205,7 +205,7 @@ namespace Game {
         }
 
         private void SelectDefender(string unitId, int level) {
-            UnitDetailsSingleSelector selector = defenderDetailsController.GetSelector(unitId, level);
+            UnitDetailsSelector selector = defenderDetailsController.GetSelector(unitId, level);
             selector.ShowDetails();
         }
     }
