@@ -10,7 +10,7 @@ namespace Example {
     /// </summary>
     public static class ScreensScene {
         public const string UI_CAMERA = "UiCamera";
-        public const string WORLD_CAMERA = CombatScene.WORLD_CAMERA;
+        public const string WORLD_CAMERA = "WorldCamera";
         public const string TUTORIAL_INPUT_LAYER = "TutorialInputLayer";
 
         public static void Build(SceneBuilder scene) {
@@ -175,12 +175,11 @@ namespace Example {
         }
 
         /// <summary>
-        /// Additions to the level scene: the world camera pans and shakes, the level end screens' buttons post, some
+        /// Additions to the level scene (its world camera is WorldCameraRig): the level end screens' buttons post, some
         /// effects are sprite animations or stop their loop by themselves, a torch flickers at random intervals; and the unit
         /// info screen, which reads the unit data.
         /// </summary>
         public static void Level(SceneBuilder scene) {
-            WorldCameraRig(scene, CombatScene.BUILDING_INPUT_LAYER);
             UnitInfoScene.Build(scene);
             Transform complete = scene.Find("LevelComplete").transform.Find("LevelCompleteRoot");
             Post(Button(complete.Find("Continue").gameObject, 0, -1.2f, LevelCompleteManager.LAYER_NAME), "GoToNextLevelRequested");
@@ -222,22 +221,24 @@ namespace Example {
         }
 
         /// <summary>
-        /// The level's world camera goes under a mount: dragging, keys (WASD) and the mouse wheel pan the mount over the
-        /// map and its surroundings (the bounds collider), shakes offset the camera. Placed at the map's start position
-        /// on LevelLoaded.
+        /// The level's world camera under its mount: dragging, keys (WASD) and the mouse wheel pan the mount over the
+        /// map and its surroundings (the map's bounds grown by a view each way), shakes offset the camera. Placed at
+        /// the map's start position on LevelLoaded.
         /// </summary>
-        static void WorldCameraRig(SceneBuilder scene, string layer) {
+        public static Camera WorldCameraRig(SceneBuilder scene, string layer, Bounds mapBounds) {
             GameObject mount = scene.Root("WorldCameraMount");
-            GameObject go = scene.Find(WORLD_CAMERA);
-            go.transform.parent = mount.transform;
+            GameObject go = SceneBuilder.Child(WORLD_CAMERA, mount);
+            Camera camera = SceneBuilder.Add<Camera>(go);
             SceneBuilder.Add<CameraOrthoSizeSetter>(go);
+            SceneBuilder.Add<CameraQueryResolver>(go, "queryId", "GetWorldCamera");
             SceneBuilder.Add<TouchInputProcessor>(go, "inputLayerNameList", new List<string> { layer }, "referenceCameraName", WORLD_CAMERA);
             SceneBuilder.Add<TouchDrag>(go, "timeReferenceName", "SystemTime");
             BoxCollider limits = SceneBuilder.Add<BoxCollider>(scene.Root("WorldCameraBounds"));
-            limits.size = new Vector3(4, 6, 0);
+            limits.center = mapBounds.center;
+            limits.size = mapBounds.size + new Vector3(8 / 3f, 4, 0);
             CameraPanning panning = SceneBuilder.Add<CameraPanning>(go, "panTarget", mount.transform, "panningBoundsCollider", limits);
             SceneBuilder.Add<WorldCamera>(go, "cameraPanning", panning);
-            SceneBuilder.Add<WorldCameraShake>(go, "referenceCamera", go.GetComponent<Camera>(), "shakeParameters", new List<ShakeParams> {
+            SceneBuilder.Add<WorldCameraShake>(go, "referenceCamera", camera, "shakeParameters", new List<ShakeParams> {
                 Shake("CrawlerReachedGoal", 0.3f, 0.2f, 20, false), Shake("RequestShockEffect", 0.2f, 0.1f, 20, true) });
 
             GameObject keys = SceneBuilder.Child("KeyboardScroll", mount);
@@ -246,6 +247,7 @@ namespace Example {
             GameObject wheel = SceneBuilder.Child("MouseWheelPan", mount);
             SceneBuilder.Add<TouchInputProcessor>(wheel, "inputLayerNameList", new List<string> { layer }, "referenceCameraName", WORLD_CAMERA);
             SceneBuilder.Add<PanCameraByMouseWheel>(wheel, "cameraPanning", panning, "timeReferenceName", "SystemTime");
+            return camera;
         }
 
         static ShakeParams Shake(string id, float duration, float range, float velocity, bool onlyIfVisible) {
