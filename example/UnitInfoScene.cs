@@ -89,7 +89,7 @@ namespace Example {
         }
 
         static DefenderSelectionSet Set(GameObject parent, string buildingId, string unitId, float y) {
-            return Data(new DefenderSelectionSet(), "buildingId", buildingId, "unitSprite", ScreensScene.Sprite(SceneBuilder.Child(unitId, parent), unitId),
+            return Data(new DefenderSelectionSet(), "buildingId", buildingId, "unitSprite", ScreensScene.Sprite(ScreensScene.Place(SceneBuilder.Child(unitId, parent), -1.15f, y, 0), unitId),
                 "selectors", Enumerable.Range(1, 4).Select(level => Selector(parent, unitId, level, -1.2f + 0.4f * level, y)).ToArray());
         }
 

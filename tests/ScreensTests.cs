@@ -363,5 +363,102 @@ namespace Tests {
             Assert.Equal(1, top, 3);
             Assert.Equal(1, mount.position.y, 3);
         }
+
+        static string Text(string path) {
+            return GameObject.Find(path).GetComponent<tk2dTextMesh>().text;
+        }
+
+        [Fact]
+        public void V3UnitInfoBrowsesUnlockedDefendersAndDiscoveredInvaders() {
+            GameObject view = GameObject.Find("UnitInfo").transform.Find("View").gameObject;
+            Assert.False(view.activeSelf);
+            Post("OpenUnitInfo");
+            Assert.Equal(UnitInfoScene.INPUT_LAYER, InputLayerSystem.GetInstance().TopLayer());
+            Assert.Equal("SilverKnight I", Text("UnitInfo/View/Details/unitName"));
+            Tap(GameObject.Find("DarkKnight2"));
+            Assert.Equal("DarkKnight II", Text("UnitInfo/View/Details/unitName"));
+            Assert.Equal(GameObject.Find("DarkKnight2").transform.position.x, GameObject.Find("DefenderHighlight").transform.position.x);
+            Tap(GameObject.Find("BloodKnight1"));
+            Assert.Equal("DarkKnight II", Text("UnitInfo/View/Details/unitName"));
+            PostWith("UnlockBuilding", "BuildingId", "BloodKnightBuilding");
+            Tap(GameObject.Find("BloodKnight1"));
+            Assert.Equal("BloodKnight I", Text("UnitInfo/View/Details/unitName"));
+
+            Tap(GameObject.Find("InvadersTab"));
+            Assert.Null(GameObject.Find("UnitInfo/View/Details"));
+            Assert.NotNull(GameObject.Find("InvadersTab/On"));
+            Assert.Null(GameObject.Find("DefendersTab/On"));
+            PostWith("NewCrawlerDiscovered", "UnitId", "Runner");
+            Tap(GameObject.Find("Runner1"));
+            Assert.Equal("Runner", Text("UnitInfo/View/Details/unitName"));
+            Assert.Equal("-", Text("UnitInfo/View/Details/rallyRangeLabel"));
+
+            Game.ShowUnitDetails task = new Game.ShowUnitDetails { unitDetailGoName = "SilverKnight3" };
+            Tap(GameObject.Find("DefendersTab"));
+            task.OnAwake();
+            task.OnUpdate();
+            Assert.Equal("SilverKnight III", Text("UnitInfo/View/Details/unitName"));
+            Tap(GameObject.Find("CloseButton"));
+            Run(0.1f);
+            Assert.False(view.activeSelf);
+            Assert.NotEqual(UnitInfoScene.INPUT_LAYER, InputLayerSystem.GetInstance().TopLayer());
+        }
+
+        [Fact]
+        public void V4StatsTooltipShowsTheDefendersStatsWithBoughtUpgrades() {
+            PostWith("Lifegift", "UnitId", "SilverKnight");
+            Post("OpenUnitInfo");
+            Vector3 p = ScreensScene.ScreenPoint(ScreensScene.UI_CAMERA, GameObject.Find("DefendersContent/SilverKnight"));
+            EngineHost.SetMouse(p.x, p.y, false);
+            Run(0.2f);
+            Assert.Equal("75", Text("SilverKnightStats/lifeLabel"));
+            Assert.Equal(Color.green, GameObject.Find("SilverKnightStats/lifeLabel").GetComponent<tk2dTextMesh>().color);
+            Assert.Equal("6", Text("SilverKnightStats/damageLabel"));
+            Assert.Equal("3", Text("SilverKnightStats/buildingRangeLabel"));
+            Assert.False(GameObject.Find("SilverKnightStats").transform.Find("Attribute").gameObject.activeSelf);
+            EngineHost.SetMouse(10, 10, false);
+            Run(0.1f);
+            Assert.Null(GameObject.Find("SilverKnightStats"));
+        }
+
+        [Fact]
+        public void V5NewWarriorPopupShowsItsDetailsModallyAndClosesOnATouchOutside() {
+            NotificationInstance open = NotificationSystem.GetInstance().Start("OpenNewWarrior");
+            open.AddParameter("UnitId", "FireMage");
+            open.AddParameter("WarriorPromptTile", "New Warrior Unlocked!");
+            NotificationSystem.GetInstance().Post(open);
+            Assert.Equal(UnitInfoScene.POPUP_INPUT_LAYER, InputLayerSystem.GetInstance().TopLayer());
+            Assert.Equal("New Warrior Unlocked!", Text("UnitDetailsPopup/View/Title"));
+            Assert.Equal("FireMage I", Text("UnitDetailsPopup/View/Details/unitName"));
+            Assert.Equal("40", Text("UnitDetailsPopup/View/Details/lifeLabel"));
+            Tap(GameObject.Find("UnitDetailsPopup/View/Panel"));
+            Assert.DoesNotContain("CloseNewWarrior", posted);
+            Program.Run("tap 5 5");
+            Assert.Contains("CloseNewWarrior", posted);
+            Assert.Null(GameObject.Find("UnitDetailsPopup/View"));
+            Assert.Equal(CombatScene.BUILDING_INPUT_LAYER, InputLayerSystem.GetInstance().TopLayer());
+        }
+
+        [Fact]
+        public void V15UpgradeIconsShowTheirNameAndDescriptionOnHover() {
+            Post("OpenUnitInfo");
+            Vector3 p = ScreensScene.ScreenPoint(ScreensScene.UI_CAMERA, GameObject.Find("EmpowerIcon"));
+            EngineHost.SetMouse(p.x, p.y, false);
+            Run(0.1f);
+            Assert.Equal("Empower", Text("Upgrades/UpgradeHoverInfo/Name"));
+            Assert.Equal("Empower makes new defenders stronger.", Text("Upgrades/UpgradeHoverInfo/Description"));
+        }
+
+        [Fact]
+        public void V18TorchFlickersAtRandomIntervalsWithItsSpriteEffect() {
+            GameObject animation = GameObject.Find("Torch").transform.Find("Animation").gameObject;
+            int flickers = 0;
+            for (int i = 0; i < 150; ++i) {
+                bool before = animation.activeSelf;
+                Run(Program.FRAME_TIME);
+                flickers += !before && animation.activeSelf ? 1 : 0;
+            }
+            Assert.InRange(flickers, 2, 10);
+        }
     }
 }
