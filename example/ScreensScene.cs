@@ -175,12 +175,14 @@ namespace Example {
         }
 
         /// <summary>
-        /// Additions to the level scene (its world camera is WorldCameraRig): the level end screens' buttons post, some
-        /// effects are sprite animations or stop their loop by themselves, a torch flickers at random intervals; and the unit
-        /// info screen, which reads the unit data.
+        /// Additions to the level scene (its world camera is WorldCameraRig): space starts the waves, the level end
+        /// screens' buttons post, some effects are sprite animations or stop their loop by themselves, a torch flickers
+        /// at random intervals; and the unit info screen, which reads the unit data.
         /// </summary>
         public static void Level(SceneBuilder scene) {
             UnitInfoScene.Build(scene);
+            Shortcut(SceneBuilder.Child("StartWavesShortcut", scene.Root("LevelShortcuts")), CombatScene.BUILDING_INPUT_LAYER, false,
+                KeyCode.Space, "StartWavesRequested");
             Transform complete = scene.Find("LevelComplete").transform.Find("LevelCompleteRoot");
             Post(Button(complete.Find("Continue").gameObject, 0, -1.2f, LevelCompleteManager.LAYER_NAME), "GoToNextLevelRequested");
             Transform fail = scene.Find("LevelFail").transform.Find("LevelFailRoot");
