@@ -6,6 +6,7 @@ using Game;
 using Game.Input;
 using UnityEngine;
 using Xunit;
+using static Tests.ScreensTests;
 
 namespace Tests {
     public class ScreensTests : World {
@@ -16,12 +17,12 @@ namespace Tests {
             scene.Load();
         }
 
-        static void Tap(GameObject go) {
+        internal static void Tap(GameObject go) {
             Vector3 p = ScreensScene.ScreenPoint(ScreensScene.UI_CAMERA, go);
             Program.Run("tap " + p.x + " " + p.y);
         }
 
-        static PlaylistController Playing() {
+        internal static PlaylistController Playing() {
             return GameObject.Find("Audio").GetComponentsInChildren<PlaylistController>().SingleOrDefault(c => c.CurrentClip != null);
         }
 
@@ -209,16 +210,14 @@ namespace Tests {
             Assert.Empty(pool.GetComponentsInChildren<SwarmItem>());
         }
 
-        static void PostWithFrequent(string id, string key, object value) {
-            NotificationInstance notification = FrequentNotifications.Start(id);
+        internal static void PostWith(string id, string key, object value, bool frequent = false) {
+            NotificationInstance notification = frequent ? FrequentNotifications.Start(id) : NotificationSystem.GetInstance().Start(id);
             notification.AddParameter(key, value);
-            FrequentNotifications.Post(notification);
-        }
-
-        static void PostWith(string id, string key, object value) {
-            NotificationInstance notification = NotificationSystem.GetInstance().Start(id);
-            notification.AddParameter(key, value);
-            NotificationSystem.GetInstance().Post(notification);
+            if (frequent) {
+                FrequentNotifications.Post(notification);
+            } else {
+                NotificationSystem.GetInstance().Post(notification);
+            }
         }
     }
 
@@ -238,25 +237,6 @@ namespace Tests {
             InputLayerSystem.GetInstance().Push(CombatScene.BUILDING_INPUT_LAYER);
             Run(0.1f);
             Post("CloseBuildStructureTutorial");
-        }
-
-        static PlaylistController Playing() {
-            return GameObject.Find("Audio").GetComponentsInChildren<PlaylistController>().SingleOrDefault(c => c.CurrentClip != null);
-        }
-
-        static void Tap(GameObject go) {
-            Vector3 p = ScreensScene.ScreenPoint(ScreensScene.UI_CAMERA, go);
-            Program.Run("tap " + p.x + " " + p.y);
-        }
-
-        static void PostWith(string id, string key, object value, bool frequent = false) {
-            NotificationInstance notification = frequent ? FrequentNotifications.Start(id) : NotificationSystem.GetInstance().Start(id);
-            notification.AddParameter(key, value);
-            if (frequent) {
-                FrequentNotifications.Post(notification);
-            } else {
-                NotificationSystem.GetInstance().Post(notification);
-            }
         }
 
         [Fact]
