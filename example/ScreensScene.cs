@@ -223,21 +223,21 @@ namespace Example {
         }
 
         /// <summary>
-        /// The level's world camera under its mount: dragging, keys (WASD) and the mouse wheel pan the mount over the
-        /// map and its surroundings (the map's bounds grown by a view each way), shakes offset the camera. Placed at
-        /// the map's start position on LevelLoaded.
+        /// The level's world camera under its mount, showing the map's height on a portrait screen: dragging, keys
+        /// (WASD) and the mouse wheel pan the mount over the map and a margin of half its size around it, shakes offset
+        /// the camera. Placed at the map's start position on LevelLoaded.
         /// </summary>
         public static Camera WorldCameraRig(SceneBuilder scene, string layer, Bounds mapBounds) {
             GameObject mount = scene.Root("WorldCameraMount");
             GameObject go = SceneBuilder.Child(WORLD_CAMERA, mount);
             Camera camera = SceneBuilder.Add<Camera>(go);
-            SceneBuilder.Add<CameraOrthoSizeSetter>(go);
+            SceneBuilder.Add<CameraOrthoSizeSetter>(go, "idealAspectRatio", 1.5f);
             SceneBuilder.Add<CameraQueryResolver>(go, "queryId", "GetWorldCamera");
             SceneBuilder.Add<TouchInputProcessor>(go, "inputLayerNameList", new List<string> { layer }, "referenceCameraName", WORLD_CAMERA);
             SceneBuilder.Add<TouchDrag>(go, "timeReferenceName", "SystemTime");
             BoxCollider limits = SceneBuilder.Add<BoxCollider>(scene.Root("WorldCameraBounds"));
             limits.center = mapBounds.center;
-            limits.size = mapBounds.size + new Vector3(8 / 3f, 4, 0);
+            limits.size = mapBounds.size * 2;
             CameraPanning panning = SceneBuilder.Add<CameraPanning>(go, "panTarget", mount.transform, "panningBoundsCollider", limits);
             SceneBuilder.Add<WorldCamera>(go, "cameraPanning", panning);
             SceneBuilder.Add<WorldCameraShake>(go, "referenceCamera", camera, "shakeParameters", new List<ShakeParams> {

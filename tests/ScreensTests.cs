@@ -332,7 +332,7 @@ namespace Tests {
             EngineHost.SetMouse(130, 240, false);
             Run(0.5f);
             float x = mount.position.x;
-            Assert.Equal(start.x + 30 / 120f, x, 3);
+            Assert.Equal(start.x + 30 / 240f, x, 3);
             Program.Run("key A");
             Assert.True(mount.position.x < x);
             EngineHost.SetAxis("Mouse ScrollWheel", 10);
