@@ -6,6 +6,7 @@ using Game;
 using Game.Input;
 using UnityEngine;
 using Xunit;
+using static Tests.ScreensTests;
 
 namespace Tests {
     public class ScreensTests : World {
@@ -16,12 +17,12 @@ namespace Tests {
             scene.Load();
         }
 
-        static void Tap(GameObject go) {
+        internal static void Tap(GameObject go) {
             Vector3 p = ScreensScene.ScreenPoint(ScreensScene.UI_CAMERA, go);
             Program.Run("tap " + p.x + " " + p.y);
         }
 
-        static PlaylistController Playing() {
+        internal static PlaylistController Playing() {
             return GameObject.Find("Audio").GetComponentsInChildren<PlaylistController>().SingleOrDefault(c => c.CurrentClip != null);
         }
 
@@ -64,46 +65,6 @@ namespace Tests {
             Post("TurnOffSfx");
             Post("ButtonClicked");
             Assert.Empty(pool.GetComponentsInChildren<SfxPlayer>());
-        }
-
-        [Fact]
-        public void V10CameraShakesOnConfiguredNotificationsWhenTheirPositionIsOnScreen() {
-            Transform camera = WorldCamera().transform;
-            Run(0.1f);
-            PostWithFrequent("FireProjectileCriticalImpact", "Position", new Vector3(50, 0, 0));
-            Run(0.1f);
-            Assert.Equal(Vector3.zero, camera.localPosition);
-            FrequentNotifications.Post("CrawlerReachedGoal");
-            Run(0.1f);
-            Assert.NotEqual(Vector3.zero, camera.localPosition);
-            Assert.InRange(camera.localPosition.x, -0.1f, 0.1f);
-            Run(0.3f);
-            Assert.Equal(Vector3.zero, camera.localPosition);
-        }
-
-        [Fact]
-        public void V11DragKeysAndWheelPanTheCameraWithinItsBounds() {
-            Transform mount = WorldCamera().transform.parent;
-            Run(1.5f);
-            EngineHost.SetMouse(160, 240, true);
-            Run(0.1f);
-            EngineHost.SetMouse(120, 240, true);
-            Run(0.5f);
-            EngineHost.SetMouse(120, 240, false);
-            Run(0.5f);
-            Assert.Equal(1 / 3f, mount.position.x, 3);
-            Program.Run("key A");
-            Assert.Equal(1 / 3f - 4 * Program.FRAME_TIME, mount.position.x, 3);
-            EngineHost.SetAxis("Mouse ScrollWheel", 10);
-            Run(3);
-            Assert.Equal(4 - 2, mount.position.y, 3);
-        }
-
-        Camera WorldCamera() {
-            SceneBuilder scene = new SceneBuilder();
-            Camera camera = ScreensScene.WorldCameraRig(scene, TitleScene.TITLE_INPUT_LAYER, new Bounds(Vector3.zero, new Vector3(8, 8, 0)));
-            scene.Load();
-            return camera;
         }
 
         [Fact]
@@ -249,16 +210,235 @@ namespace Tests {
             Assert.Empty(pool.GetComponentsInChildren<SwarmItem>());
         }
 
-        static void PostWithFrequent(string id, string key, object value) {
-            NotificationInstance notification = FrequentNotifications.Start(id);
+        internal static void PostWith(string id, string key, object value, bool frequent = false) {
+            NotificationInstance notification = frequent ? FrequentNotifications.Start(id) : NotificationSystem.GetInstance().Start(id);
             notification.AddParameter(key, value);
-            FrequentNotifications.Post(notification);
+            if (frequent) {
+                FrequentNotifications.Post(notification);
+            } else {
+                NotificationSystem.GetInstance().Post(notification);
+            }
+        }
+    }
+
+    /// <summary>The level scene with the screens' additions, level 1 loaded and its tutorial closed.</summary>
+    public class ScreensLevelTests : World {
+        public ScreensLevelTests() {
+            SceneBuilder scene = new SceneBuilder();
+            TitleScene.Build(scene);
+            CombatScene.Level(scene);
+            ScreensScene.Build(scene);
+            ScreensScene.Level(scene);
+            scene.Load();
+            Run(0.1f);
+            Post("FadeOutToGamePlayStarted");
+            Run(0.6f);
+            Post("RequestLoadLevel");
+            InputLayerSystem.GetInstance().Push(CombatScene.BUILDING_INPUT_LAYER);
+            Run(0.1f);
+            Post("CloseBuildStructureTutorial");
         }
 
-        static void PostWith(string id, string key, object value) {
-            NotificationInstance notification = NotificationSystem.GetInstance().Start(id);
-            notification.AddParameter(key, value);
-            NotificationSystem.GetInstance().Post(notification);
+        [Fact]
+        public void V6LevelCompleteShowsStarsCountsShardsFiresAndContinues() {
+            Post("LevelCompleted");
+            Run(1.1f);
+            Transform root = GameObject.Find("LevelCompleteRoot").transform;
+            Assert.True(root.Find("Firework").GetComponent<ParticleSystem>().isPlaying);
+            Assert.True(root.Find("Star3Sprite").gameObject.activeSelf);
+            Run(0.4f);
+            tk2dTextMesh shards = root.Find("ShardsText").GetComponent<tk2dTextMesh>();
+            Assert.StartsWith("+", shards.text);
+            Assert.NotEqual("+75", shards.text);
+            Assert.False(root.Find("Continue").gameObject.activeSelf);
+            Run(1);
+            Assert.Equal("+75", shards.text);
+            Tap(root.Find("Continue").gameObject);
+            Assert.Contains("GoToNextLevelRequested", posted);
+            Assert.Contains("MoveToNextLevel", posted);
+        }
+
+        [Fact]
+        public void V6LevelFailedFadesInItsButtonsAndReplayRestarts() {
+            PostWith("LevelFailed", "LevelName", "Level1");
+            Run(2);
+            Transform root = GameObject.Find("LevelFailRoot").transform;
+            Tap(root.Find("Replay").gameObject);
+            Assert.Contains("ReplayLevelRequested", posted);
+            Assert.Contains("RestartLevel", posted);
+        }
+
+        [Fact]
+        public void V7MusicFollowsTheLevelBattleBossFailedAndCompleted() {
+            Assert.Equal("BattlePlaylistController", Playing().name);
+            PostWith("LevelFailed", "LevelName", "Level1");
+            Assert.Equal("LevelFailedPlaylistController", Playing().name);
+            Run(3);
+            Assert.Null(Playing());
+            // The data has three levels: the fifth level's number is answered as its progression would.
+            Common.Query.QuerySystem.RegisterResolver("GetCurrentLevelNumber", (request, result) => result.Set(5));
+            Post("LevelLoaded");
+            Assert.Equal("BossController", Playing().name);
+            Post("LevelCompleted");
+            Assert.Equal("LevelCompletedPlaylistController", Playing().name);
+            Post("FinalLevelCompleted");
+            Run(0.6f);
+            Assert.Equal("NonBattlePlaylistController", Playing().name);
+        }
+
+        [Fact]
+        public void V9EffectsPlayPerNotificationAsSpritesOrStoppingLoops() {
+            GameObject effects = GameObject.Find("EffectsManager");
+            PostWith("DestroyerDied", "Position", new Vector3(0.2f, 0.2f, 0), true);
+            SpriteHitEffect hit = effects.GetComponentsInChildren<SpriteHitEffect>().Single();
+            Assert.InRange((hit.transform.position - new Vector3(0.2f, 0.2f, 0)).x, -0.11f, 0.11f);
+            Assert.True(hit.transform.Find("Animation").gameObject.activeSelf);
+            PostWith("RequestHealAreaEffect", "Position", Vector3.zero, true);
+            GameObject heal = effects.GetComponentsInChildren<CFX_AutoStopLoopedEffect>().Single().gameObject;
+            heal.GetComponent<ParticleSystem>().Play();
+            Run(0.6f);
+            Assert.False(hit.transform.Find("Animation").gameObject.activeSelf);
+            Assert.True(heal.transform.position.y > 0);
+            Run(0.3f);
+            Assert.False(heal.GetComponent<ParticleSystem>().isPlaying);
+            Assert.False(heal.GetComponent<CFX_Demo_Translate>().enabled);
+            Run(0.2f);
+            Assert.Empty(effects.GetComponentsInChildren<Effect>());
+        }
+
+        [Fact]
+        public void V10CameraShakesOnConfiguredNotificationsWhenTheirPositionIsOnScreen() {
+            Transform camera = GameObject.Find(ScreensScene.WORLD_CAMERA).transform;
+            PostWith("RequestShockEffect", "Position", new Vector3(50, 0, 0), true);
+            Run(0.1f);
+            Assert.Equal(Vector3.zero, camera.localPosition);
+            PostWith("RequestShockEffect", "Position", camera.position, true);
+            Run(0.1f);
+            Assert.NotEqual(Vector3.zero, camera.localPosition);
+            Assert.InRange(camera.localPosition.x, -0.1f, 0.1f);
+            Run(0.3f);
+            Assert.Equal(Vector3.zero, camera.localPosition);
+        }
+
+        [Fact]
+        public void V11CameraStartsAtTheMapsStartAndPansByDragKeysAndWheelWithinBounds() {
+            Transform mount = GameObject.Find("WorldCameraMount").transform;
+            Vector3 start = GameObject.Find("CameraStartPosition").transform.position;
+            Assert.Equal(start.x, mount.position.x, 3);
+            EngineHost.SetMouse(160, 240, true);
+            Run(0.1f);
+            EngineHost.SetMouse(130, 240, true);
+            Run(0.5f);
+            EngineHost.SetMouse(130, 240, false);
+            Run(0.5f);
+            float x = mount.position.x;
+            Assert.Equal(start.x + 30 / 240f, x, 3);
+            Program.Run("key A");
+            Assert.True(mount.position.x < x);
+            EngineHost.SetAxis("Mouse ScrollWheel", 10);
+            Run(3);
+            float top = mount.position.y;
+            EngineHost.SetAxis("Mouse ScrollWheel", 10);
+            Run(3);
+            Assert.Equal(1, top, 3);
+            Assert.Equal(1, mount.position.y, 3);
+        }
+
+        static string Text(string path) {
+            return GameObject.Find(path).GetComponent<tk2dTextMesh>().text;
+        }
+
+        [Fact]
+        public void V3UnitInfoBrowsesUnlockedDefendersAndDiscoveredInvaders() {
+            GameObject view = GameObject.Find("UnitInfo").transform.Find("View").gameObject;
+            Assert.False(view.activeSelf);
+            Post("OpenUnitInfo");
+            Assert.Equal(UnitInfoScene.INPUT_LAYER, InputLayerSystem.GetInstance().TopLayer());
+            Assert.Equal("SilverKnight I", Text("UnitInfo/View/Details/unitName"));
+            Tap(GameObject.Find("DarkKnight2"));
+            Assert.Equal("DarkKnight II", Text("UnitInfo/View/Details/unitName"));
+            Assert.Equal(GameObject.Find("DarkKnight2").transform.position.x, GameObject.Find("DefenderHighlight").transform.position.x);
+            Tap(GameObject.Find("BloodKnight1"));
+            Assert.Equal("DarkKnight II", Text("UnitInfo/View/Details/unitName"));
+            PostWith("UnlockBuilding", "BuildingId", "BloodKnightBuilding");
+            Tap(GameObject.Find("BloodKnight1"));
+            Assert.Equal("BloodKnight I", Text("UnitInfo/View/Details/unitName"));
+
+            Tap(GameObject.Find("InvadersTab"));
+            Assert.Null(GameObject.Find("UnitInfo/View/Details"));
+            Assert.NotNull(GameObject.Find("InvadersTab/On"));
+            Assert.Null(GameObject.Find("DefendersTab/On"));
+            PostWith("NewCrawlerDiscovered", "UnitId", "Runner");
+            Tap(GameObject.Find("Runner1"));
+            Assert.Equal("Runner", Text("UnitInfo/View/Details/unitName"));
+            Assert.Equal("-", Text("UnitInfo/View/Details/rallyRangeLabel"));
+
+            Game.ShowUnitDetails task = new Game.ShowUnitDetails { unitDetailGoName = "SilverKnight3" };
+            Tap(GameObject.Find("DefendersTab"));
+            task.OnAwake();
+            task.OnUpdate();
+            Assert.Equal("SilverKnight III", Text("UnitInfo/View/Details/unitName"));
+            Tap(GameObject.Find("CloseButton"));
+            Run(0.1f);
+            Assert.False(view.activeSelf);
+            Assert.NotEqual(UnitInfoScene.INPUT_LAYER, InputLayerSystem.GetInstance().TopLayer());
+        }
+
+        [Fact]
+        public void V4StatsTooltipShowsTheDefendersStatsWithBoughtUpgrades() {
+            PostWith("Lifegift", "UnitId", "SilverKnight");
+            Post("OpenUnitInfo");
+            Vector3 p = ScreensScene.ScreenPoint(ScreensScene.UI_CAMERA, GameObject.Find("DefendersContent/SilverKnight"));
+            EngineHost.SetMouse(p.x, p.y, false);
+            Run(0.2f);
+            Assert.Equal("75", Text("SilverKnightStats/lifeLabel"));
+            Assert.Equal(Color.green, GameObject.Find("SilverKnightStats/lifeLabel").GetComponent<tk2dTextMesh>().color);
+            Assert.Equal("6", Text("SilverKnightStats/damageLabel"));
+            Assert.Equal("3", Text("SilverKnightStats/buildingRangeLabel"));
+            Assert.False(GameObject.Find("SilverKnightStats").transform.Find("Attribute").gameObject.activeSelf);
+            EngineHost.SetMouse(10, 10, false);
+            Run(0.1f);
+            Assert.Null(GameObject.Find("SilverKnightStats"));
+        }
+
+        [Fact]
+        public void V5NewWarriorPopupShowsItsDetailsModallyAndClosesOnATouchOutside() {
+            NotificationInstance open = NotificationSystem.GetInstance().Start("OpenNewWarrior");
+            open.AddParameter("UnitId", "FireMage");
+            open.AddParameter("WarriorPromptTile", "New Warrior Unlocked!");
+            NotificationSystem.GetInstance().Post(open);
+            Assert.Equal(UnitInfoScene.POPUP_INPUT_LAYER, InputLayerSystem.GetInstance().TopLayer());
+            Assert.Equal("New Warrior Unlocked!", Text("UnitDetailsPopup/View/Title"));
+            Assert.Equal("FireMage I", Text("UnitDetailsPopup/View/Details/unitName"));
+            Assert.Equal("40", Text("UnitDetailsPopup/View/Details/lifeLabel"));
+            Tap(GameObject.Find("UnitDetailsPopup/View/Panel"));
+            Assert.DoesNotContain("CloseNewWarrior", posted);
+            Program.Run("tap 5 5");
+            Assert.Contains("CloseNewWarrior", posted);
+            Assert.Null(GameObject.Find("UnitDetailsPopup/View"));
+            Assert.Equal(CombatScene.BUILDING_INPUT_LAYER, InputLayerSystem.GetInstance().TopLayer());
+        }
+
+        [Fact]
+        public void V15UpgradeIconsShowTheirNameAndDescriptionOnHover() {
+            Post("OpenUnitInfo");
+            Vector3 p = ScreensScene.ScreenPoint(ScreensScene.UI_CAMERA, GameObject.Find("EmpowerIcon"));
+            EngineHost.SetMouse(p.x, p.y, false);
+            Run(0.1f);
+            Assert.Equal("Empower", Text("Upgrades/UpgradeHoverInfo/Name"));
+            Assert.Equal("Empower makes new defenders stronger.", Text("Upgrades/UpgradeHoverInfo/Description"));
+        }
+
+        [Fact]
+        public void V18TorchFlickersAtRandomIntervalsWithItsSpriteEffect() {
+            GameObject animation = GameObject.Find("Torch").transform.Find("Animation").gameObject;
+            int flickers = 0;
+            for (int i = 0; i < 150; ++i) {
+                bool before = animation.activeSelf;
+                Run(Program.FRAME_TIME);
+                flickers += !before && animation.activeSelf ? 1 : 0;
+            }
+            Assert.InRange(flickers, 2, 10);
         }
     }
 }
