@@ -23,6 +23,7 @@ namespace Example {
             ToolsScene.Build(scene);
             ShopScene.Build(scene);
             LevelScene.Build(scene);
+            ControlsScene.Build(scene);
             scene.Load();
 
             string line;

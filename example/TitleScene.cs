@@ -11,7 +11,7 @@ namespace Example {
             SceneBuilder.Add<TimeReferenceManager>(scene.Root("TimeReferenceManager"));
             SceneBuilder.Add<GameVariablesComponent>(scene.Root("GameVariables"), "variables", Variables(
                 "BuildNumber", "1", "BgmOn", "true", "MaxPlayerLife", "10", "MaxAvailableLevel", "3",
-                "OverrideMaxLevel", "false", "MaxLevel", "1", "ClearPurchases", "false"));
+                "OverrideMaxLevel", "false", "MaxLevel", "1", "ClearPurchases", "false", "FreezeCooldown", "5", "DamageAllCooldown", "5"));
             ProfileScene.Build(scene);
 
             SceneBuilder.Add<InputLayerStack>(scene.Root("InputLayerStack"));

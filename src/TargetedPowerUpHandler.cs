@@ -1,6 +1,7 @@
 using Common;
 using Common.Notification;
 using Game;
+using Game.CrawlerNamespace.Processors;
 using UnityEngine;
 
 /// <summary>
