@@ -47,10 +47,9 @@ namespace Tests {
             get { return Find<ResourceBank>("WorldResourceBank").ResourceCount; }
         }
 
-
-        static Building Build(int slot, string selector = "SilverKnightBuildingSelector") {
+        static Building Build(int slot) {
             Tap(ControlsScene.WORLD, Slot(slot).gameObject);
-            Tap(ControlsScene.UI, GameObject.Find(selector));
+            Tap("SilverKnightBuildingSelector");
             return GameObject.Find("BuildingPool").GetComponentsInChildren<Building>().Last();
         }
 
