@@ -352,16 +352,23 @@ namespace Tests {
 
         [Fact]
         public void B16PauseStopsTheWorldUntilResumedAndTheMenuRestartsOrLeaves() {
+            NotificationInstance shock = FrequentNotifications.Start("RequestShockEffect");
+            shock.AddParameter("Position", Vector3.zero);
+            FrequentNotifications.Post(shock);
+            ParticleSystem effect = GameObject.Find("EffectsManager").GetComponentInChildren<ParticleSystem>();
+            posted.Clear();
             Tap("PauseButton");
             Assert.Equal(new[] { "PauseTapped", "PauseGame" }, posted);
             Assert.Equal(0, Time.timeScale);
             Assert.True(tk2dSpriteAnimator.g_Paused);
+            Assert.True(effect.isPaused);
             Run(0.1f);
             Assert.Equal(GameMenu.LAYER_NAME, Top());
             Tap("Resume");
             Assert.Equal(new[] { "CloseGameMenu", "ResumeGame" }, posted.Skip(2));
             Assert.Equal(1, Time.timeScale);
             Assert.False(tk2dSpriteAnimator.g_Paused);
+            Assert.False(effect.isPaused);
             Tap("PauseButton");
             Run(0.1f);
             Tap("Restart");
