@@ -4,7 +4,7 @@ using UnityEngine;
 
 namespace Example {
     /// <summary>
-    /// The boot scene's shop: item data, the item tree, spell data and unit upgrades, the shop screen with its items,
+    /// The boot scene's shop: item data, the item tree, spell data, the shop screen with its items,
     /// purchase confirmation and spell upgrade panel, the in-app store screen with its confirmation, and the
     /// soft-currency safety check.
     /// </summary>
@@ -26,7 +26,6 @@ namespace Example {
             SceneBuilder.Add<ShopItemTree>(scene.Root("ShopItemTree"), "xmlFile", Data("ShopItemTree"));
             SceneBuilder.Add<ShopManager>(scene.Root("ShopManager"));
             SceneBuilder.Add<NonConsumablePowerUpDataManager>(scene.Root("NonConsumablePowerUpDataManager"), "xmlFile", Data("Spells"));
-            SceneBuilder.Add<UnitUpgradesManager>(scene.Root("UnitUpgradesManager"));
             SceneBuilder.Add<SafetyChecker>(scene.Root("SafetyChecker"));
 
             GameObject shop = scene.Root("Shop");

@@ -9,7 +9,7 @@ using UnityEngine;
 using Xunit;
 
 namespace Tests {
-    /// <summary>The boot scene with the shop (and, when asked, the level's combat world).</summary>
+    /// <summary>The boot scene with the shop (and, when asked, the level's combat world and screens).</summary>
     public abstract class ShopWorld : World {
         static readonly string[] ROOTS = { "Shop", "ShopPopups", "InAppPurchases", "InAppPurchaseConfirmation" };
 
@@ -20,6 +20,9 @@ namespace Tests {
                 CombatScene.Level(scene);
             }
             ScreensScene.Build(scene);
+            if (level) {
+                ScreensScene.Level(scene);
+            }
             ShopScene.Build(scene);
             scene.Load();
             // The title screen has opened (and popped its lock layer) before the shop is used.
@@ -240,7 +243,7 @@ namespace Tests {
         }
 
         [Fact]
-        public void BoughtUpgradesRaiseTheStatsOfDefendersCreatedAfterThem() {
+        public void BoughtUpgradesRaiseTheStatsOfDefendersCreatedAfterThemAndTheDetailsShown() {
             Program.Run("post SetCurrentLevel LevelNumber=1");
             Post("RequestLoadLevel");
             Run(0.2f);
@@ -253,6 +256,38 @@ namespace Tests {
 
             Life[] lives = GameObject.Find("UnitManager").GetComponentsInChildren<Defender>().Select(d => d.GetComponent<Life>()).ToArray();
             Assert.Equal(new[] { 60, 60, 75, 75 }, lives.Select(life => life.MaxHp));
+
+            Post("OpenUnitInfo");
+            Vector3 knight = ScreensScene.ScreenPoint(ScreensScene.UI_CAMERA, GameObject.Find("SilverKnight1"));
+            Program.Run(string.Format(CultureInfo.InvariantCulture, "tap {0} {1}", knight.x, knight.y));
+            Assert.Equal("75", GameObject.Find("UnitInfo/View/Details/lifeLabel").GetComponent<tk2dTextMesh>().text);
+        }
+    }
+
+    public class FeatureAvailabilityTests : World {
+        [Fact]
+        public void ReachingLevelTwoUnlocksTheFireMageOnceWithItsPrompt() {
+            SceneBuilder scene = new SceneBuilder();
+            TitleScene.Build(scene);
+            CombatScene.Level(scene);
+            ScreensScene.Build(scene);
+            ShopScene.Build(scene);
+            LevelScene.Build(scene);
+            ControlsScene.Build(scene);
+            scene.Load();
+            // A saved profile that has reached level 2.
+            GameObject.Find("DatabaseBootstrap").GetComponent<DatabaseBootstrap>().Entries.SetValue(PlayerProfileProperty.MAX_LEVEL, "2");
+            Run(1.5f);
+            Post("RequestPlayGame");
+            Run(0.5f);
+
+            Assert.Equal(new[] { "DoPurchase", "UnlockBuilding", "OpenNewWarrior" }, posted.GetRange(posted.IndexOf("LevelSelectOpened") + 1, 3));
+            Assert.True(GameObject.Find("BuildingPool").GetComponent<BuildingAvailability>().IsAvailable("FireMageBuilding"));
+            QuerySystem.Start("GetShopItemNode").AddParameter("ShopItemId", "M1Unlock");
+            Assert.Same(ShopItemState.PURCHASED, QuerySystem.Complete<ShopItemNode>().State);
+            posted.Clear();
+            Post("RequestCheckAvailability");
+            Assert.DoesNotContain("DoPurchase", posted);
         }
     }
 }
