@@ -25,6 +25,7 @@ namespace Example {
             ShopScene.Build(scene);
             LevelScene.Build(scene);
             ControlsScene.Build(scene);
+            ScreensScene.Controls(scene);
             scene.Load();
 
             string line;

@@ -120,9 +120,9 @@ namespace Example {
         }
 
         /// <summary>A tooltip shown while the pointer hovers the target's collider.</summary>
-        public static GameObject Tooltip(GameObject target, GameObject tooltip, string layer) {
+        public static GameObject Tooltip(GameObject target, GameObject tooltip, string layer, string camera = UI_CAMERA) {
             GameObject hover = SceneBuilder.Child("Hover", target);
-            SceneBuilder.Add<TouchInputProcessor>(hover, "inputLayerNameList", new List<string> { layer }, "referenceCameraName", UI_CAMERA);
+            SceneBuilder.Add<TouchInputProcessor>(hover, "inputLayerNameList", new List<string> { layer }, "referenceCameraName", camera);
             SceneBuilder.Add<HoverProcessor>(hover, "bounds", new Collider[] { target.GetComponent<Collider>() });
             SceneBuilder.Add<SetActiveOnHover>(hover, "hoverItems", new[] { HoverItem(true, tooltip) }, "unhoverItems", new[] { HoverItem(false, tooltip) });
             return hover;
@@ -204,6 +204,26 @@ namespace Example {
             GameObject torch = Place(scene.Root("Torch"), 0.3f, 0.6f, 0);
             SceneBuilder.Add<PlayEffectAtRandomInterval>(torch, "minIntervalTime", 0.5f, "maxIntervalTime", 2f,
                 "effect", SceneBuilder.Add<SpriteEffect>(torch, "animator", Animator(torch), "clipName", "Play"));
+        }
+
+        /// <summary>
+        /// Additions to the level's controls: hovering the building options' upgrade button shows what the upgrade
+        /// brings, escape closes the options.
+        /// </summary>
+        public static void Controls(SceneBuilder scene) {
+            GameObject options = scene.Find("BuildingOptions");
+            GameObject panel = SceneBuilder.Child("UpgradeHoverPanel", options);
+            List<object> fields = new List<object> { "buildingOptions", options.GetComponent<BuildingOptions>(),
+                "buildingOptionsNotifSystem", options.GetComponent<NotificationSystemComponent>() };
+            foreach (string label in new[] { "unitNameLabel", "lifeLabel", "damageLabel", "rallyRangeLabel" }) {
+                fields.Add(label);
+                fields.Add(SceneBuilder.Add<tk2dTextMesh>(SceneBuilder.Child(label, panel)));
+            }
+            GameObject hover = Tooltip(options.transform.Find("UpgradeButton").gameObject, panel, ControlsScene.OPTIONS_LAYER, WORLD_CAMERA);
+            fields.Add("setActiveOnHover");
+            fields.Add(hover.GetComponent<SetActiveOnHover>());
+            SceneBuilder.Add<UpgradeHoverPanel>(hover, fields.ToArray());
+            Shortcut(SceneBuilder.Child("CloseOptionsShortcut", options), ControlsScene.OPTIONS_LAYER, true, KeyCode.Escape, "CloseBuildingOptions");
         }
 
         /// <summary>A child sprite animator with one "Play" clip of six frames at 12 fps, played once.</summary>

@@ -221,7 +221,7 @@ namespace Tests {
         }
     }
 
-    /// <summary>The level scene with the screens' additions, level 1 loaded and its tutorial closed.</summary>
+    /// <summary>The level scene with its controls and the screens' additions, level 1 loaded and its tutorial closed.</summary>
     public class ScreensLevelTests : World {
         public ScreensLevelTests() {
             SceneBuilder scene = new SceneBuilder();
@@ -229,19 +229,23 @@ namespace Tests {
             CombatScene.Level(scene);
             ScreensScene.Build(scene);
             ScreensScene.Level(scene);
+            ShopScene.Build(scene);
+            LevelScene.Build(scene);
+            ControlsScene.Build(scene);
+            ScreensScene.Controls(scene);
             scene.Load();
             Run(0.1f);
             Post("FadeOutToGamePlayStarted");
             Run(0.6f);
+            Program.Run("post UnlockBuilding BuildingId=SilverKnightBuilding ShowPrompt=false");
             Post("RequestLoadLevel");
-            InputLayerSystem.GetInstance().Push(CombatScene.BUILDING_INPUT_LAYER);
             Run(0.1f);
             Post("CloseBuildStructureTutorial");
         }
 
         [Fact]
         public void V6LevelCompleteShowsStarsCountsShardsFiresAndContinues() {
-            Post("LevelCompleted");
+            PostWith("LevelCompleted", "LevelName", "Level1");
             Run(1.1f);
             Transform root = GameObject.Find("LevelCompleteRoot").transform;
             Assert.True(root.Find("Firework").GetComponent<ParticleSystem>().isPlaying);
@@ -279,7 +283,7 @@ namespace Tests {
             Common.Query.QuerySystem.RegisterResolver("GetCurrentLevelNumber", (request, result) => result.Set(5));
             Post("LevelLoaded");
             Assert.Equal("BossController", Playing().name);
-            Post("LevelCompleted");
+            PostWith("LevelCompleted", "LevelName", "Level1");
             Assert.Equal("LevelCompletedPlaylistController", Playing().name);
             Post("FinalLevelCompleted");
             Run(0.6f);
@@ -360,7 +364,7 @@ namespace Tests {
             Assert.Equal(GameObject.Find("DarkKnight2").transform.position.x, GameObject.Find("DefenderHighlight").transform.position.x);
             Tap(GameObject.Find("BloodKnight1"));
             Assert.Equal("DarkKnight II", Text("UnitInfo/View/Details/unitName"));
-            PostWith("UnlockBuilding", "BuildingId", "BloodKnightBuilding");
+            Program.Run("post UnlockBuilding BuildingId=BloodKnightBuilding ShowPrompt=false");
             Tap(GameObject.Find("BloodKnight1"));
             Assert.Equal("BloodKnight I", Text("UnitInfo/View/Details/unitName"));
 
@@ -427,6 +431,23 @@ namespace Tests {
             Run(0.1f);
             Assert.Equal("Empower", Text("Upgrades/UpgradeHoverInfo/Name"));
             Assert.Equal("Empower makes new defenders stronger.", Text("Upgrades/UpgradeHoverInfo/Description"));
+        }
+
+        [Fact]
+        public void V15UpgradeButtonHoverShowsWhatTheUpgradeBringsAndEscapeClosesTheOptions() {
+            Vector3 slot = ScreensScene.ScreenPoint(ScreensScene.WORLD_CAMERA, GameObject.Find("MapObjects").GetComponentsInChildren<EmptySlot>(true)[1].gameObject);
+            Program.Run("tap " + slot.x + " " + slot.y);
+            Tap(GameObject.Find("SilverKnightBuildingSelector"));
+            Program.Run("tap " + slot.x + " " + slot.y);
+            Assert.Contains("BuildingOptionsOpened", posted);
+            Vector3 p = ScreensScene.ScreenPoint(ScreensScene.WORLD_CAMERA, GameObject.Find("UpgradeButton"));
+            EngineHost.SetMouse(p.x, p.y, false);
+            Run(0.1f);
+            Assert.Equal("SilverKnight II", Text("UpgradeHoverPanel/unitNameLabel"));
+            Assert.Equal("60 to 80", Text("UpgradeHoverPanel/lifeLabel"));
+            Program.Run("key Escape");
+            Assert.Equal(CombatScene.BUILDING_INPUT_LAYER, InputLayerSystem.GetInstance().TopLayer());
+            Assert.Null(GameObject.Find("UpgradeHoverPanel"));
         }
 
         [Fact]
