@@ -143,6 +143,46 @@ namespace Tests {
         }
 
         [Fact]
+        public void BuildingTesterTasksDriveTheirEntryPoints() {
+            SceneBuilder scene = new SceneBuilder();
+            TitleScene.Build(scene);
+            CombatScene.Level(scene);
+            ScreensScene.Build(scene);
+            ShopScene.Build(scene);
+            LevelScene.Build(scene);
+            ControlsScene.Build(scene);
+            scene.Load();
+            Run(1.5f);
+            Program.Run("post UnlockBuilding BuildingId=SilverKnightBuilding ShowPrompt=false");
+            Program.Run("post SetCurrentLevel LevelNumber=1");
+            Post("RequestLoadLevel");
+            Run(0.1f);
+            Post("CloseBuildStructureTutorial");
+            GameObject slot = GameObject.Find("MapObjects").GetComponentsInChildren<EmptySlot>(true)[1].gameObject;
+            System.Action tapBuilding = () => {
+                Vector3 p = ScreensScene.ScreenPoint(ControlsScene.WORLD, slot);
+                Program.Run("tap " + p.x + " " + p.y);
+            };
+
+            tapBuilding();
+            Assert.Equal(TaskStatus.Success, new BdTryCreateBuilding { buildingSelectorName = new SharedString { Value = "SilverKnightBuildingSelector" } }.OnUpdate());
+            Building building = GameObject.Find("BuildingPool").GetComponentInChildren<Building>();
+            tapBuilding();
+            Assert.Equal(TaskStatus.Success, new BdTryUpgrade().OnUpdate());
+            Assert.Equal(2, building.Level);
+            tapBuilding();
+            Assert.Equal(TaskStatus.Success, new BdStartSetRally().OnUpdate());
+            Assert.Equal(ControlsScene.RALLY_UI_LAYER, Game.Input.InputLayerSystem.GetInstance().TopLayer());
+            Assert.Equal(TaskStatus.Success, new BdProcessRallyPosition { rawRallyPosition = new SharedVector3 { Value = building.transform.position + new Vector3(3, 0, 0) } }.OnUpdate());
+            Assert.Equal("SetRallyInvalid", posted[^1]);
+            Program.Run("post DeactivateRallySetting");
+            tapBuilding();
+            Assert.Equal(TaskStatus.Success, new BdRecoverBuilding().OnUpdate());
+            Assert.Equal(TaskStatus.Success, new BdRecoverBuilding().OnUpdate());
+            Assert.Contains("BuildingRecovered", posted);
+        }
+
+        [Fact]
         public void WebBuildRedirectsFromUnlistedSitesAfterItsDelay() {
             SceneBuilder scene = new SceneBuilder();
             TitleScene.Build(scene);
