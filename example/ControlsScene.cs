@@ -160,7 +160,7 @@ namespace Example {
         /// </summary>
         static void Hud(SceneBuilder scene, GameObject hud, TimeReferenceManager time) {
             Post(ScreensScene.Button("PauseButton", hud, -1.1f, 1.7f, LEVEL_LAYER), "PauseTapped");
-            GameObject speed = ScreensScene.Button("TimeScaler", hud, -0.7f, 1.7f, LEVEL_LAYER, false);
+            GameObject speed = ScreensScene.Button("TimeScaleButton", hud, -0.7f, 1.7f, LEVEL_LAYER, false);
             SceneBuilder.Add<TimeScaler>(speed, "timeReferenceManager", time, "iconSprite", Sprite("Icon", speed, "Timescale1"),
                 "backSprite", ScreensScene.Sprite(speed, "PinkBgNormal"));
 

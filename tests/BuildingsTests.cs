@@ -386,18 +386,18 @@ namespace Tests {
 
         [Fact]
         public void B17GameSpeedTogglesBetweenOneAndTwoAndResetsOnLoad() {
-            Tap("TimeScaler");
+            Tap("TimeScaleButton");
             Assert.Equal(new[] { "PlayerTimeScale" }, posted);
             Assert.Equal(2, Time.timeScale);
-            Assert.Equal("Timescale2", GameObject.Find("TimeScaler/Icon").GetComponent<tk2dSprite>().CurrentSprite.name);
-            Tap("TimeScaler");
+            Assert.Equal("Timescale2", GameObject.Find("TimeScaleButton/Icon").GetComponent<tk2dSprite>().CurrentSprite.name);
+            Tap("TimeScaleButton");
             Assert.Equal(1, Time.timeScale);
-            Tap("TimeScaler");
+            Tap("TimeScaleButton");
             Post("RequestLoadLevel");
             Run(0.1f);
             Post("CloseBuildStructureTutorial");
             Assert.Equal(1, Time.timeScale);
-            Assert.Equal("Timescale1", GameObject.Find("TimeScaler/Icon").GetComponent<tk2dSprite>().CurrentSprite.name);
+            Assert.Equal("Timescale1", GameObject.Find("TimeScaleButton/Icon").GetComponent<tk2dSprite>().CurrentSprite.name);
         }
 
         [Fact]

@@ -124,17 +124,6 @@ namespace Tests {
             Assert.Equal(TaskStatus.Success, new BdSelectLevel { levelNumber = new SharedInt { Value = 1 } }.OnUpdate());
             Assert.True(GameObject.Find("Comics").activeInHierarchy);
 
-            GameObject hud = new GameObject("Hud");
-            hud.SetActive(false);
-            GameObject speed = ScreensScene.Button("TimeScaleButton", hud, 0, 0, TitleScene.TITLE_INPUT_LAYER, false);
-            SceneBuilder.Add<TimeScaler>(speed, "timeReferenceManager", Utils.GetRequiredComponent<TimeReferenceManager>("TimeReferenceManager"),
-                "iconSprite", SceneBuilder.Add<tk2dSprite>(speed), "backSprite", SceneBuilder.Add<tk2dSprite>(hud));
-            hud.SetActive(true);
-            Post("LevelLoaded");
-            Assert.Equal(TaskStatus.Success, new BdToggleTimeScale().OnUpdate());
-            Assert.Equal(2, Common.Time.TimeReferencePool.GetInstance().Get("WorldTime").TimeScale);
-            Assert.Equal("PlayerTimeScale", posted[^1]);
-
             Vector3 position = Vector3.zero;
             NotificationSystem.GetInstance().AddHandler(new Handler("SetWorldCameraPosition", n => position = n.GetParameter<Vector3>("Position")));
             BdSetWorldCameraPosition move = new BdSetWorldCameraPosition { suggestedPosition = new SharedVector3 { Value = new Vector3(3, 4, 0) } };
@@ -180,6 +169,9 @@ namespace Tests {
             Assert.Equal(TaskStatus.Success, new BdRecoverBuilding().OnUpdate());
             Assert.Equal(TaskStatus.Success, new BdRecoverBuilding().OnUpdate());
             Assert.Contains("BuildingRecovered", posted);
+            Assert.Equal(TaskStatus.Success, new BdToggleTimeScale().OnUpdate());
+            Assert.Equal(2, Common.Time.TimeReferencePool.GetInstance().Get("WorldTime").TimeScale);
+            Assert.Equal("PlayerTimeScale", posted[^1]);
         }
 
         [Fact]
