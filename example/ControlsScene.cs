@@ -64,12 +64,10 @@ namespace Example {
             SceneBuilder.Add<UpgradeInfoController>(scene.Root("UpgradeInfoController"), "prefabManager", Pool(scene.Root("UpgradeInfoPool"), info));
             EmptySlot[] slots = scene.Find("TileMapParser").transform.Find("MapObjects").GetComponentsInChildren<EmptySlot>(true);
             SceneBuilder.Add<EmptySlotSet>(scene.Root("EmptySlotSet"), "slots", slots);
-            // The world camera shows the map as laid out, 480 pixels to its 2 units of height (the map's camera bounds then
-            // fit the view, so a tap does not pan it), and a slot or a building takes the map's 2x2 tiles (the building's
-            // touch bounds a little less, so a rally can be set on the tile next to it).
+            // A slot or a building takes the map's 2x2 tiles (the building's touch bounds a little less, so a rally can be set
+            // on the tile next to it).
             GameObject[] buildings = (GameObject[])typeof(PrefabManager).GetField("prefabs", BindingFlags.NonPublic | BindingFlags.Instance)
                 .GetValue(scene.Find("BuildingPool").transform.Find("Buildings").GetComponent<PrefabManager>());
-            EngineHost.SetField(scene.Find("WorldCameraMount").GetComponentsInChildren<CameraOrthoSizeSetter>(true)[0], "idealAspectRatio", 1.5f);
             foreach (EmptySlot slot in slots) {
                 slot.GetComponent<BoxCollider>().size = new Vector3(0.26f, 0.26f, 1);
             }
