@@ -136,6 +136,8 @@ namespace Tests {
             Assert.Equal(2, building.Level);
             UpgradeInfo info = building.GetComponentInChildren<UpgradeInfo>();
             Assert.All(info.GetComponentsInChildren<tk2dTextMesh>(), label => Assert.StartsWith("+", label.text));
+            Run(3);
+            Assert.False(info.gameObject.activeSelf);
         }
 
         [Fact]
