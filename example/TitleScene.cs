@@ -20,6 +20,7 @@ namespace Example {
             SceneBuilder.Add<InputLayer>(SceneBuilder.Child(TITLE_INPUT_LAYER, layers));
 
             SceneBuilder.Add<GameSystem>(scene.Root("GameSystem"));
+            SceneBuilder.Add<GameSwarmItemManager>(scene.Root("GameSwarmItemManager"));
             SceneBuilder.Add<ScreenStateManager>(scene.Root("ScreenStateManager"));
 
             GameObject buildNumber = scene.Root("BuildNumber");

@@ -298,6 +298,22 @@ namespace Tests {
         }
 
         [Fact]
+        public void C11TheTk2dActionsOfADataTreeSetAndFadeASprite() {
+            GameObject go = new GameObject("Faded");
+            tk2dSprite sprite = go.AddComponent<tk2dSprite>();
+            SceneBuilder.Add<BananaTree.BananaTreeBehaviour>(go, "treeData", EngineHost.TextAsset("Fade",
+                "<BananaTree name='Fade'><ExecuteOnce><Sequence>"
+                + "<Action type='Game.SetTk2dSpriteAlpha' SpriteObject='.' Alpha='0.5'/>"
+                + "<Action type='Game.FadeTk2dSprite' SpriteObject='.' AlphaFrom='0.5' AlphaTo='0.2' FadeTime='0' TimeReferenceName='WorldTime'/>"
+                + "<Action type='Game.FadeTk2dSprite' SpriteObject='.' AlphaFrom='0.2' AlphaTo='1' FadeTime='1' TimeReferenceName='WorldTime'/>"
+                + "</Sequence></ExecuteOnce></BananaTree>"));
+            Run(0.1f);
+            Assert.InRange(sprite.color.a, 0.2f, 0.3f);
+            Run(1f);
+            Assert.Equal(1, sprite.color.a);
+        }
+
+        [Fact]
         public void C12ACrawlerOutOfViewGetsAnArrowAtTheScreenEdge() {
             Transform mount = GameObject.Find("WorldCameraMount").transform;
             Crawler crawler = Spawn("Critter");

@@ -21,15 +21,16 @@ namespace Game {
         private Color color;
 
         public override BntResult Start() {
+            sprite = SpriteObject.Value.GetComponent<tk2dSprite>();
+            Assertion.AssertNotNull(sprite);
+            color = sprite.color;
+
             // A zero fade time skips the timer and reports SUCCESS at once.
             if (Comparison.TolerantEquals(FadeTime.Value, 0.0f)) {
                 DoFinish();
                 return BntResult.SUCCESS;
             }
 
-            sprite = SpriteObject.Value.GetComponent<tk2dSprite>();
-            Assertion.AssertNotNull(sprite);
-            color = sprite.color;
             color.a = AlphaFrom.Value;
             sprite.color = color;
 
