@@ -65,8 +65,8 @@ namespace Example {
                 "crawlerReachedGoalSounds", Clips("GoalReached1", "GoalReached2"),
                 "buildingCreationSounds", ClipMap(sfx, "SilverKnightBuilding", "DarkKnightBuilding"),
                 "buildingUpgradeSounds", ClipMap(sfx, "SilverKnightBuilding", "DarkKnightBuilding"),
-                "defenderDeathSounds", ClipMap(sfx, "SilverKnight", "DarkKnight"),
-                "crawlerDeathSounds", ClipMap(sfx, "Goblin", "Orc"));
+                "defenderDeathSounds", ClipMap(sfx, "SilverKnight", "DarkKnight", "BloodKnight"),
+                "crawlerDeathSounds", ClipMap(sfx, "Critter", "Runner", "Roach"));
             foreach (FieldInfo field in typeof(SfxController).GetFields(BindingFlags.Instance | BindingFlags.NonPublic)) {
                 if (field.FieldType == typeof(AudioClip)) {
                     field.SetValue(controller, EngineHost.AudioClip(field.Name, 0.5f));

@@ -59,8 +59,8 @@ namespace Tests {
             }
             Run(1);
             Assert.Empty(pool.GetComponentsInChildren<SfxPlayer>());
-            PostWith("CrawlerDied", "UnitId", "Goblin");
-            Assert.Equal("GoblinSound", pool.GetComponentsInChildren<AudioSource>().Single().clip.name);
+            PostWith("CrawlerDied", "UnitId", "Critter");
+            Assert.Equal("CritterSound", pool.GetComponentsInChildren<AudioSource>().Single().clip.name);
             Run(1);
             Post("TurnOffSfx");
             Post("ButtonClicked");
