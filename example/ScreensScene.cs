@@ -237,7 +237,8 @@ namespace Example {
             return SceneBuilder.Add<tk2dSpriteAnimator>(go, "Library", library);
         }
 
-        static GameObject Post(GameObject button, string notification) {
+        /// <summary>The button posts the notification, and ButtonClicked, on a touch released inside.</summary>
+        public static GameObject Post(GameObject button, string notification) {
             SceneBuilder.Add<PostNotificationsOnTouchReleasedInside>(button, "notificationsToPost", new[] { notification, "ButtonClicked" });
             return button;
         }

@@ -24,7 +24,7 @@ namespace Example {
             GameObject view = SceneBuilder.Child("View", root);
             GameObject defendersOn = Tab("DefendersTab", view, -0.6f, "ShowDefenders");
             GameObject invadersOn = Tab("InvadersTab", view, 0, "ShowInvaders");
-            Post(ScreensScene.Button("CloseButton", view, 1.1f, 1.8f, INPUT_LAYER), "CloseUnitInfo");
+            ScreensScene.Post(ScreensScene.Button("CloseButton", view, 1.1f, 1.8f, INPUT_LAYER), "CloseUnitInfo");
 
             GameObject defenders = SceneBuilder.Child("DefendersContent", view);
             DefenderSelectionSet[] sets = {
@@ -79,13 +79,8 @@ namespace Example {
         }
 
         static GameObject Tab(string name, GameObject view, float x, string notification) {
-            GameObject tab = Post(ScreensScene.Button(name, view, x, 1.8f, INPUT_LAYER), notification);
+            GameObject tab = ScreensScene.Post(ScreensScene.Button(name, view, x, 1.8f, INPUT_LAYER), notification);
             return SceneBuilder.Child("On", tab);
-        }
-
-        static GameObject Post(GameObject button, string notification) {
-            SceneBuilder.Add<PostNotificationsOnTouchReleasedInside>(button, "notificationsToPost", new[] { notification, "ButtonClicked" });
-            return button;
         }
 
         static DefenderSelectionSet Set(GameObject parent, string buildingId, string unitId, float y) {
