@@ -124,22 +124,54 @@ namespace Tests {
             Assert.Equal(TaskStatus.Success, new BdSelectLevel { levelNumber = new SharedInt { Value = 1 } }.OnUpdate());
             Assert.True(GameObject.Find("Comics").activeInHierarchy);
 
-            GameObject hud = new GameObject("Hud");
-            hud.SetActive(false);
-            GameObject speed = ScreensScene.Button("TimeScaleButton", hud, 0, 0, TitleScene.TITLE_INPUT_LAYER, false);
-            SceneBuilder.Add<TimeScaler>(speed, "timeReferenceManager", Utils.GetRequiredComponent<TimeReferenceManager>("TimeReferenceManager"),
-                "iconSprite", SceneBuilder.Add<tk2dSprite>(speed), "backSprite", SceneBuilder.Add<tk2dSprite>(hud));
-            hud.SetActive(true);
-            Post("LevelLoaded");
-            Assert.Equal(TaskStatus.Success, new BdToggleTimeScale().OnUpdate());
-            Assert.Equal(2, Common.Time.TimeReferencePool.GetInstance().Get("WorldTime").TimeScale);
-            Assert.Equal("PlayerTimeScale", posted[^1]);
-
             Vector3 position = Vector3.zero;
             NotificationSystem.GetInstance().AddHandler(new Handler("SetWorldCameraPosition", n => position = n.GetParameter<Vector3>("Position")));
             BdSetWorldCameraPosition move = new BdSetWorldCameraPosition { suggestedPosition = new SharedVector3 { Value = new Vector3(3, 4, 0) } };
             Assert.Equal(TaskStatus.Success, move.OnUpdate());
             Assert.Equal(new Vector3(3, 4, 0), position);
+        }
+
+        [Fact]
+        public void BuildingTesterTasksDriveTheirEntryPoints() {
+            SceneBuilder scene = new SceneBuilder();
+            TitleScene.Build(scene);
+            CombatScene.Level(scene);
+            ScreensScene.Build(scene);
+            ShopScene.Build(scene);
+            LevelScene.Build(scene);
+            ControlsScene.Build(scene);
+            scene.Load();
+            Run(1.5f);
+            Program.Run("post UnlockBuilding BuildingId=SilverKnightBuilding ShowPrompt=false");
+            Program.Run("post SetCurrentLevel LevelNumber=1");
+            Post("RequestLoadLevel");
+            Run(0.1f);
+            Post("CloseBuildStructureTutorial");
+            GameObject slot = GameObject.Find("MapObjects").GetComponentsInChildren<EmptySlot>(true)[1].gameObject;
+            System.Action tapBuilding = () => {
+                Vector3 p = ScreensScene.ScreenPoint(ControlsScene.WORLD, slot);
+                Program.Run("tap " + p.x + " " + p.y);
+            };
+
+            tapBuilding();
+            Assert.Equal(TaskStatus.Success, new BdTryCreateBuilding { buildingSelectorName = new SharedString { Value = "SilverKnightBuildingSelector" } }.OnUpdate());
+            Building building = GameObject.Find("BuildingPool").GetComponentInChildren<Building>();
+            tapBuilding();
+            Assert.Equal(TaskStatus.Success, new BdTryUpgrade().OnUpdate());
+            Assert.Equal(2, building.Level);
+            tapBuilding();
+            Assert.Equal(TaskStatus.Success, new BdStartSetRally().OnUpdate());
+            Assert.Equal(ControlsScene.RALLY_UI_LAYER, Game.Input.InputLayerSystem.GetInstance().TopLayer());
+            Assert.Equal(TaskStatus.Success, new BdProcessRallyPosition { rawRallyPosition = new SharedVector3 { Value = building.transform.position + new Vector3(3, 0, 0) } }.OnUpdate());
+            Assert.Equal("SetRallyInvalid", posted[^1]);
+            Program.Run("post DeactivateRallySetting");
+            tapBuilding();
+            Assert.Equal(TaskStatus.Success, new BdRecoverBuilding().OnUpdate());
+            Assert.Equal(TaskStatus.Success, new BdRecoverBuilding().OnUpdate());
+            Assert.Contains("BuildingRecovered", posted);
+            Assert.Equal(TaskStatus.Success, new BdToggleTimeScale().OnUpdate());
+            Assert.Equal(2, Common.Time.TimeReferencePool.GetInstance().Get("WorldTime").TimeScale);
+            Assert.Equal("PlayerTimeScale", posted[^1]);
         }
 
         [Fact]
