@@ -9,6 +9,7 @@ using Xunit;
 using static Tests.ScreensTests;
 
 namespace Tests {
+    /// <summary>The boot scene with the screens: music and sound, scene buttons, shortcuts, tooltips, the tutorial overlay.</summary>
     public class ScreensTests : World {
         public ScreensTests() {
             SceneBuilder scene = new SceneBuilder();
@@ -19,7 +20,7 @@ namespace Tests {
 
         internal static void Tap(GameObject go) {
             Vector3 p = ScreensScene.ScreenPoint(ScreensScene.UI_CAMERA, go);
-            Program.Run("tap " + p.x + " " + p.y);
+            Program.Run(System.FormattableString.Invariant($"tap {p.x} {p.y}"));
         }
 
         internal static PlaylistController Playing() {
@@ -436,9 +437,9 @@ namespace Tests {
         [Fact]
         public void V15UpgradeButtonHoverShowsWhatTheUpgradeBringsAndEscapeClosesTheOptions() {
             Vector3 slot = ScreensScene.ScreenPoint(ScreensScene.WORLD_CAMERA, GameObject.Find("MapObjects").GetComponentsInChildren<EmptySlot>(true)[1].gameObject);
-            Program.Run("tap " + slot.x + " " + slot.y);
+            Program.Run(System.FormattableString.Invariant($"tap {slot.x} {slot.y}"));
             Tap(GameObject.Find("SilverKnightBuildingSelector"));
-            Program.Run("tap " + slot.x + " " + slot.y);
+            Program.Run(System.FormattableString.Invariant($"tap {slot.x} {slot.y}"));
             Assert.Contains("BuildingOptionsOpened", posted);
             Vector3 p = ScreensScene.ScreenPoint(ScreensScene.WORLD_CAMERA, GameObject.Find("UpgradeButton"));
             EngineHost.SetMouse(p.x, p.y, false);
