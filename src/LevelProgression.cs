@@ -111,6 +111,7 @@ public class LevelProgression : MonoBehaviour, NotificationHandler
 				}
 				break;
 			case "RequestOpenLevelSelect":
+				NotificationSystem.GetInstance().Post("FadeOutToLevelSelectStarted");
 				ReclaimObjects();
 				NotificationSystem.GetInstance().Post("OpenLevelSelect");
 				break;

@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 using Common.Notification;
 using Common.Query;
@@ -12,6 +13,9 @@ public class LevelSelectManager : MonoBehaviour, NotificationHandler
 	// when activated and loads the level at the end.
 	[SerializeField]
 	private GameObject[] levelComics;
+
+	// The music fades out over this time before the screen changes, as the comics' cover does.
+	private const float FADE_DURATION = 0.5f;
 
 	private void Awake()
 	{
@@ -31,7 +35,7 @@ public class LevelSelectManager : MonoBehaviour, NotificationHandler
 	public void HandleNotification(Notification notification)
 	{
 		if ("OpenLevelSelect".Equals(notification.GetId())) {
-			NotificationSystem.GetInstance().Post("LevelSelectOpened");
+			StartCoroutine(AfterFade(delegate { NotificationSystem.GetInstance().Post("LevelSelectOpened"); }));
 		}
 	}
 
@@ -52,9 +56,25 @@ public class LevelSelectManager : MonoBehaviour, NotificationHandler
 			return;
 		}
 
+		NotificationSystem.GetInstance().Post("FadeOutToGamePlayStarted");
+		StartCoroutine(AfterFade(delegate { LoadLevel(levelNumber); }));
+	}
+
+	private void LoadLevel(int levelNumber)
+	{
 		NotificationInstance instance = NotificationSystem.GetInstance().Start("SetCurrentLevel");
 		instance.AddParameter("LevelNumber", levelNumber);
 		NotificationSystem.GetInstance().Post(instance);
 		NotificationSystem.GetInstance().Post("RequestLoadLevel");
+	}
+
+	private IEnumerator AfterFade(System.Action then)
+	{
+		CountdownTimer timer = new CountdownTimer(FADE_DURATION, "SystemTime");
+		while (!timer.HasElapsed()) {
+			yield return null;
+			timer.Update();
+		}
+		then();
 	}
 }

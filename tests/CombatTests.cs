@@ -85,7 +85,7 @@ namespace Tests {
 
             Post("GoToNextLevelRequested");
             Assert.Equal(2, Find<LevelProgression>("LevelProcessor").CurrentLevelNumber);
-            Assert.Equal(new[] { "MoveToNextLevel", "RequestOpenLevelSelect", "ReclaimObjects", "ReclaimObjects", "OpenLevelSelect" },
+            Assert.Equal(new[] { "MoveToNextLevel", "RequestOpenLevelSelect", "FadeOutToLevelSelectStarted", "ReclaimObjects", "ReclaimObjects", "OpenLevelSelect" },
                 posted.SkipWhile(p => p != "MoveToNextLevel"));
         }
 

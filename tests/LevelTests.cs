@@ -60,7 +60,8 @@ namespace Tests {
 
             int start = posted.Count;
             Program.Run("tap 50 230");
-            Assert.Equal(new[] { "SetCurrentLevel", "RequestLoadLevel" }, posted.GetRange(start, 2));
+            Run(0.6f);
+            Assert.Equal(new[] { "FadeOutToGamePlayStarted", "SetCurrentLevel", "RequestLoadLevel" }, posted.GetRange(start, 3));
         }
 
         [Fact]
@@ -81,6 +82,7 @@ namespace Tests {
             Assert.Equal(2, QuerySystem.Query<int>("GetMaxLevel"));
             Assert.Equal("2", GameObject.Find("DatabaseBootstrap").GetComponent<DatabaseBootstrap>().Entries.GetValue("MaxLevel"));
             SelectLevel(2);
+            Run(0.6f);
             Assert.Contains("RequestLoadLevel", posted);
 
             // A game's variables may override the saved max level.

@@ -280,6 +280,11 @@ namespace Tests {
             Assert.Equal("LevelFailedPlaylistController", Playing().name);
             Run(3);
             Assert.Null(Playing());
+            Post("RequestOpenLevelSelect");
+            Run(1);
+            Assert.Equal("NonBattlePlaylistController", Playing().name);
+            Post("FadeOutToGamePlayStarted");
+            Run(0.6f);
             // The data has three levels: the fifth level's number is answered as its progression would.
             Common.Query.QuerySystem.RegisterResolver("GetCurrentLevelNumber", (request, result) => result.Set(5));
             Post("LevelLoaded");

@@ -279,7 +279,7 @@ namespace Tests {
             GameObject.Find("DatabaseBootstrap").GetComponent<DatabaseBootstrap>().Entries.SetValue(PlayerProfileProperty.MAX_LEVEL, "2");
             Run(1.5f);
             Post("RequestPlayGame");
-            Run(0.5f);
+            Run(1f);
 
             Assert.Equal(new[] { "DoPurchase", "UnlockBuilding", "OpenNewWarrior" }, posted.GetRange(posted.IndexOf("LevelSelectOpened") + 1, 3));
             Assert.True(GameObject.Find("BuildingPool").GetComponent<BuildingAvailability>().IsAvailable("FireMageBuilding"));
