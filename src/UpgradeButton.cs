@@ -36,12 +36,12 @@ public class UpgradeButton : NotificationHandlerComponent {
     Game.FrequentNotifications.RemoveHandler(this);
   }
 
+  public void TryUpgrade() { OnTap(); }
+
   /// <summary>
   /// Posting "CloseBuildingOptions" before "UpgradeBuilding" keeps this order; at max level the tap
   /// does nothing, and an unaffordable tap only posts the can't-afford notice.
   /// </summary>
-  public void TryUpgrade() { OnTap(); }
-
   private void OnTap() {
     if (buildingOptions.OpenerBuilding.IsMaxLevel()) {
       return;
