@@ -191,6 +191,39 @@ namespace Tests {
         }
 
         [Fact]
+        public void C5ADefenderAttacksAtItsUnitsRate() {
+            CreateBuilding("DarkKnightBuilding", 0);
+            Unit knight = Active<Defender>()[1].GetComponent<Unit>();
+            System.Collections.Generic.List<float> attacks = new System.Collections.Generic.List<float>();
+            FrequentNotifications.AddHandler(new Handler(n => {
+                if (n.GetId().StartsWith("DefenderMelee") && n.GetParameter<Unit>("AttackerUnit") == knight) {
+                    attacks.Add(Time.time);
+                }
+            }));
+            Spawn("Tyrant");
+            Run(16f);
+            Assert.True(attacks.Count > 5);
+            // The DarkKnight attacks 1.2 times a second.
+            Assert.InRange((attacks[attacks.Count - 1] - attacks[1]) / (attacks.Count - 2), 0.8f, 0.9f);
+        }
+
+        class Handler : NotificationHandler {
+            private readonly System.Action<Notification> handle;
+
+            public Handler(System.Action<Notification> handle) {
+                this.handle = handle;
+            }
+
+            public string GetNotificationHandlerId() {
+                return "Handler";
+            }
+
+            public void HandleNotification(Notification notification) {
+                handle(notification);
+            }
+        }
+
+        [Fact]
         public void C6FireballsSplashTheCrawlersAround() {
             CreateBuilding("FireMageBuilding", 0);
             Crawler first = Spawn("Crab");

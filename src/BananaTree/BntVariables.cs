@@ -10,7 +10,11 @@ namespace BananaTree {
     }
 
     public abstract class BntVariable<T> : BntVariable {
-        public T Value { get; set; }
+        private T value;
+        // Set when tree data reads the value from the agent each time (see BntFloat).
+        internal System.Func<T> source;
+
+        public T Value { get { return source != null ? source() : value; } set { this.value = value; } }
     }
 
     public class BntBool : BntVariable<bool> {
@@ -19,8 +23,17 @@ namespace BananaTree {
         }
     }
 
+    /// <summary>Text form: a number, or "1/Component.Method": the inverse of what that method of the agent answers when
+    /// read (e.g. an attack interval from the unit's attack rate).</summary>
     public class BntFloat : BntVariable<float> {
         internal override void Parse(string text, GameObject agent) {
+            if (text.StartsWith("1/")) {
+                string[] names = text.Substring(2).Split('.');
+                Component component = System.Array.Find(agent.GetComponents<Component>(), c => c.GetType().Name == names[0]);
+                System.Reflection.MethodInfo method = component.GetType().GetMethod(names[1]);
+                source = () => 1f / System.Convert.ToSingle(method.Invoke(component, null));
+                return;
+            }
             Value = float.Parse(text, CultureInfo.InvariantCulture);
         }
     }
