@@ -9,7 +9,8 @@ using Xunit;
 namespace Tests {
     /// <summary>The level scene with its controls, level 1 loaded and its tutorial closed; the player taps the screen.</summary>
     public class BuildingsTests : World {
-        public BuildingsTests() {
+        /// <summary>The scenes of a level with its controls, as the start builds them.</summary>
+        internal static void BuildScene() {
             SceneBuilder scene = new SceneBuilder();
             TitleScene.Build(scene);
             CombatScene.Level(scene);
@@ -18,6 +19,10 @@ namespace Tests {
             LevelScene.Build(scene);
             ControlsScene.Build(scene);
             scene.Load();
+        }
+
+        public BuildingsTests() {
+            BuildScene();
             // The title's fade-in ends first.
             Run(1.5f);
             // The knights are the player's (a purchase or saved state unlocks them): the mages stay locked.

@@ -267,14 +267,7 @@ namespace Tests {
     public class FeatureAvailabilityTests : World {
         [Fact]
         public void ReachingLevelTwoUnlocksTheFireMageOnceWithItsPrompt() {
-            SceneBuilder scene = new SceneBuilder();
-            TitleScene.Build(scene);
-            CombatScene.Level(scene);
-            ScreensScene.Build(scene);
-            ShopScene.Build(scene);
-            LevelScene.Build(scene);
-            ControlsScene.Build(scene);
-            scene.Load();
+            BuildingsTests.BuildScene();
             // A saved profile that has reached level 2.
             GameObject.Find("DatabaseBootstrap").GetComponent<DatabaseBootstrap>().Entries.SetValue(PlayerProfileProperty.MAX_LEVEL, "2");
             Run(1.5f);

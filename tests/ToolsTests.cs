@@ -133,14 +133,7 @@ namespace Tests {
 
         [Fact]
         public void BuildingTesterTasksDriveTheirEntryPoints() {
-            SceneBuilder scene = new SceneBuilder();
-            TitleScene.Build(scene);
-            CombatScene.Level(scene);
-            ScreensScene.Build(scene);
-            ShopScene.Build(scene);
-            LevelScene.Build(scene);
-            ControlsScene.Build(scene);
-            scene.Load();
+            BuildingsTests.BuildScene();
             Run(1.5f);
             Program.Run("post UnlockBuilding BuildingId=SilverKnightBuilding ShowPrompt=false");
             Program.Run("post SetCurrentLevel LevelNumber=1");
