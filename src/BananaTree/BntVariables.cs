@@ -23,15 +23,19 @@ namespace BananaTree {
         }
     }
 
-    /// <summary>Text form: a number, or "1/Component.Method": the inverse of what that method of the agent answers when
-    /// read (e.g. an attack interval from the unit's attack rate).</summary>
+    /// <summary>Text form: a number, or "Component.Method" / "1/Component.Method": what that method of the agent answers
+    /// (or its inverse) when read, e.g. the unit's speed, or an attack interval from its attack rate.</summary>
     public class BntFloat : BntVariable<float> {
         internal override void Parse(string text, GameObject agent) {
-            if (text.StartsWith("1/")) {
-                string[] names = text.Substring(2).Split('.');
+            bool inverse = text.StartsWith("1/");
+            string[] names = (inverse ? text.Substring(2) : text).Split('.');
+            if (names.Length == 2 && char.IsLetter(names[0][0])) {
                 Component component = System.Array.Find(agent.GetComponents<Component>(), c => c.GetType().Name == names[0]);
                 System.Reflection.MethodInfo method = component.GetType().GetMethod(names[1]);
-                source = () => 1f / System.Convert.ToSingle(method.Invoke(component, null));
+                source = () => {
+                    float value = System.Convert.ToSingle(method.Invoke(component, null));
+                    return inverse ? 1f / value : value;
+                };
                 return;
             }
             Value = float.Parse(text, CultureInfo.InvariantCulture);
