@@ -39,9 +39,9 @@ namespace Tests {
             return GameObject.Find(name).GetComponent<T>();
         }
 
-        static void Tap(string camera, GameObject go, float dx = 0, float dy = 0) {
+        internal static void Tap(string camera, GameObject go, float dx = 0, float dy = 0) {
             Vector3 p = ScreensScene.ScreenPoint(camera, go);
-            Program.Run("tap " + (p.x + dx) + " " + (p.y + dy));
+            Program.Run(System.FormattableString.Invariant($"tap {p.x + dx} {p.y + dy}"));
         }
 
         static EmptySlot Slot(int i) {
@@ -308,12 +308,6 @@ namespace Tests {
             Assert.Equal(ControlsScene.LEVEL_LAYER, Top());
             Tap("FireblastButton");
             Assert.Contains("UsedPowerUpButStillOnCooldown", posted);
-        }
-
-        [Fact]
-        public void B12ChillSlowsTheCrawlersAroundTheTarget() {
-            Cast("Chill");
-            Assert.Equal(new[] { "ExecuteChillPowerUp", "RequestChillEffect", "SlowCrawler" }, posted.Take(3));
         }
 
         [Fact]

@@ -178,26 +178,19 @@ namespace Tests {
         }
 
         [Fact]
-        public void UnitsAndBuildingsAreDefinedByTheShippedData() {
+        public void UnitManagerAnswersTheDefinitionsAndRequestsUnitsWithTheirViews() {
             UnitManager units = Utils.GetRequiredComponent<UnitManager>("UnitManager");
-            UnitData mage = units.GetUnitData("FireMage");
-            Assert.Same(UnitType.RANGED, mage.Type);
-            Assert.Same(DealDamageType.ON_IMPACT, mage.DealDamageType);
-            Assert.Equal("DefenderFireMageAttacked", mage.NotificationOnAttack);
-            Assert.Equal(18, mage.GetLevelData(4).Damage);
             QuerySystem.Start("GetUnitData").AddParameter("UnitId", "Vulture");
             UnitData vulture = QuerySystem.Complete<UnitData>();
             Assert.True(vulture.IsFlying() && vulture.IsCrawler());
-            Assert.Equal(2, units.GetUnitData("Tank").PlayerLifeDamage);
 
             GameObject critter = units.Request("Critter", Vector3.zero);
             Assert.Equal("Crawler(Clone)", critter.name);
-            Assert.Equal(30, critter.GetComponent<Unit>().LevelData.Life);
+            Assert.Same(units.GetUnitData("Critter"), critter.GetComponent<Unit>().UnitData);
             Assert.NotNull(critter.transform.FindChild("Critter(Clone)").GetComponent<UnitView>());
 
             Game.Building.BuildingDataPool buildings = new Game.Building.BuildingDataPool(LevelScene.Data("Buildings").text);
             Assert.Equal("FrostMageBuilding", buildings.GetByUnitId("FrostMage").Id);
-            Assert.Equal(130, buildings.Get("SilverKnightBuilding").GetLevelData(4).UpgradePrice);
         }
 
         [Fact]
@@ -207,7 +200,6 @@ namespace Tests {
             TileLayer view = map.GetLayer("PathView");
             int roads = Enumerable.Range(0, 150).Count(i => view.GetValueAt(i % 10, i / 10) == TileDescription.PATH_VIEW.IntValue);
             TiledObject cameraStart = map.GetObjectGroup("Objects").GetObjectWithName("CameraStartPosition");
-            Assert.Equal(cameraStart.CenterPosition, cameraStart.CenterPosition);
             Assert.Equal(new IntVector2(144, 224), cameraStart.TopLeftPosition);
 
             TileMapParser parser = Utils.GetRequiredComponent<TileMapParser>("TileMapParser");

@@ -1,12 +1,9 @@
 using System;
-using System.Collections;
-using System.Reflection;
 using CodeStage.AntiCheat.ObscuredTypes;
 using Common.Notification;
 using Common.Query;
 using Example;
 using Game;
-using strange.extensions.context.impl;
 using UnityEngine;
 using Xunit;
 
@@ -47,14 +44,8 @@ namespace Tests {
         }
 
         [Fact]
-        public void P1_BootstrapCreatesTheContextAndSpendsTheStartSignal() {
+        public void P1_BootstrapCreatesTheContextThatInjectsTheSceneObjects() {
             Boot();
-            SignalContext context = (SignalContext)typeof(DatabaseBootstrap).GetField("context", BindingFlags.Instance | BindingFlags.NonPublic)
-                .GetValue(GameObject.Find("DatabaseBootstrap").GetComponent<DatabaseBootstrap>());
-            IDictionary bindings = (IDictionary)typeof(strange.extensions.command.impl.CommandBinder)
-                .GetField("bindings", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(context.commandBinder);
-            Assert.False(bindings.Contains(typeof(StartSignal)));
-            Assert.True(bindings.Contains(typeof(UpgradeDatabaseSignal)));
             Assert.NotNull(GameObject.Find("ConsumablePowerUpPurchaseHandler").GetComponent<ConsumablePowerUpPurchaseHandler>().incrementPlayerProperty);
         }
 

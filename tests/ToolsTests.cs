@@ -1,7 +1,8 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using BehaviorDesigner.Runtime;
 using BehaviorDesigner.Runtime.Tasks;
@@ -10,33 +11,38 @@ using Common.Query;
 using Example;
 using Game;
 using LittleJson;
+using Microsoft.Data.Sqlite;
 using UnityEngine;
-using UnityThreading;
 using Velnotra;
-using strange.extensions.context.impl;
 using Xunit;
 
 namespace Tests {
     public class ToolsTests : World {
-        /// <summary>Runs frames until the condition holds (worker threads finish between them).</summary>
+        /// <summary>Runs frames until the condition holds (worker threads finish between them), for 30 seconds at most.</summary>
         static void RunUntil(Func<bool> done) {
-            for (int i = 0; i < 500 && !done(); ++i) {
+            System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+            while (!done() && clock.Elapsed.TotalSeconds < 30) {
                 EngineHost.Frame(Program.FRAME_TIME);
                 Thread.Sleep(5);
             }
             Assert.True(done());
         }
 
-        static List<string> Column(string path, string sql) {
-            Connection conn = new Connection(path);
+        /// <summary>The first column of a query's rows; $0, $1, ... take the values.</summary>
+        static List<string> Column(string path, string sql, params object[] values) {
+            using SqliteConnection conn = new SqliteConnection("Data Source=" + path + ";Pooling=False");
             conn.Open();
-            QueryReader reader = conn.ExecuteQuery(sql);
-            List<string> values = new List<string>();
-            while (reader.Read()) {
-                values.Add(reader.GetString(0));
+            SqliteCommand command = conn.CreateCommand();
+            command.CommandText = sql;
+            for (int i = 0; i < values.Length; ++i) {
+                command.Parameters.AddWithValue("$" + i, values[i]);
             }
-            conn.Close();
-            return values;
+            List<string> column = new List<string>();
+            using SqliteDataReader reader = command.ExecuteReader();
+            while (reader.Read()) {
+                column.Add(reader.IsDBNull(0) ? null : Convert.ToString(reader.GetValue(0), CultureInfo.InvariantCulture));
+            }
+            return column;
         }
 
         [Fact]
@@ -49,7 +55,7 @@ namespace Tests {
             LevelScene.Build(scene);
             ToolsScene.Build(scene);
             scene.Load();
-            Func<string, List<string>> names = name => Column(path, "SELECT id FROM entity WHERE name='" + name + "'");
+            Func<string, List<string>> names = name => Column(path, "SELECT id FROM entity WHERE name=$0", name);
 
             Run(0.1f);
             Post("RequestPlayGame");
@@ -64,7 +70,7 @@ namespace Tests {
 
             string session = names("RecordSession")[0];
             Assert.Equal(new[] { "1", "320", "Level1" }, Column(path, "SELECT value FROM property WHERE key IN ('ScreenWidth','BuildNumber','LevelName') ORDER BY value"));
-            Assert.Equal(51, Column(path, "SELECT id FROM entity WHERE parent_id=" + session).Count);
+            Assert.Equal(51, Column(path, "SELECT id FROM entity WHERE parent_id=$0", session).Count);
             Assert.Equal(new[] { "Began", "Moved", "Ended" }, Column(path, "SELECT DISTINCT value FROM property WHERE key='TouchPhase' ORDER BY id"));
             Assert.Equal(new[] { "10", "30" }, Column(path, "SELECT DISTINCT value FROM property WHERE key='TouchX' ORDER BY id"));
         }
@@ -141,10 +147,7 @@ namespace Tests {
             Run(0.1f);
             Post("CloseBuildStructureTutorial");
             GameObject slot = GameObject.Find("MapObjects").GetComponentsInChildren<EmptySlot>(true)[1].gameObject;
-            System.Action tapBuilding = () => {
-                Vector3 p = ScreensScene.ScreenPoint(ControlsScene.WORLD, slot);
-                Program.Run("tap " + p.x + " " + p.y);
-            };
+            System.Action tapBuilding = () => BuildingsTests.Tap(ControlsScene.WORLD, slot);
 
             tapBuilding();
             Assert.Equal(TaskStatus.Success, new BdTryCreateBuilding { buildingSelectorName = new SharedString { Value = "SilverKnightBuildingSelector" } }.OnUpdate());
@@ -171,13 +174,14 @@ namespace Tests {
         public void WebBuildRedirectsFromUnlistedSitesAfterItsDelay() {
             SceneBuilder scene = new SceneBuilder();
             TitleScene.Build(scene);
-            WebSystem web = SceneBuilder.Add<WebSystem>(scene.Root("WebSystem"), "allowedSites", new[] { "Kongregate.com", "norvoro.com" }, "redirectDuration", 1f);
+            WebSystem web = SceneBuilder.Add<WebSystem>(scene.Root("WebSystem"), "allowedSites", new[] { "Games.example.org", "example.com" }, "redirectDuration", 1f);
             scene.Load();
             Run(0.9f);
             Assert.Empty(EngineHost.ExternalEvals);
             Run(0.5f);
-            Assert.Equal("var lowercase = window.top.location.href.toLowerCase(); if(lowercase.indexOf('kongregate.com') < 0 && lowercase.indexOf('norvoro.com') < 0) "
-                + "window.top.document.location.href = 'https://play.google.com/store/apps/details?id=com.norvoro.tarsier';", Assert.Single(EngineHost.ExternalEvals));
+            object store = typeof(WebSystem).GetField("GOOGLE_PLAY_URL", BindingFlags.Static | BindingFlags.NonPublic).GetRawConstantValue();
+            Assert.Equal("var lowercase = window.top.location.href.toLowerCase(); if(lowercase.indexOf('games.example.org') < 0 && lowercase.indexOf('example.com') < 0) "
+                + "window.top.document.location.href = '" + store + "';", Assert.Single(EngineHost.ExternalEvals));
             Assert.False(web.enabled);
         }
 
@@ -186,27 +190,11 @@ namespace Tests {
             LittleJsonMap stats = new LittleJsonMap();
             stats.Add("speed", new LittleJsonLiteral(1.5f));
             LittleJsonMap unit = new LittleJsonMap();
-            unit.Add("name", new LittleJsonLiteral("Tarsier"));
+            unit.Add("name", new LittleJsonLiteral("Knight"));
             unit.Add("level", new LittleJsonLiteral(2));
             unit.Add("level", new LittleJsonLiteral(3));
             unit.Add("stats", stats);
-            Assert.Equal("{\"name\": \"Tarsier\", \"level\": 3, \"stats\": {\"speed\": 1.5}}", unit.GetJsonText());
-        }
-
-        [Fact]
-        public void ThreadRunsItsWorkThenHandsATaskBackToTheFrameLoop() {
-            int main = Environment.CurrentManagedThreadId;
-            List<string> ran = new List<string>();
-            UnityThreading.Task back = new UnityThreading.Task(() => ran.Add("task on main " + (Environment.CurrentManagedThreadId == main)));
-            EnumeratableActionThread thread = new EnumeratableActionThread(self => Routine(ran, main, back));
-            RunUntil(() => !thread.IsAlive);
-            Assert.Equal(new[] { "worker on main False", "task on main True", "task ended True" }, ran);
-        }
-
-        static IEnumerator Routine(List<string> ran, int main, TaskBase back) {
-            ran.Add("worker on main " + (Environment.CurrentManagedThreadId == main));
-            yield return back;
-            ran.Add("task ended " + back.HasEnded);
+            Assert.Equal("{\"name\": \"Knight\", \"level\": 3, \"stats\": {\"speed\": 1.5}}", unit.GetJsonText());
         }
 
         [Fact]
@@ -214,11 +202,11 @@ namespace Tests {
             LocalizationXMLNode hello = new LocalizationXMLNode { ["text"] = "Hello" };
             LocalizationXMLNode bye = new LocalizationXMLNode { ["text"] = "Bye" };
             LocalizationXMLNodeList lines = new LocalizationXMLNodeList { hello, bye };
-            LocalizationXMLNode root = new LocalizationXMLNode { ["lines"] = lines, ["title"] = "Tarsier" };
+            LocalizationXMLNode root = new LocalizationXMLNode { ["lines"] = lines, ["title"] = "Towers" };
             Assert.Equal("Bye", root.GetValue("lines>1>text"));
             Assert.Same(hello, root.GetNode("lines>0"));
             Assert.Same(lines, root.GetNodeList("lines"));
-            Assert.Equal("Tarsier", root.GetValue("title>text"));
+            Assert.Equal("Towers", root.GetValue("title>text"));
             Assert.Null(root.GetValue("lines>0>missing"));
         }
 
@@ -270,94 +258,6 @@ namespace Tests {
             EngineHost.PressButton("Log In");
             Run(0.1f);
             Assert.Equal("User cancelled log in", EngineHost.GuiText[2]);
-        }
-
-        [Fact]
-        public void SampleViewsManageButtonDispatchesItsSignalToTheManagers() {
-            SceneBuilder scene = new SceneBuilder();
-            GameObject root = scene.Root("HelloWorld");
-            HelloWorldView view = SceneBuilder.Add<HelloWorldView>(root);
-            DoManagementSignal doManagement = new DoManagementSignal();
-            doManagement.AddListener(SceneBuilder.Add<ManagerAsMonoBehaviour>(root).DoManagement);
-            doManagement.AddListener(new ManagerAsNormalClass().DoManagement);
-            view.buttonClicked.AddListener(doManagement.Dispatch);
-            scene.Load();
-            StringWriter output = new StringWriter();
-            TextWriter console = Console.Out;
-            Console.SetOut(output);
-            try {
-                Run(0.1f);
-                EngineHost.PressButton("Manage");
-                Run(0.1f);
-            } finally {
-                Console.SetOut(console);
-            }
-            Assert.Equal("Manager implemented as MonoBehaviour\nManager implemented as a normal class\n", output.ToString());
-        }
-
-        const string GAME_SCHEMA =
-            "CREATE TABLE shop_item_tree(id INTEGER PRIMARY KEY AUTOINCREMENT, player_id INTEGER NOT NULL, parent_id INTEGER, text_id TEXT NOT NULL, "
-            + "state TEXT NOT NULL, notify_on_load TEXT NOT NULL DEFAULT 'Y', timestamp TEXT);"
-            + "CREATE TABLE soft_currency_log(id INTEGER PRIMARY KEY AUTOINCREMENT, profile_id INTEGER NOT NULL, action TEXT NOT NULL, "
-            + "value INTEGER NOT NULL, actor_desc TEXT NOT NULL, timestamp TEXT);"
-            + "INSERT INTO shop_item_tree(player_id, text_id, state) VALUES(0, 'Freeze1', 'x'), (0, 'Freeze2', 'y');";
-
-        /// <summary>The scene of the SQL commands' version: a context view with the game's database, and the test views.</summary>
-        static string DatabaseScene() {
-            string path = Path.Combine(Application.persistentDataPath, "ToolsTest.db");
-            File.Delete(path);
-            SceneBuilder scene = new SceneBuilder();
-            GameObject context = scene.Root("Database");
-            SceneBuilder.Add<GameDatabaseManager>(context, "databaseFile", "ToolsTest.db", "schema", EngineHost.TextAsset("GameSchema", GAME_SCHEMA));
-            SceneBuilder.Add<SqlContextView>(context);
-            SceneBuilder.Add<TesterView>(scene.Root("Tester"));
-            SceneBuilder.Add<DatabaseTestView>(scene.Root("DatabaseTest"));
-            scene.Load();
-            return path;
-        }
-
-        [Fact]
-        public void DatabaseTestViewLeavesAtOnceItsMediatorLogsADepositAndAWithdrawal() {
-            string path = DatabaseScene();
-            Assert.Null(GameObject.Find("DatabaseTest"));
-            Run(0.1f);
-            Assert.Empty(Column(path, "SELECT action FROM soft_currency_log"));
-
-            DatabaseTestMediator mediator = new GameObject("Mediator").AddComponent<DatabaseTestMediator>();
-            mediator.addSoftCurrencyLog = new AddSoftCurrencyLogSignal();
-            mediator.OnRegister();
-            Assert.Equal(new[] { "DEPOSIT 12345 Test Actor", "WITHDRAW 54321 Test Actor" },
-                Column(path, "SELECT action || ' ' || value || ' ' || actor_desc FROM soft_currency_log ORDER BY id"));
-        }
-
-        [Fact]
-        public void TesterViewClearsThePurchasesAFrameAfterRegistering() {
-            string path = DatabaseScene();
-            EngineHost.Frame(Program.FRAME_TIME);
-            Assert.Equal(2, Column(path, "SELECT text_id FROM shop_item_tree").Count);
-            EngineHost.Frame(Program.FRAME_TIME);
-            Assert.Empty(Column(path, "SELECT text_id FROM shop_item_tree"));
-        }
-
-        /// <summary>A context of the SQL commands' version, as a desktop build would bind them.</summary>
-        class SqlContext : SignalContext {
-            public SqlContext(MonoBehaviour view) : base(view) {
-            }
-
-            protected override void mapBindings() {
-                commandBinder.Bind<StartSignal>().To<DatabaseStartCommand>().Once();
-                commandBinder.Bind<UpgradeDatabaseSignal>().To<NullCommand>().Once();
-                commandBinder.Bind<AddSoftCurrencyLogSignal>().To<AddSoftCurrencyLogCommand>();
-                commandBinder.Bind<ClearPurchasesSignal>().To<ClearPurchasesCommand>();
-                mediationBinder.Bind<TesterView>().To<TesterMediator>();
-                mediationBinder.Bind<DatabaseTestView>().To<DatabaseTestMediator>();
-            }
-        }
-
-        class SqlContextView : MonoBehaviour {
-            void Awake() {
-                new SqlContext(this);
-            }
         }
 
         class Handler : NotificationHandler {

@@ -15,6 +15,10 @@ namespace Tests {
     public abstract class World {
         protected readonly List<string> posted = new List<string>();
 
+        static World() {
+            EngineHost.DataFolder = System.IO.Directory.CreateTempSubdirectory("TowerDefenceTests").FullName;
+        }
+
         protected World() {
             EngineHost.Reset();
             SetStatic(typeof(NotificationSystem), "instance", null);

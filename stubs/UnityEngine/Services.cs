@@ -92,7 +92,7 @@ namespace UnityEngine {
         public static void Quit() { EngineHost.QuitRequested = true; }
 
         /// <summary>The folder where the game keeps its files between runs.</summary>
-        public static string persistentDataPath { get { return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "TowerDefenceData")).FullName; } }
+        public static string persistentDataPath { get { return Directory.CreateDirectory(EngineHost.DataFolder).FullName; } }
     }
 
     public static class SystemInfo {
