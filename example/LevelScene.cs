@@ -16,9 +16,9 @@ namespace Example {
             SceneBuilder.Add<LevelSelectManager>(select, "levelComics", new[] { comics, null, null });
             // The buttons show while the level select is open, until a level loads.
             GameObject buttons = SceneBuilder.Child("LevelButtons", select);
-            for (int level = 1; level <= 3; ++level) {
+            for (int level = 1; level <= 30; ++level) {
                 SceneBuilder.Add<LevelButton>(SceneBuilder.Child("Level" + level, buttons), "level", level,
-                    "area", new Rect(70 * level - 40, 200, 60, 60));
+                    "area", new Rect(20 + 50 * ((level - 1) % 6), 200 - 50 * ((level - 1) / 6), 45, 45));
             }
             SceneBuilder.Add<ToggleActivateOnNotification>(select, "target", buttons, "activateNotification", "OpenLevelSelect",
                 "deactivateNotification", "RequestLoadLevel", "activateNotifications", new List<string>(),

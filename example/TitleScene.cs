@@ -10,7 +10,7 @@ namespace Example {
         public static void Build(SceneBuilder scene) {
             SceneBuilder.Add<TimeReferenceManager>(scene.Root("TimeReferenceManager"));
             SceneBuilder.Add<GameVariablesComponent>(scene.Root("GameVariables"), "variables", Variables(
-                "BuildNumber", "1", "BgmOn", "true", "MaxPlayerLife", "10", "MaxAvailableLevel", "3",
+                "BuildNumber", "1", "BgmOn", "true", "MaxPlayerLife", "10", "MaxAvailableLevel", "30",
                 "OverrideMaxLevel", "false", "MaxLevel", "1", "ClearPurchases", "false", "FreezeCooldown", "5", "DamageAllCooldown", "5"));
             ProfileScene.Build(scene);
 

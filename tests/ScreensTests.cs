@@ -285,9 +285,8 @@ namespace Tests {
             Assert.Equal("NonBattlePlaylistController", Playing().name);
             Post("FadeOutToGamePlayStarted");
             Run(0.6f);
-            // The data has three levels: the fifth level's number is answered as its progression would.
-            Common.Query.QuerySystem.RegisterResolver("GetCurrentLevelNumber", (request, result) => result.Set(5));
-            Post("LevelLoaded");
+            Program.Run("post SetCurrentLevel LevelNumber=5");
+            Post("RequestLoadLevel");
             Assert.Equal("BossController", Playing().name);
             PostWith("LevelCompleted", "LevelName", "Level1");
             Assert.Equal("LevelCompletedPlaylistController", Playing().name);
