@@ -90,6 +90,20 @@ namespace Tests {
         }
 
         [Fact]
+        public void L4TheLastLevelsDestroyersFightTheirWayThroughThenItsCompletionIsTheFinalOne() {
+            Program.Run("post SetCurrentLevel LevelNumber=30");
+            Post("RequestLoadLevel");
+            CreateBuilding("SilverKnightBuilding", 0);
+            Post("StartWavesRequested");
+            Run(45f);
+            Assert.Contains("DestroyerAttacked", posted);
+            Assert.Equal(3, Count("CrawlerDied") + Count("CrawlerReachedGoal"));
+            Assert.Equal(1, Count("LevelCompleted"));
+            Post("GoToNextLevelRequested");
+            Assert.Equal("FinalLevelCompleted", posted.Last());
+        }
+
+        [Fact]
         public void L5LifeAtZeroFailsTheLevelAndReplayRestartsIt() {
             Post("StartWavesRequested");
             Run(40f);
