@@ -61,6 +61,19 @@ namespace Example {
                     }
                     NotificationSystem.GetInstance().Post(notification);
                     break;
+                case "drag":
+                    Drag(words);
+                    break;
+                case "wheel":
+                    EngineHost.SetAxis("Mouse ScrollWheel", Number(words[1]));
+                    EngineHost.Frame(FRAME_TIME);
+                    break;
+                case "screen":
+                    ChangeScreen(words);
+                    break;
+                case "camera":
+                    PrintCamera(words[1]);
+                    break;
                 case "quit":
                     Application.Quit();
                     break;
@@ -74,6 +87,31 @@ namespace Example {
             for (float t = 0; t < seconds - FRAME_TIME / 2 && !EngineHost.QuitRequested; t += FRAME_TIME) {
                 EngineHost.Frame(FRAME_TIME);
             }
+        }
+
+        /// <summary>A drag: pressed at the first point, moved to the second and held there a frame, then released.</summary>
+        static void Drag(string[] words) {
+            EngineHost.SetMouse(Number(words[1]), Number(words[2]), true);
+            EngineHost.Frame(FRAME_TIME);
+            EngineHost.SetMouse(Number(words[3]), Number(words[4]), true);
+            EngineHost.Frames(2, FRAME_TIME);
+            EngineHost.SetMouse(Number(words[3]), Number(words[4]), false);
+            EngineHost.Frame(FRAME_TIME);
+        }
+
+        /// <summary>"screen WIDTH HEIGHT [fullscreen]": the window's new size, fullscreen or not.</summary>
+        static void ChangeScreen(string[] words) {
+            EngineHost.SetScreen((int)Number(words[1]), (int)Number(words[2]));
+            Screen.fullScreen = words.Length > 3 && words[3] == "fullscreen";
+            EngineHost.Frame(FRAME_TIME);
+        }
+
+        static void PrintCamera(string name) {
+            Camera camera = GameObject.Find(name).GetComponent<Camera>();
+            Vector3 p = camera.transform.position;
+            Rect r = camera.rect;
+            Console.WriteLine(FormattableString.Invariant(
+                $"camera {name} at {p.x:0.###} {p.y:0.###} size {camera.orthographicSize:0.###} rect {r.x:0.###} {r.y:0.###} {r.width:0.###} {r.height:0.###}"));
         }
 
         static float Number(string text) {

@@ -74,13 +74,11 @@ namespace Tests {
             Run(0.1f);
             Assert.Equal(2, camera.orthographicSize);
             Assert.Equal(1, camera.rect.width);
-            EngineHost.SetScreen(640, 480);
-            Screen.fullScreen = true;
-            Run(0.1f);
-            Screen.fullScreen = false;
-            EngineHost.SetScreen(320, 480);
+            Program.Run("screen 640 480 fullscreen");
+            float fitted = camera.orthographicSize;
+            Program.Run("screen 320 480");
             Assert.Contains("ResolutionChanged", posted);
-            Assert.Equal(1, camera.orthographicSize);
+            Assert.Equal(1, fitted);
         }
 
         [Fact]
@@ -335,20 +333,15 @@ namespace Tests {
             Transform mount = GameObject.Find("WorldCameraMount").transform;
             Vector3 start = GameObject.Find("CameraStartPosition").transform.position;
             Assert.Equal(start.x, mount.position.x, 3);
-            EngineHost.SetMouse(160, 240, true);
-            Run(0.1f);
-            EngineHost.SetMouse(130, 240, true);
-            Run(0.5f);
-            EngineHost.SetMouse(130, 240, false);
-            Run(0.5f);
+            Program.Run("drag 160 240 130 240");
             float x = mount.position.x;
             Assert.Equal(start.x + 30 / 240f, x, 3);
             Program.Run("key A");
             Assert.True(mount.position.x < x);
-            EngineHost.SetAxis("Mouse ScrollWheel", 10);
+            Program.Run("wheel 10");
             Run(3);
             float top = mount.position.y;
-            EngineHost.SetAxis("Mouse ScrollWheel", 10);
+            Program.Run("wheel 10");
             Run(3);
             Assert.Equal(1, top, 3);
             Assert.Equal(1, mount.position.y, 3);
