@@ -74,6 +74,22 @@ namespace Example {
                 case "camera":
                     PrintCamera(words[1]);
                     break;
+                case "open":
+                    ToolsScene.Open(words[1]);
+                    break;
+                case "type":
+                    string[] typed = string.Join(" ", words, 1, words.Length - 1).Split('=', 2);
+                    EngineHost.TypeText(typed[0].TrimEnd(), typed[1]);
+                    EngineHost.Frame(FRAME_TIME);
+                    break;
+                case "toggle":
+                    EngineHost.Tick(string.Join(" ", words, 1, words.Length - 1));
+                    EngineHost.Frame(FRAME_TIME);
+                    break;
+                case "press":
+                    EngineHost.PressButton(string.Join(" ", words, 1, words.Length - 1));
+                    EngineHost.Frame(FRAME_TIME);
+                    break;
                 case "quit":
                     Application.Quit();
                     break;

@@ -225,50 +225,44 @@ namespace Tests {
         [Fact]
         public void WaveSetGeneratorRunsAGenerationAFrameAndReportsTheFittestSet() {
             UnityEngine.Random.seed = 5;
-            SceneBuilder scene = new SceneBuilder();
-            WaveSetGenerator generator = SceneBuilder.Add<WaveSetGenerator>(scene.Root("WaveSetGenerator"), "unitsXml", Resources.Load("Data/Units", typeof(TextAsset)));
-            scene.Load();
+            ToolsScene.Open("WaveSetGenerator");
             // The fields start empty: Start throws at the first one and starts nothing.
-            EngineHost.PressButton("Start");
-            Assert.Throws<FormatException>(() => EngineHost.Frame(Program.FRAME_TIME));
+            Assert.Throws<FormatException>(() => Program.Run("press Start"));
             Run(0.1f);
             Assert.Equal("", EngineHost.GuiText[^1]);
 
-            string[] typed = { "spawnDataCountRaw", "6", "targetUniqueCountRaw", "6", "startUnitCountRaw", "40", "endUnitCountRaw", "40",
-                "startTotalValueRaw", "200", "endTotalValueRaw", "200" };
-            for (int i = 0; i < typed.Length; i += 2) {
-                EngineHost.SetField(generator, typed[i], typed[i + 1]);
+            foreach (string field in new[] { "Spawn Data Count:=6", "Target Unique Count:=6", "Target Total Value:=200", "Target Total Value: -=200",
+                "Target Unit Count:=40", "Target Unit Count: -=40" }) {
+                Program.Run("type " + field);
             }
-            EngineHost.PressButton("Start");
-            EngineHost.Frames(2, Program.FRAME_TIME);
+            Program.Run("toggle Exception Set Crab");
+            Program.Run("toggle Required Set Runner");
+            Program.Run("press Start");
+            EngineHost.Frame(Program.FRAME_TIME);
             Assert.StartsWith("Generation 1\n", EngineHost.GuiText[^1]);
             Assert.DoesNotContain("Found fittest", EngineHost.GuiText[^1]);
             // A non-numeric field leaves the running search as it was.
-            EngineHost.SetField(generator, "endUnitCountRaw", "x");
-            EngineHost.PressButton("Start");
-            Assert.Throws<FormatException>(() => EngineHost.Frame(Program.FRAME_TIME));
-            Run(0.2f);
+            Program.Run("type Target Unit Count: -=x");
+            Assert.Throws<FormatException>(() => Program.Run("press Start"));
+            Run(1);
             string report = EngineHost.GuiText[^1];
-            Assert.StartsWith("Generation 3\n", report);
+            Assert.StartsWith("Generation 15\n", report);
+            Assert.Contains("Runner: ", report);
+            Assert.DoesNotContain("Crab: ", report);
             Assert.EndsWith("\nTotal Value: 200\nUnit Count: 40\nUnique Count: 6\n\nFound fittest!!!", report);
         }
 
         [Fact]
         public void FacebookPanelInitsThenOffersALoginThatEndsCancelled() {
-            SceneBuilder scene = new SceneBuilder();
-            SceneBuilder.Add<FacebookTest>(scene.Root("FacebookTest"));
-            scene.Load();
+            ToolsScene.Open("FacebookTest");
             Run(0.1f);
             Assert.Equal(new[] { "Has Init: False", "Has Logged In: False", "" }, EngineHost.GuiText);
-            EngineHost.PressButton("Log In");
-            Run(0.1f);
+            Program.Run("press Log In");
             Assert.Equal("", EngineHost.GuiText[2]);
 
-            EngineHost.PressButton("FB Init");
-            Run(0.1f);
+            Program.Run("press FB Init");
             Assert.Equal(new[] { "Has Init: True", "Has Logged In: False", "FB.Init completed: Is user logged in? False" }, EngineHost.GuiText);
-            EngineHost.PressButton("Log In");
-            Run(0.1f);
+            Program.Run("press Log In");
             Assert.Equal("User cancelled log in", EngineHost.GuiText[2]);
         }
 

@@ -1,7 +1,9 @@
 // Stand-in for the Unity engine's camera, renderers, particles, colliders and debug drawing. Nothing is drawn:
 // renderers and particle systems keep their state, the orthographic camera maps screen and world points; the
-// immediate-mode GUI keeps its shown text for the host, and a button reports the click the host made.
+// immediate-mode GUI keeps its shown text for the host, and its controls take what the host types, ticks and presses.
 using System;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine {
     public class Camera : Behaviour {
@@ -113,23 +115,38 @@ namespace UnityEngine {
         public static GUILayoutOption MaxWidth(float width) { return new GUILayoutOption(); }
         public static GUILayoutOption MaxHeight(float height) { return new GUILayoutOption(); }
         internal static string pressed;
+        internal static readonly Dictionary<string, string> typed = new Dictionary<string, string>();
+        internal static readonly HashSet<string> ticked = new HashSet<string>();
+        /// <summary>The labels shown in each open layout group, the outermost first.</summary>
+        internal static readonly List<List<string>> groups = new List<List<string>> { new List<string>() };
 
         public static bool Button(string text, params GUILayoutOption[] options) {
             if (text != pressed) return false;
             pressed = null;
             return true;
         }
-        public static void Label(string text, params GUILayoutOption[] options) { EngineHost.GuiText.Add(text); }
-        public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return value; }
-        public static string TextField(string text, params GUILayoutOption[] options) { return text; }
+        public static void Label(string text, params GUILayoutOption[] options) { EngineHost.GuiText.Add(text); groups[^1].Add(text); }
+        public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return ticked.Remove(Name(text)) != value; }
+        public static string TextField(string text, params GUILayoutOption[] options) { return typed.Remove(Name(""), out string t) ? t : text; }
         public static string TextArea(string text, params GUILayoutOption[] options) { EngineHost.GuiText.Add(text); return text; }
         public static void Space(float pixels) {}
-        public static void BeginVertical(params GUILayoutOption[] options) {}
-        public static void EndVertical() {}
-        public static void BeginHorizontal(params GUILayoutOption[] options) {}
-        public static void EndHorizontal() {}
-        public static Vector2 BeginScrollView(Vector2 scrollPosition, params GUILayoutOption[] options) { return scrollPosition; }
-        public static void EndScrollView() {}
+        public static void BeginVertical(params GUILayoutOption[] options) { groups.Add(new List<string>()); }
+        public static void EndVertical() { EndGroup(); }
+        public static void BeginHorizontal(params GUILayoutOption[] options) { groups.Add(new List<string>()); }
+        public static void EndHorizontal() { EndGroup(); }
+        public static Vector2 BeginScrollView(Vector2 scrollPosition, params GUILayoutOption[] options) { groups.Add(new List<string>()); return scrollPosition; }
+        public static void EndScrollView() { EndGroup(); }
+
+        static void EndGroup() { if (groups.Count > 1) groups.RemoveAt(groups.Count - 1); }
+
+        /// <summary>
+        /// A text field's or toggle's name for the host: the labels shown before it in the innermost open group
+        /// that has shown one, then its own text, spaces trimmed ("Target Total Value: -", "Exception Set Critter").
+        /// </summary>
+        static string Name(string text) {
+            List<string> labels = groups.FindLast(g => g.Count > 0) ?? new List<string>();
+            return string.Join(" ", string.Join(" ", labels.Append(text)).Split(' ', StringSplitOptions.RemoveEmptyEntries));
+        }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
