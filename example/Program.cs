@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using BehaviorDesigner.Runtime;
 using Common.Notification;
 using Game;
 using UnityEngine;
@@ -90,6 +91,9 @@ namespace Example {
                     EngineHost.PressButton(string.Join(" ", words, 1, words.Length - 1));
                     EngineHost.Frame(FRAME_TIME);
                     break;
+                case "task":
+                    RunTask(words);
+                    break;
                 case "quit":
                     Application.Quit();
                     break;
@@ -128,6 +132,17 @@ namespace Example {
             Rect r = camera.rect;
             Console.WriteLine(FormattableString.Invariant(
                 $"camera {name} at {p.x:0.###} {p.y:0.###} size {camera.orthographicSize:0.###} rect {r.x:0.###} {r.y:0.###} {r.width:0.###} {r.height:0.###}"));
+        }
+
+        /// <summary>"task NAME [FIELD=VALUE ...]": a tree of the named task, its fields bound to variables of these values.</summary>
+        static void RunTask(string[] words) {
+            BehaviorTree tree = new GameObject(words[1]).AddComponent<BehaviorTree>();
+            tree.task = (BehaviorDesigner.Runtime.Tasks.Task)Activator.CreateInstance(typeof(BdSelectLevel).Assembly.GetType("Game." + words[1], true));
+            for (int i = 2; i < words.Length; ++i) {
+                string[] pair = words[i].Split('=', 2);
+                tree.SetVariableValue(pair[0], Value(pair[1]));
+            }
+            EngineHost.Frame(FRAME_TIME);
         }
 
         static float Number(string text) {

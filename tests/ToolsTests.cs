@@ -121,7 +121,9 @@ namespace Tests {
             Assert.Equal("OpenSpellUpgradePanel", posted[^1]);
             Assert.Equal(TaskStatus.Success, new BdRequestPurchase { actor = new SharedGameObject { Value = GameObject.Find("Fireblast2BuyButton") } }.OnUpdate());
             Assert.Contains("RequestPurchase", posted);
-            Assert.Equal(TaskStatus.Success, new BdSelectLevel { levelNumber = new SharedInt { Value = 1 } }.OnUpdate());
+            Program.Run("task BdSelectLevel levelNumber=3");
+            Assert.DoesNotContain("FadeOutToGamePlayStarted", posted);
+            Program.Run("task BdSelectLevel levelNumber=1");
             Assert.True(GameObject.Find("Comics").activeInHierarchy);
 
             Vector3 position = Vector3.zero;
@@ -147,10 +149,10 @@ namespace Tests {
             };
 
             tapBuilding();
-            Assert.Equal(TaskStatus.Success, new BdTryCreateBuilding { buildingSelectorName = new SharedString { Value = "SilverKnightBuildingSelector" } }.OnUpdate());
+            Program.Run("task BdTryCreateBuilding buildingSelectorName=SilverKnightBuildingSelector");
             Building building = GameObject.Find("BuildingPool").GetComponentInChildren<Building>();
             tapBuilding();
-            Assert.Equal(TaskStatus.Success, new BdTryUpgrade().OnUpdate());
+            Program.Run("task BdTryUpgrade");
             Assert.Equal(2, building.Level);
             tapBuilding();
             Assert.Equal(TaskStatus.Success, new BdStartSetRally().OnUpdate());
@@ -162,7 +164,7 @@ namespace Tests {
             Assert.Equal(TaskStatus.Success, new BdRecoverBuilding().OnUpdate());
             Assert.Equal(TaskStatus.Success, new BdRecoverBuilding().OnUpdate());
             Assert.Contains("BuildingRecovered", posted);
-            Assert.Equal(TaskStatus.Success, new BdToggleTimeScale().OnUpdate());
+            Program.Run("task BdToggleTimeScale");
             Assert.Equal(2, Common.Time.TimeReferencePool.GetInstance().Get("WorldTime").TimeScale);
             Assert.Equal("PlayerTimeScale", posted[^1]);
         }

@@ -1,6 +1,10 @@
 // Stand-in for the Behavior Designer runtime: the task base classes, statuses, shared variables and attributes that
-// the game's tasks are written against. No tree asset runs here; a host hands a task its owner and variables.
+// the game's tasks are written against. No tree asset runs here; a tree of one task (BehaviorTree) hands the task its
+// owner and variables and runs it.
 using System;
+using System.Collections.Generic;
+using System.Reflection;
+using BehaviorDesigner.Runtime.Tasks;
 using UnityEngine;
 
 namespace BehaviorDesigner.Runtime.Tasks {
@@ -52,4 +56,40 @@ namespace BehaviorDesigner.Runtime {
     public class SharedGameObject : SharedVariable<GameObject> { }
 
     public class SharedTransform : SharedVariable<Transform> { }
+
+    /// <summary>
+    /// A tree of one task, owned by this object: each shared variable field of the task is bound to the tree's variable
+    /// of its name (a default one where the tree has none); the task is awoken and started, then updated each frame
+    /// until it succeeds or fails, and how it ended is printed as "task NAME STATUS".
+    /// </summary>
+    public class BehaviorTree : MonoBehaviour {
+        public Task task;
+        private readonly Dictionary<string, object> variables = new Dictionary<string, object>();
+
+        public void SetVariableValue(string name, object value) { variables[name] = value; }
+
+        void Start() {
+            foreach (FieldInfo field in task.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)) {
+                if (field.FieldType.BaseType?.IsGenericType != true || field.FieldType.BaseType.GetGenericTypeDefinition() != typeof(SharedVariable<>)) continue;
+                object shared = Activator.CreateInstance(field.FieldType);
+                if (variables.TryGetValue(field.Name, out object value)) {
+                    PropertyInfo property = field.FieldType.GetProperty("Value");
+                    property.SetValue(shared, Convert.ChangeType(value, property.PropertyType, System.Globalization.CultureInfo.InvariantCulture));
+                    field.FieldType.GetProperty("IsShared").SetValue(shared, true);
+                }
+                field.SetValue(task, shared);
+            }
+            task.gameObject = gameObject;
+            task.OnAwake();
+            task.OnStart();
+        }
+
+        void Update() {
+            TaskStatus status = task.OnUpdate();
+            if (status != TaskStatus.Running) {
+                Debug.Log("task " + task.GetType().Name + " " + status);
+                Destroy(gameObject);
+            }
+        }
+    }
 }
