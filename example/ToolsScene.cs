@@ -3,8 +3,8 @@ using UnityEngine;
 
 namespace Example {
     /// <summary>
-    /// The boot scene's tools: the input recorder with its own database; and the tool scenes the start can open
-    /// (Open): the wave set generator with the units data, the Facebook test panel.
+    /// The boot scene's tools: the input recorder with its own database, and the web build's redirect; and the tool
+    /// scenes the start can open (Open): the wave set generator with the units data, the Facebook test panel.
     /// </summary>
     public static class ToolsScene {
         public const string INPUT_RECORD_DATABASE = "InputRecord.db";
@@ -14,6 +14,8 @@ namespace Example {
             GameDatabaseManager database = SceneBuilder.Add<GameDatabaseManager>(recorder, "databaseFile", INPUT_RECORD_DATABASE,
                 "schema", Resources.Load("Data/InputRecordSchema", typeof(TextAsset)));
             SceneBuilder.Add<InputRecorder>(recorder, "dbManager", database);
+            SceneBuilder.Add<WebSystem>(scene.Root("WebSystem"), "allowedSites", new[] { "Kongregate.com", "norvoro.com" },
+                "redirectDuration", 1f);
         }
 
         /// <summary>Loads the named tool scene beside the running ones: "WaveSetGenerator" or "FacebookTest".</summary>

@@ -173,14 +173,14 @@ namespace Tests {
         public void WebBuildRedirectsFromUnlistedSitesAfterItsDelay() {
             SceneBuilder scene = new SceneBuilder();
             TitleScene.Build(scene);
-            WebSystem web = SceneBuilder.Add<WebSystem>(scene.Root("WebSystem"), "allowedSites", new[] { "Kongregate.com", "norvoro.com" }, "redirectDuration", 1f);
+            ToolsScene.Build(scene);
             scene.Load();
             Run(0.9f);
             Assert.Empty(EngineHost.ExternalEvals);
             Run(0.5f);
             Assert.Equal("var lowercase = window.top.location.href.toLowerCase(); if(lowercase.indexOf('kongregate.com') < 0 && lowercase.indexOf('norvoro.com') < 0) "
                 + "window.top.document.location.href = 'https://play.google.com/store/apps/details?id=com.norvoro.tarsier';", Assert.Single(EngineHost.ExternalEvals));
-            Assert.False(web.enabled);
+            Assert.False(GameObject.Find("WebSystem").GetComponent<WebSystem>().enabled);
         }
 
         [Fact]

@@ -85,8 +85,11 @@ namespace UnityEngine {
 
         public static bool isWebPlayer { get { return platform == RuntimePlatform.WebGLPlayer; } }
 
-        /// <summary>Would run the script in the hosting web page; there is none, so the host keeps it (EngineHost.ExternalEvals).</summary>
-        public static void ExternalEval(string script) { EngineHost.ExternalEvals.Add(script); }
+        /// <summary>Would run the script in the hosting web page; there is none, so the host keeps it (EngineHost.ExternalEvals) and prints it.</summary>
+        public static void ExternalEval(string script) {
+            EngineHost.ExternalEvals.Add(script);
+            Debug.Log("eval " + script);
+        }
 
         /// <summary>Ends the host's frame loop.</summary>
         public static void Quit() { EngineHost.QuitRequested = true; }
