@@ -127,7 +127,9 @@ namespace Tests {
             Assert.Equal("OpenSpellUpgradePanel", posted[^1]);
             Assert.Equal(TaskStatus.Success, new BdRequestPurchase { actor = new SharedGameObject { Value = GameObject.Find("Fireblast2BuyButton") } }.OnUpdate());
             Assert.Contains("RequestPurchase", posted);
-            Assert.Equal(TaskStatus.Success, new BdSelectLevel { levelNumber = new SharedInt { Value = 1 } }.OnUpdate());
+            Program.Run("task BdSelectLevel levelNumber=3");
+            Assert.DoesNotContain("FadeOutToGamePlayStarted", posted);
+            Program.Run("task BdSelectLevel levelNumber=1");
             Assert.True(GameObject.Find("Comics").activeInHierarchy);
 
             Vector3 position = Vector3.zero;
@@ -150,10 +152,10 @@ namespace Tests {
             System.Action tapBuilding = () => BuildingsTests.Tap(ControlsScene.WORLD, slot);
 
             tapBuilding();
-            Assert.Equal(TaskStatus.Success, new BdTryCreateBuilding { buildingSelectorName = new SharedString { Value = "SilverKnightBuildingSelector" } }.OnUpdate());
+            Program.Run("task BdTryCreateBuilding buildingSelectorName=SilverKnightBuildingSelector");
             Building building = GameObject.Find("BuildingPool").GetComponentInChildren<Building>();
             tapBuilding();
-            Assert.Equal(TaskStatus.Success, new BdTryUpgrade().OnUpdate());
+            Program.Run("task BdTryUpgrade");
             Assert.Equal(2, building.Level);
             tapBuilding();
             Assert.Equal(TaskStatus.Success, new BdStartSetRally().OnUpdate());
@@ -165,7 +167,7 @@ namespace Tests {
             Assert.Equal(TaskStatus.Success, new BdRecoverBuilding().OnUpdate());
             Assert.Equal(TaskStatus.Success, new BdRecoverBuilding().OnUpdate());
             Assert.Contains("BuildingRecovered", posted);
-            Assert.Equal(TaskStatus.Success, new BdToggleTimeScale().OnUpdate());
+            Program.Run("task BdToggleTimeScale");
             Assert.Equal(2, Common.Time.TimeReferencePool.GetInstance().Get("WorldTime").TimeScale);
             Assert.Equal("PlayerTimeScale", posted[^1]);
         }
@@ -174,7 +176,7 @@ namespace Tests {
         public void WebBuildRedirectsFromUnlistedSitesAfterItsDelay() {
             SceneBuilder scene = new SceneBuilder();
             TitleScene.Build(scene);
-            WebSystem web = SceneBuilder.Add<WebSystem>(scene.Root("WebSystem"), "allowedSites", new[] { "Games.example.org", "example.com" }, "redirectDuration", 1f);
+            ToolsScene.Build(scene);
             scene.Load();
             Run(0.9f);
             Assert.Empty(EngineHost.ExternalEvals);
@@ -182,7 +184,7 @@ namespace Tests {
             object store = typeof(WebSystem).GetField("GOOGLE_PLAY_URL", BindingFlags.Static | BindingFlags.NonPublic).GetRawConstantValue();
             Assert.Equal("var lowercase = window.top.location.href.toLowerCase(); if(lowercase.indexOf('games.example.org') < 0 && lowercase.indexOf('example.com') < 0) "
                 + "window.top.document.location.href = '" + store + "';", Assert.Single(EngineHost.ExternalEvals));
-            Assert.False(web.enabled);
+            Assert.False(GameObject.Find("WebSystem").GetComponent<WebSystem>().enabled);
         }
 
         [Fact]
@@ -213,50 +215,44 @@ namespace Tests {
         [Fact]
         public void WaveSetGeneratorRunsAGenerationAFrameAndReportsTheFittestSet() {
             UnityEngine.Random.seed = 5;
-            SceneBuilder scene = new SceneBuilder();
-            WaveSetGenerator generator = SceneBuilder.Add<WaveSetGenerator>(scene.Root("WaveSetGenerator"), "unitsXml", Resources.Load("Data/Units", typeof(TextAsset)));
-            scene.Load();
+            ToolsScene.Open("WaveSetGenerator");
             // The fields start empty: Start throws at the first one and starts nothing.
-            EngineHost.PressButton("Start");
-            Assert.Throws<FormatException>(() => EngineHost.Frame(Program.FRAME_TIME));
+            Assert.Throws<FormatException>(() => Program.Run("press Start"));
             Run(0.1f);
             Assert.Equal("", EngineHost.GuiText[^1]);
 
-            string[] typed = { "spawnDataCountRaw", "6", "targetUniqueCountRaw", "6", "startUnitCountRaw", "40", "endUnitCountRaw", "40",
-                "startTotalValueRaw", "200", "endTotalValueRaw", "200" };
-            for (int i = 0; i < typed.Length; i += 2) {
-                EngineHost.SetField(generator, typed[i], typed[i + 1]);
+            foreach (string field in new[] { "Spawn Data Count:=6", "Target Unique Count:=6", "Target Total Value:=200", "Target Total Value: -=200",
+                "Target Unit Count:=40", "Target Unit Count: -=40" }) {
+                Program.Run("type " + field);
             }
-            EngineHost.PressButton("Start");
-            EngineHost.Frames(2, Program.FRAME_TIME);
+            Program.Run("toggle Exception Set Crab");
+            Program.Run("toggle Required Set Runner");
+            Program.Run("press Start");
+            EngineHost.Frame(Program.FRAME_TIME);
             Assert.StartsWith("Generation 1\n", EngineHost.GuiText[^1]);
             Assert.DoesNotContain("Found fittest", EngineHost.GuiText[^1]);
             // A non-numeric field leaves the running search as it was.
-            EngineHost.SetField(generator, "endUnitCountRaw", "x");
-            EngineHost.PressButton("Start");
-            Assert.Throws<FormatException>(() => EngineHost.Frame(Program.FRAME_TIME));
-            Run(0.2f);
+            Program.Run("type Target Unit Count: -=x");
+            Assert.Throws<FormatException>(() => Program.Run("press Start"));
+            Run(1);
             string report = EngineHost.GuiText[^1];
-            Assert.StartsWith("Generation 3\n", report);
+            Assert.StartsWith("Generation 15\n", report);
+            Assert.Contains("Runner: ", report);
+            Assert.DoesNotContain("Crab: ", report);
             Assert.EndsWith("\nTotal Value: 200\nUnit Count: 40\nUnique Count: 6\n\nFound fittest!!!", report);
         }
 
         [Fact]
         public void FacebookPanelInitsThenOffersALoginThatEndsCancelled() {
-            SceneBuilder scene = new SceneBuilder();
-            SceneBuilder.Add<FacebookTest>(scene.Root("FacebookTest"));
-            scene.Load();
+            ToolsScene.Open("FacebookTest");
             Run(0.1f);
             Assert.Equal(new[] { "Has Init: False", "Has Logged In: False", "" }, EngineHost.GuiText);
-            EngineHost.PressButton("Log In");
-            Run(0.1f);
+            Program.Run("press Log In");
             Assert.Equal("", EngineHost.GuiText[2]);
 
-            EngineHost.PressButton("FB Init");
-            Run(0.1f);
+            Program.Run("press FB Init");
             Assert.Equal(new[] { "Has Init: True", "Has Logged In: False", "FB.Init completed: Is user logged in? False" }, EngineHost.GuiText);
-            EngineHost.PressButton("Log In");
-            Run(0.1f);
+            Program.Run("press Log In");
             Assert.Equal("User cancelled log in", EngineHost.GuiText[2]);
         }
 
