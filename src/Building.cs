@@ -57,7 +57,7 @@ public class Building : BaseBehaviour
         Assertion.AssertNotNull(this.pathManager);
         this.emptySlot = emptySlot;
         Assertion.AssertNotNull(this.emptySlot);
-        // The slot is hidden while the building stands and shown again by Recover.
+        // The slot is hidden while the building stands and shown again by Recover or Kill.
         this.emptySlot.Deactivate();
         rallyPoint.Set(true, IntVector2.ZERO);
 
@@ -244,6 +244,7 @@ public class Building : BaseBehaviour
         }
         this.view = null;
         this.upgradeInfo = null;
+        emptySlot.Activate();
         swarmItem.Kill();
     }
 

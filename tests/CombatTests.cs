@@ -138,6 +138,7 @@ namespace Tests {
             Assert.Empty(Active<BuildingView>());
             Assert.Empty(Active<UnitView>());
             Assert.Empty(Active<Effect>());
+            Assert.All(GameObject.Find("MapObjects").GetComponentsInChildren<EmptySlot>(true), slot => Assert.True(slot.Activated));
         }
 
         [Fact]
