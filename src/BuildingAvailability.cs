@@ -4,7 +4,7 @@ using Game;
 using UnityEngine;
 
 /// <summary>
-/// Every building id in the config starts unavailable. Only MarkAsAvailable turns an id on.
+/// Every building id in the config but the two unlocked by default starts unavailable. Only MarkAsAvailable turns an id on.
 /// </summary>
 public class BuildingAvailability : MonoBehaviour
 {
@@ -18,6 +18,9 @@ public class BuildingAvailability : MonoBehaviour
     {
         this.availabilityMap = new Dictionary<string, bool>();
         Parse();
+        // These buildings are unlocked by default.
+        MarkAsAvailable("SilverKnightBuilding");
+        MarkAsAvailable("DarkKnightBuilding");
     }
 
     private void MarkAllAsAvailable()

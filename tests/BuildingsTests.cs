@@ -25,9 +25,6 @@ namespace Tests {
             BuildScene();
             // The title's fade-in ends first.
             Run(1.5f);
-            // The knights are the player's (a purchase or saved state unlocks them): the mages stay locked.
-            Program.Run("post UnlockBuilding BuildingId=SilverKnightBuilding ShowPrompt=false");
-            Program.Run("post UnlockBuilding BuildingId=DarkKnightBuilding ShowPrompt=false");
             Program.Run("post SetCurrentLevel LevelNumber=1");
             Post("RequestLoadLevel");
             Run(0.1f);
