@@ -24,7 +24,7 @@ namespace Example {
             Dictionary<string, InputLayer> layer = new Dictionary<string, InputLayer>();
             foreach (string name in new[] { BuildingSelection.LAYER_NAME, OPTIONS_LAYER, RALLY_LAYER, TARGET_LAYER, GameMenu.LAYER_NAME,
                     RALLY_UI_LAYER, TARGET_COVER_LAYER }) {
-                // The rally and target covers above take no touch of their own: the picker under them gets the rest.
+                // The rally and target covers above take only the touches on their buttons: the picker under them gets the rest.
                 layer[name] = SceneBuilder.Add<InputLayer>(SceneBuilder.Child(name, layers), "modal", name != RALLY_UI_LAYER && name != TARGET_COVER_LAYER);
             }
             SceneBuilder.Add<ToggleInputLayerOnNotification>(layers, "inputLayerName", LEVEL_LAYER,
@@ -44,7 +44,10 @@ namespace Example {
             RallySetListener(scene, rally, Options(scene.Root("BuildingOptions")));
             Hud(scene, scene.Root("Hud"), time);
             // The cancel buttons are made before the pickers under them, so a tap on one is taken before the picker's turn.
-            Post(ScreensScene.Button("CancelTarget", scene.Root("TargetCover"), 1.1f, -1.7f, TARGET_COVER_LAYER), "CancelTargetSelection");
+            GameObject cancel = ScreensScene.Button("CancelTarget", scene.Root("TargetCover"), 1.1f, -1.7f, TARGET_COVER_LAYER);
+            Post(cancel, "CancelTargetSelection");
+            EngineHost.SetField(layer[TARGET_COVER_LAYER], "touchBounds", new Collider[] { cancel.GetComponent<BoxCollider>() });
+            EngineHost.SetField(layer[TARGET_COVER_LAYER], "referenceCamera", scene.Find(UI).GetComponent<Camera>());
             GameObject selector = Processor(scene.Root("TargetSelector"), TARGET_LAYER, WORLD);
             SceneBuilder.Add<TargetSelector>(selector, "inputLayer", layer[TARGET_LAYER], "coverInputLayer", layer[TARGET_COVER_LAYER],
                 "targetRecipientIcon", Sprite("TargetIcon", selector, "Target"), "timeReferenceManager", time);

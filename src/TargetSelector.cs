@@ -158,6 +158,8 @@ public class TargetSelector : MonoBehaviour, NotificationHandler
         targetRecipientIcon.SetSprite(iconId);
 
         Show();
+        // A target waits for a new press, so the release that opened the picker selects nothing.
+        touchStarted = false;
 
         notificationOnTargetSelect = notification.GetParameter<string>("NotificationOnTargetSelect");
 

@@ -305,6 +305,10 @@ namespace Tests {
             Assert.Equal(ControlsScene.LEVEL_LAYER, Top());
             Tap("FireblastButton");
             Assert.Contains("UsedPowerUpButStillOnCooldown", posted);
+            // Cast again, it waits for its own target.
+            Run(3.1f);
+            Tap("FireblastButton");
+            Assert.Equal(ControlsScene.TARGET_COVER_LAYER, Top());
         }
 
         [Fact]
@@ -336,6 +340,8 @@ namespace Tests {
             Post("StartWavesRequested");
             Run(3.1f);
             Tap("FireblastButton");
+            Assert.True(InputLayerSystem.GetInstance().RespondsToTouchPosition(ScreensScene.ScreenPoint(ControlsScene.UI, GameObject.Find("CancelTarget")),
+                Find<InputLayer>(ControlsScene.TARGET_LAYER)));
             posted.Clear();
             Tap("CancelTarget");
             Assert.Equal(new[] { "CancelTargetSelection", "TargettingCancelled" }, posted);

@@ -1,3 +1,4 @@
+using Common;
 using UnityEngine;
 
 /// <summary>A named input layer; it is active while it is in the InputLayerStack.</summary>
@@ -7,9 +8,16 @@ public class InputLayer : MonoBehaviour {
     [SerializeField]
     private bool modal;
 
+    // Another layer takes the touches inside its bounds, as its reference camera sees them.
+    [SerializeField]
+    private Collider[] touchBounds = new Collider[0];
+
+    [SerializeField]
+    private Camera referenceCamera;
+
     public bool IsActive { get; internal set; }
 
     public bool RespondsToTouchPosition(Vector3 screenPosition) {
-        return modal;
+        return modal || System.Array.Exists(touchBounds, bounds => bounds.bounds.Contains2D(referenceCamera.ScreenToWorldPoint(screenPosition)));
     }
 }
