@@ -121,9 +121,10 @@ public class LevelProgression : MonoBehaviour, NotificationHandler
 	private IEnumerator LoadLevel()
 	{
 		levelData.ParseLevel(GetCurrentLevel());
-		levelData.PostOnLoadNotifications();
 		NotificationSystem.GetInstance().Post(FrequentNotifications.LEVEL_LOADED);
 		FrequentNotifications.Post(FrequentNotifications.LEVEL_LOADED);
+		// After LevelLoaded, which brings back what a previous level's OnLoad turned off.
+		levelData.PostOnLoadNotifications();
 
 		// The level starts once every LevelLoaded handler has had its frame.
 		yield return null;

@@ -284,8 +284,16 @@ namespace Tests {
             Assert.Equal("0", Find<tk2dTextMesh>("DamageAllPowerUp").text);
         }
 
+        /// <summary>Level 3 loads: levels 1 and 2 disable the spells.</summary>
+        static void LoadSpellLevel() {
+            Program.Run("post SetCurrentLevel LevelNumber=3");
+            Post("RequestLoadLevel");
+            Run(0.1f);
+        }
+
         /// <summary>Waves start, a crawler walks in and the spells' cooldowns run out; the spell is tapped and aimed at the crawler.</summary>
         Crawler Cast(string spell) {
+            LoadSpellLevel();
             Post("StartWavesRequested");
             Run(3.1f);
             Crawler crawler = GameObject.Find("UnitManager").GetComponentsInChildren<Crawler>().First();
@@ -319,6 +327,7 @@ namespace Tests {
 
         [Fact]
         public void B13HealShowsTheDefendersLivesAndHealsThoseAroundTheTarget() {
+            LoadSpellLevel();
             Building building = Build(1);
             Life life = Defenders()[0].GetComponent<Life>();
             life.TakeDamage(30);
@@ -337,6 +346,7 @@ namespace Tests {
 
         [Fact]
         public void B14CancellingATargetedSpellLeavesItReadyWithoutCooldown() {
+            LoadSpellLevel();
             Post("StartWavesRequested");
             Run(3.1f);
             Tap("FireblastButton");
@@ -352,6 +362,7 @@ namespace Tests {
 
         [Fact]
         public void B15TheSpaceKeyFiresFireblastAsItsButtonWould() {
+            LoadSpellLevel();
             Post("StartWavesRequested");
             Run(3.1f);
             posted.Clear();

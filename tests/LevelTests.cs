@@ -118,7 +118,7 @@ namespace Tests {
         public void LoadingALevelReadsItsDataAnnouncesItOnBothChannelsThenStartsIt() {
             int start = posted.Count;
             LoadLevel(1);
-            Assert.Equal(new[] { "SetCurrentLevel", "RequestLoadLevel", "DisableUnlimitedPowerUps", "LevelLoaded", "LevelLoaded" },
+            Assert.Equal(new[] { "SetCurrentLevel", "RequestLoadLevel", "LevelLoaded", "LevelLoaded", "DisableUnlimitedPowerUps" },
                 posted.GetRange(start, 5));
             Assert.DoesNotContain("LevelStarted", posted);
             Run(0.1f);
