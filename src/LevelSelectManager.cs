@@ -17,6 +17,9 @@ public class LevelSelectManager : MonoBehaviour, NotificationHandler
 	// The music fades out over this time before the screen changes, as the comics' cover does.
 	private const float FADE_DURATION = 0.5f;
 
+	// True while a chosen level's screen fades out; no other level is taken meanwhile.
+	private bool fadingOut;
+
 	private void Awake()
 	{
 		NotificationSystem.GetInstance().AddHandler(this);
@@ -45,7 +48,7 @@ public class LevelSelectManager : MonoBehaviour, NotificationHandler
 	/// </summary>
 	public void SelectLevel(int levelNumber)
 	{
-		if (levelNumber > QuerySystem.Query<int>("GetMaxLevel")) {
+		if (fadingOut || levelNumber > QuerySystem.Query<int>("GetMaxLevel")) {
 			return;
 		}
 
@@ -56,8 +59,9 @@ public class LevelSelectManager : MonoBehaviour, NotificationHandler
 			return;
 		}
 
+		fadingOut = true;
 		NotificationSystem.GetInstance().Post("FadeOutToGamePlayStarted");
-		StartCoroutine(AfterFade(delegate { LoadLevel(levelNumber); }));
+		StartCoroutine(AfterFade(delegate { fadingOut = false; LoadLevel(levelNumber); }));
 	}
 
 	private void LoadLevel(int levelNumber)

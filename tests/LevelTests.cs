@@ -60,6 +60,8 @@ namespace Tests {
 
             int start = posted.Count;
             Program.Run("tap 50 230");
+            // A second quick tap is not taken while the screen fades out.
+            Program.Run("tap 50 230");
             Run(0.6f);
             Assert.Equal(new[] { "FadeOutToGamePlayStarted", "SetCurrentLevel", "RequestLoadLevel" }, posted.GetRange(start, 3));
         }
