@@ -319,6 +319,7 @@ namespace Tests {
         [Fact]
         public void V10CameraShakesOnConfiguredNotificationsWhenTheirPositionIsOnScreen() {
             Transform camera = GameObject.Find(ScreensScene.WORLD_CAMERA).transform;
+            Vector3 mount = camera.parent.position;
             PostWith("RequestShockEffect", "Position", new Vector3(50, 0, 0), true);
             Run(0.1f);
             Assert.Equal(Vector3.zero, camera.localPosition);
@@ -328,6 +329,8 @@ namespace Tests {
             Assert.InRange(camera.localPosition.x, -0.1f, 0.1f);
             Run(0.3f);
             Assert.Equal(Vector3.zero, camera.localPosition);
+            // The shake leaves the camera's mount where it was.
+            Assert.Equal(mount, camera.parent.position);
         }
 
         [Fact]

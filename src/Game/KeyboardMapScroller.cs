@@ -36,6 +36,11 @@ namespace Game
             Vector3 position = cameraPanning.SelfTransform.position;
             position.x += ComputeXDisplacement();
             position.y += ComputeYDisplacement();
+            // Without a key the camera is left where it is (a shake moves it meanwhile).
+            if (position == cameraPanning.SelfTransform.position)
+            {
+                return;
+            }
             cameraPanning.UpdatePosition(position);
         }
 
