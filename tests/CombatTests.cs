@@ -254,17 +254,15 @@ namespace Tests {
         [Fact]
         public void C8ADeadDefenderRespawnsAtItsRallyPointAndHealsWhenIdle() {
             Building building = CreateBuilding("SilverKnightBuilding", 0);
-            building.Upgrade();
-            building.Upgrade();
             Defender defender = Active<Defender>()[0];
             Vector3 rally = defender.transform.position;
             Life life = defender.GetComponent<Life>();
             life.TakeDamage(50);
             Run(3f);
-            Assert.True(life.HitPoints > 50);
+            Assert.True(life.HitPoints > life.MaxHp - 50);
 
             Spawn("Tyrant");
-            Run(7f);
+            Run(9f);
             Assert.Equal(1, Count("DefenderDied"));
             Assert.True(life.IsDead);
             Assert.Single(building.GetComponentsInChildren<RatioBar>());

@@ -404,7 +404,7 @@ namespace Tests {
             Vector3 p = ScreensScene.ScreenPoint(ScreensScene.UI_CAMERA, GameObject.Find("DefendersContent/SilverKnight"));
             EngineHost.SetMouse(p.x, p.y, false);
             Run(0.2f);
-            Assert.Equal("75", Text("SilverKnightStats/lifeLabel"));
+            Assert.Equal("187", Text("SilverKnightStats/lifeLabel"));
             Assert.Equal(Color.green, GameObject.Find("SilverKnightStats/lifeLabel").GetComponent<tk2dTextMesh>().color);
             Assert.Equal("6", Text("SilverKnightStats/damageLabel"));
             Assert.Equal("3", Text("SilverKnightStats/buildingRangeLabel"));
@@ -423,7 +423,7 @@ namespace Tests {
             Assert.Equal(UnitInfoScene.POPUP_INPUT_LAYER, InputLayerSystem.GetInstance().TopLayer());
             Assert.Equal("New Warrior Unlocked!", Text("UnitDetailsPopup/View/Title"));
             Assert.Equal("FireMage I", Text("UnitDetailsPopup/View/Details/unitName"));
-            Assert.Equal("40", Text("UnitDetailsPopup/View/Details/lifeLabel"));
+            Assert.Equal("100", Text("UnitDetailsPopup/View/Details/lifeLabel"));
             Tap(GameObject.Find("UnitDetailsPopup/View/Panel"));
             Assert.DoesNotContain("CloseNewWarrior", posted);
             Program.Run("tap 5 5");
@@ -453,7 +453,7 @@ namespace Tests {
             EngineHost.SetMouse(p.x, p.y, false);
             Run(0.1f);
             Assert.Equal("SilverKnight II", Text("UpgradeHoverPanel/unitNameLabel"));
-            Assert.Equal("60 to 80", Text("UpgradeHoverPanel/lifeLabel"));
+            Assert.Equal("150 to 200", Text("UpgradeHoverPanel/lifeLabel"));
             Program.Run("key Escape");
             Assert.Equal(CombatScene.BUILDING_INPUT_LAYER, InputLayerSystem.GetInstance().TopLayer());
             Assert.Null(GameObject.Find("UpgradeHoverPanel"));

@@ -255,12 +255,12 @@ namespace Tests {
             buildings.CreateBuilding("SilverKnightBuilding", slots[1]);
 
             Life[] lives = GameObject.Find("UnitManager").GetComponentsInChildren<Defender>().Select(d => d.GetComponent<Life>()).ToArray();
-            Assert.Equal(new[] { 60, 60, 75, 75 }, lives.Select(life => life.MaxHp));
+            Assert.Equal(new[] { 150, 150, 187, 187 }, lives.Select(life => life.MaxHp));
 
             Post("OpenUnitInfo");
             Vector3 knight = ScreensScene.ScreenPoint(ScreensScene.UI_CAMERA, GameObject.Find("SilverKnight1"));
             Program.Run(string.Format(CultureInfo.InvariantCulture, "tap {0} {1}", knight.x, knight.y));
-            Assert.Equal("75", GameObject.Find("UnitInfo/View/Details/lifeLabel").GetComponent<tk2dTextMesh>().text);
+            Assert.Equal("187", GameObject.Find("UnitInfo/View/Details/lifeLabel").GetComponent<tk2dTextMesh>().text);
         }
     }
 
