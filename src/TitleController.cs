@@ -90,6 +90,7 @@ public class TitleController : MonoBehaviour, NotificationHandler {
             InputLayerSystem.GetInstance().PopLockLayer();
             InputLayerSystem.GetInstance().Push(inputLayerName);
             NotificationSystem.GetInstance().Post("TitleOpened");
+            NotificationSystem.GetInstance().Post("TitleLoaded");
         }));
 
         closeFadeInOverlayState.AddAction(new FsmDelegateAction(closeFadeInOverlayState, delegate(FsmState owner) {

@@ -1,3 +1,4 @@
+using System.Linq;
 using Example;
 using Game.Input;
 using UnityEngine;
@@ -19,7 +20,7 @@ namespace Tests {
             Assert.Equal("LockInputLayer", InputLayerSystem.GetInstance().TopLayer());
             Post("RequestPlayGame");
             Run(0.5f);
-            Assert.Contains("TitleOpened", posted);
+            Assert.Equal(new[] { "TitleOpened", "TitleLoaded" }, posted.SkipWhile(p => p != "TitleOpened").Take(2));
             Assert.DoesNotContain("OpenLevelSelect", posted);
             Assert.Equal(TitleScene.TITLE_INPUT_LAYER, InputLayerSystem.GetInstance().TopLayer());
             Assert.True(GameObject.Find("TitleView").activeSelf);
