@@ -25,9 +25,6 @@ namespace Tests {
             BuildScene();
             // The title's fade-in ends first.
             Run(1.5f);
-            // The knights are the player's (a purchase or saved state unlocks them): the mages stay locked.
-            Program.Run("post UnlockBuilding BuildingId=SilverKnightBuilding ShowPrompt=false");
-            Program.Run("post UnlockBuilding BuildingId=DarkKnightBuilding ShowPrompt=false");
             Program.Run("post SetCurrentLevel LevelNumber=1");
             Post("RequestLoadLevel");
             Run(0.1f);
@@ -287,8 +284,16 @@ namespace Tests {
             Assert.Equal("0", Find<tk2dTextMesh>("DamageAllPowerUp").text);
         }
 
+        /// <summary>Level 3 loads: levels 1 and 2 disable the spells.</summary>
+        static void LoadSpellLevel() {
+            Program.Run("post SetCurrentLevel LevelNumber=3");
+            Post("RequestLoadLevel");
+            Run(0.1f);
+        }
+
         /// <summary>Waves start, a crawler walks in and the spells' cooldowns run out; the spell is tapped and aimed at the crawler.</summary>
         Crawler Cast(string spell) {
+            LoadSpellLevel();
             Post("StartWavesRequested");
             Run(3.1f);
             Crawler crawler = GameObject.Find("UnitManager").GetComponentsInChildren<Crawler>().First();
@@ -308,10 +313,15 @@ namespace Tests {
             Assert.Equal(ControlsScene.LEVEL_LAYER, Top());
             Tap("FireblastButton");
             Assert.Contains("UsedPowerUpButStillOnCooldown", posted);
+            // Cast again, it waits for its own target.
+            Run(3.1f);
+            Tap("FireblastButton");
+            Assert.Equal(ControlsScene.TARGET_COVER_LAYER, Top());
         }
 
         [Fact]
         public void B13HealShowsTheDefendersLivesAndHealsThoseAroundTheTarget() {
+            LoadSpellLevel();
             Building building = Build(1);
             Life life = Defenders()[0].GetComponent<Life>();
             life.TakeDamage(30);
@@ -330,9 +340,12 @@ namespace Tests {
 
         [Fact]
         public void B14CancellingATargetedSpellLeavesItReadyWithoutCooldown() {
+            LoadSpellLevel();
             Post("StartWavesRequested");
             Run(3.1f);
             Tap("FireblastButton");
+            Assert.True(InputLayerSystem.GetInstance().RespondsToTouchPosition(ScreensScene.ScreenPoint(ControlsScene.UI, GameObject.Find("CancelTarget")),
+                Find<InputLayer>(ControlsScene.TARGET_LAYER)));
             posted.Clear();
             Tap("CancelTarget");
             Assert.Equal(new[] { "CancelTargetSelection", "TargettingCancelled" }, posted);
@@ -343,6 +356,7 @@ namespace Tests {
 
         [Fact]
         public void B15TheSpaceKeyFiresFireblastAsItsButtonWould() {
+            LoadSpellLevel();
             Post("StartWavesRequested");
             Run(3.1f);
             posted.Clear();

@@ -60,6 +60,8 @@ namespace Tests {
 
             int start = posted.Count;
             Program.Run("tap 50 230");
+            // A second quick tap is not taken while the screen fades out.
+            Program.Run("tap 50 230");
             Run(0.6f);
             Assert.Equal(new[] { "FadeOutToGamePlayStarted", "SetCurrentLevel", "RequestLoadLevel" }, posted.GetRange(start, 3));
         }
@@ -118,7 +120,7 @@ namespace Tests {
         public void LoadingALevelReadsItsDataAnnouncesItOnBothChannelsThenStartsIt() {
             int start = posted.Count;
             LoadLevel(1);
-            Assert.Equal(new[] { "SetCurrentLevel", "RequestLoadLevel", "DisableUnlimitedPowerUps", "LevelLoaded", "LevelLoaded" },
+            Assert.Equal(new[] { "SetCurrentLevel", "RequestLoadLevel", "LevelLoaded", "LevelLoaded", "DisableUnlimitedPowerUps" },
                 posted.GetRange(start, 5));
             Assert.DoesNotContain("LevelStarted", posted);
             Run(0.1f);
