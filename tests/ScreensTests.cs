@@ -236,7 +236,6 @@ namespace Tests {
             Run(0.1f);
             Post("FadeOutToGamePlayStarted");
             Run(0.6f);
-            Program.Run("post UnlockBuilding BuildingId=SilverKnightBuilding ShowPrompt=false");
             Post("RequestLoadLevel");
             Run(0.1f);
             Post("CloseBuildStructureTutorial");

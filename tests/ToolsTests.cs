@@ -143,7 +143,6 @@ namespace Tests {
         public void BuildingTesterTasksDriveTheirEntryPoints() {
             BuildingsTests.BuildScene();
             Run(1.5f);
-            Program.Run("post UnlockBuilding BuildingId=SilverKnightBuilding ShowPrompt=false");
             Program.Run("post SetCurrentLevel LevelNumber=1");
             Post("RequestLoadLevel");
             Run(0.1f);
