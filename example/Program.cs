@@ -59,7 +59,7 @@ namespace Example {
                         string[] pair = words[i].Split('=', 2);
                         notification.AddParameter(pair[0], Value(pair[1]));
                     }
-                    NotificationSystem.GetInstance().Post(notification);
+                    EngineHost.Call(() => NotificationSystem.GetInstance().Post(notification));
                     break;
                 case "quit":
                     Application.Quit();

@@ -228,9 +228,9 @@ namespace Tests {
             SceneBuilder scene = new SceneBuilder();
             WaveSetGenerator generator = SceneBuilder.Add<WaveSetGenerator>(scene.Root("WaveSetGenerator"), "unitsXml", Resources.Load("Data/Units", typeof(TextAsset)));
             scene.Load();
-            // The fields start empty: Start throws at the first one and starts nothing.
+            // The fields start empty: Start throws at the first one, which is printed, and starts nothing.
             EngineHost.PressButton("Start");
-            Assert.Throws<FormatException>(() => EngineHost.Frame(Program.FRAME_TIME));
+            Assert.StartsWith("exception FormatException: ", Printed(() => EngineHost.Frame(Program.FRAME_TIME)));
             Run(0.1f);
             Assert.Equal("", EngineHost.GuiText[^1]);
 
@@ -246,7 +246,7 @@ namespace Tests {
             // A non-numeric field leaves the running search as it was.
             EngineHost.SetField(generator, "endUnitCountRaw", "x");
             EngineHost.PressButton("Start");
-            Assert.Throws<FormatException>(() => EngineHost.Frame(Program.FRAME_TIME));
+            Assert.StartsWith("exception FormatException: ", Printed(() => EngineHost.Frame(Program.FRAME_TIME)));
             Run(0.2f);
             string report = EngineHost.GuiText[^1];
             Assert.StartsWith("Generation 3\n", report);

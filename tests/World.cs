@@ -47,6 +47,19 @@ namespace Tests {
             Program.Wait(seconds);
         }
 
+        /// <summary>What the action prints on the console.</summary>
+        protected static string Printed(System.Action action) {
+            System.IO.StringWriter output = new System.IO.StringWriter();
+            System.IO.TextWriter console = System.Console.Out;
+            System.Console.SetOut(output);
+            try {
+                action();
+            } finally {
+                System.Console.SetOut(console);
+            }
+            return output.ToString();
+        }
+
         protected static void Post(string id) {
             NotificationSystem.GetInstance().Post(id);
         }

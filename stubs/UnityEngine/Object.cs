@@ -195,7 +195,7 @@ namespace UnityEngine {
         /// <summary>Runs the routine up to its first yield now, then one step a frame.</summary>
         public Coroutine StartCoroutine(IEnumerator routine) {
             Coroutine coroutine = new Coroutine(this, routine);
-            if (routine.MoveNext()) EngineHost.AddCoroutine(coroutine);
+            if (EngineHost.Step(routine)) EngineHost.AddCoroutine(coroutine);
             return coroutine;
         }
 
