@@ -27,6 +27,8 @@ namespace Example {
             ControlsScene.Build(scene);
             ScreensScene.Controls(scene);
             scene.Load();
+            // The first frame runs Start before any input reaches the game.
+            EngineHost.Frame(FRAME_TIME);
 
             string line;
             while (!EngineHost.QuitRequested && (line = Console.ReadLine()) != null) {
