@@ -30,9 +30,19 @@ namespace Example {
 
             GameObject shop = scene.Root("Shop");
             GameObject view = SceneBuilder.Child("ShopView", shop);
-            Item(view, "SilverKnightLifegift", 1);
-            ShopItemController fireblast = Item(view, "Fireblast2", 0);
-            Item(view, "Fireblast3", -1);
+            // The items hide while the purchase confirmation is open, and show again (each checking its state) when it closes.
+            GameObject items = SceneBuilder.Child("ShopItems", view);
+            SceneBuilder.Add<ToggleActivateOnNotification>(shop, "target", items, "activateNotifications",
+                new List<string> { "ConfirmPurchase", "DeclinedPurchase" }, "deactivateNotification", "RequestOpenPurchaseConfirmation",
+                "deactivateNotifications", new List<string>());
+            Item(items, "SilverKnightLifegift", 1.6f);
+            Item(items, "SilverKnightEmpower", 1.2f);
+            Item(items, "SilverKnightHaste", 0.8f);
+            Item(items, "SilverKnightFinesse", 0.4f);
+            ShopItemController fireblast = Item(items, "Fireblast2", 0);
+            Item(items, "Fireblast3", -0.4f);
+            Item(items, "Fireblast4", -0.8f);
+            Item(items, "Freeze", -1.2f, true);
             GameObject spellIcon = ScreensScene.Button("FireblastIcon", fireblast.gameObject, -0.9f, 0, SHOP_ABOVE_MASK_INPUT_LAYER);
             ScreensScene.Sprite(spellIcon, "FireblastIcon");
             SceneBuilder.Add<OpenSpellUpgradeOnTouchReleased>(spellIcon, "spellId", "Fireblast", "shopItemController", fireblast);
@@ -48,9 +58,10 @@ namespace Example {
         }
 
         /// <summary>
-        /// A shop item: a lock shown while locked, a price and a buy button hidden once bought, a mark shown then.
+        /// A shop item: a lock shown while locked, a buy button shown once unlocked, the price and the buy button hidden
+        /// once bought and a mark shown then (a consumable stays on sale).
         /// </summary>
-        static ShopItemController Item(GameObject view, string itemId, float y) {
+        static ShopItemController Item(GameObject view, string itemId, float y, bool consumable = false) {
             GameObject item = ScreensScene.Place(SceneBuilder.Child(itemId + "Item", view), 0, y, 0);
             tk2dTextMesh price = SceneBuilder.Add<tk2dTextMesh>(SceneBuilder.Child(itemId + "Price", item));
             GameObject locked = SceneBuilder.Child(itemId + "Lock", item);
@@ -61,10 +72,14 @@ namespace Example {
             GameObject buy = ScreensScene.Button(itemId + "BuyButton", item, 0.9f, y, SHOP_ABOVE_MASK_INPUT_LAYER);
             ScreensScene.Sprite(buy, "BuyButton");
             ShopItemController controller = SceneBuilder.Add<ShopItemController>(item, "itemId", itemId, "priceLabel", price,
-                "actions", new[] { StateAction("LOCKED", ShopItemStateAction.ShopItemAction.ACTIVATE, locked) });
+                "actions", new[] { StateAction("LOCKED", ShopItemStateAction.ShopItemAction.ACTIVATE, locked),
+                    StateAction("LOCKED", ShopItemStateAction.ShopItemAction.DEACTIVATE, buy),
+                    StateAction("UNLOCKED", ShopItemStateAction.ShopItemAction.ACTIVATE, buy) });
             SceneBuilder.Add<HideOnItemStateChange>(item, "targets", new[] { locked }, "stateAsString", "UNLOCKED");
-            SceneBuilder.Add<HideWhenBought>(item, "targets", new[] { buy, price.gameObject });
-            SceneBuilder.Add<ShowOnItemStateChange>(item, "targets", new[] { bought }, "stateAsString", "PURCHASED");
+            if (!consumable) {
+                SceneBuilder.Add<HideWhenBought>(item, "targets", new[] { buy, price.gameObject });
+                SceneBuilder.Add<ShowOnItemStateChange>(item, "targets", new[] { bought }, "stateAsString", "PURCHASED");
+            }
             SceneBuilder.Add<RequestPurchaseOnTouchRelease>(buy, "itemController", controller);
             return controller;
         }

@@ -135,17 +135,16 @@ namespace Tests {
         public void ItemVisualsFollowTheirState() {
             OpenShopAndBuy(600, "Fireblast2");
             Assert.False(Find("Fireblast2Lock").activeSelf);
+            // A locked item shows its lock and no buy button; the items hide while the confirmation is open.
             Assert.True(Find("Fireblast3Lock").activeSelf);
+            Assert.False(Find("Fireblast3BuyButton").activeSelf);
+            Assert.False(Find("ShopItems").activeSelf);
             Tap("ConfirmPurchaseButton");
             Assert.False(Find("Fireblast2BuyButton").activeSelf);
             Assert.True(Find("Fireblast2Bought").activeSelf);
-
-            // The next level was unlocked while its controller listened to nothing; reopening the shop shows it.
-            Post("RequestCloseShop");
-            Run(0.6f);
-            Post("RequestOpenShop");
-            Run(0.6f);
+            // The next level unlocks on screen right after the purchase.
             Assert.False(Find("Fireblast3Lock").activeSelf);
+            Assert.True(Find("Fireblast3BuyButton").activeInHierarchy);
         }
 
         [Fact]
@@ -252,10 +251,14 @@ namespace Tests {
             buildings.CreateBuilding("SilverKnightBuilding", slots[0]);
             OpenShopAndBuy(150, "SilverKnightLifegift");
             Tap("ConfirmPurchaseButton");
+            Deposit(150);
+            Tap("SilverKnightEmpowerBuyButton");
+            Tap("ConfirmPurchaseButton");
             buildings.CreateBuilding("SilverKnightBuilding", slots[1]);
 
-            Life[] lives = GameObject.Find("UnitManager").GetComponentsInChildren<Defender>().Select(d => d.GetComponent<Life>()).ToArray();
-            Assert.Equal(new[] { 60, 60, 75, 75 }, lives.Select(life => life.MaxHp));
+            Defender[] defenders = GameObject.Find("UnitManager").GetComponentsInChildren<Defender>();
+            Assert.Equal(new[] { 60, 60, 75, 75 }, defenders.Select(d => d.GetComponent<Life>().MaxHp));
+            Assert.Equal(new[] { 6, 6, 8, 8 }, defenders.Select(d => d.GetComponent<Unit>().GetDamage()));
 
             Post("OpenUnitInfo");
             Vector3 knight = ScreensScene.ScreenPoint(ScreensScene.UI_CAMERA, GameObject.Find("SilverKnight1"));
