@@ -163,10 +163,10 @@ namespace Example {
                 "backSprite", ScreensScene.Sprite(speed, "PinkBgNormal"));
 
             CrawlerManager crawlers = scene.Find("CrawlerManager").GetComponent<CrawlerManager>();
-            GameObject freeze = Charges(scene.Root("FreezePowerUp"), 2);
+            GameObject freeze = Charges(scene.Root("FreezePowerUp"), PlayerProfileProperty.FREEZE_COUNT);
             SceneBuilder.Add<FreezePowerUpHandler>(freeze, "crawlerManager", crawlers);
             PowerUp(hud, "Freeze", freeze.GetComponent<ResourceBank>(), "FreezePowerUpRequested", -1.1f);
-            GameObject damageAll = Charges(scene.Root("DamageAllPowerUp"), 1);
+            GameObject damageAll = Charges(scene.Root("DamageAllPowerUp"), PlayerProfileProperty.FIREBOMB_COUNT);
             SceneBuilder.Add<DamageAllPowerUpHandler>(damageAll, "crawlerManager", crawlers);
             PowerUp(hud, "DamageAll", damageAll.GetComponent<ResourceBank>(), "DamageAllPowerUpRequested", -0.7f);
 
@@ -180,11 +180,11 @@ namespace Example {
                 "powerUpDataManager", scene.Find("NonConsumablePowerUpDataManager").GetComponent<NonConsumablePowerUpDataManager>());
         }
 
-        /// <summary>A bank of power-up charges, shown in a text mesh.</summary>
-        static GameObject Charges(GameObject go, int count) {
+        /// <summary>A bank of power-up charges, the player's count under the profile key, shown in a text mesh.</summary>
+        static GameObject Charges(GameObject go, string key) {
             SceneBuilder.Add<NotificationSystemComponent>(go);
             ResourceBank bank = SceneBuilder.Add<ResourceBank>(go);
-            EngineHost.SetField(bank, "resourceCount", (CodeStage.AntiCheat.ObscuredTypes.ObscuredInt)count);
+            SceneBuilder.Add<PlayerProfileIntResourceView>(go, "key", key, "resourceBank", bank);
             SceneBuilder.Add<TextResourceView>(go, "bank", bank, "textMesh", SceneBuilder.Add<tk2dTextMesh>(go));
             return go;
         }

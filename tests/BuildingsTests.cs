@@ -265,15 +265,21 @@ namespace Tests {
             Tap("FreezeButton");
             Assert.Equal(new[] { "ButtonClicked", "FreezePowerUpRequested" }, posted.Take(2));
             Assert.Equal(crawlers, posted.Count(p => p == "FreezeCrawler"));
-            Assert.Equal("1", Find<tk2dTextMesh>("FreezePowerUp").text);
-            Run(5.1f);
-            Tap("FreezeButton");
+            // The charges are the player's (3 to start with).
+            Assert.Equal("2", Find<tk2dTextMesh>("FreezePowerUp").text);
+            for (int i = 0; i < 2; ++i) {
+                Run(5.1f);
+                Tap("FreezeButton");
+            }
             Assert.Equal("0", Find<tk2dTextMesh>("FreezePowerUp").text);
             Run(5.1f);
             posted.Clear();
             Tap("FreezeButton");
             Assert.DoesNotContain("FreezePowerUpRequested", posted);
             Assert.Equal(Color.red, Find<tk2dSprite>("FreezeButton").color);
+            // The charges used are saved when the level ends.
+            Post("LevelFailed");
+            Assert.Equal("0", GameObject.Find("DatabaseBootstrap").GetComponent<DatabaseBootstrap>().Entries.GetValue(PlayerProfileProperty.FREEZE_COUNT));
         }
 
         [Fact]
@@ -284,7 +290,7 @@ namespace Tests {
             Tap("DamageAllButton");
             Assert.Contains("DamageAllPowerUpRequested", posted);
             Assert.True(crawler.Life.IsDead);
-            Assert.Equal("0", Find<tk2dTextMesh>("DamageAllPowerUp").text);
+            Assert.Equal("2", Find<tk2dTextMesh>("DamageAllPowerUp").text);
         }
 
         /// <summary>Waves start, a crawler walks in and the spells' cooldowns run out; the spell is tapped and aimed at the crawler.</summary>
