@@ -91,8 +91,9 @@ namespace Example {
             SceneBuilder.Add<CameraQueryResolver>(hudCamera, "queryId", "GetWorldHudCamera");
 
             GameObject layers = scene.Root("CombatInputLayers");
+            // The level end screens are modal: no touch reaches the level under them.
             foreach (string layer in new[] { BUILDING_INPUT_LAYER, LevelCompleteManager.LAYER_NAME, LevelFailManager.LAYER_NAME }) {
-                SceneBuilder.Add<InputLayer>(SceneBuilder.Child(layer, layers));
+                SceneBuilder.Add<InputLayer>(SceneBuilder.Child(layer, layers), "modal", layer != BUILDING_INPUT_LAYER);
             }
 
             CrawlerManager crawlers = SceneBuilder.Add<CrawlerManager>(scene.Root("CrawlerManager"), "discoveryManager",

@@ -258,6 +258,9 @@ namespace Tests {
             Assert.False(root.Find("Continue").gameObject.activeSelf);
             Run(1);
             Assert.Equal("+75", shards.text);
+            // The screen is modal: the level's pause button under it takes no tap.
+            Tap(GameObject.Find("PauseButton"));
+            Assert.DoesNotContain("PauseTapped", posted);
             Tap(root.Find("Continue").gameObject);
             Assert.Contains("GoToNextLevelRequested", posted);
             Assert.Contains("MoveToNextLevel", posted);
@@ -268,6 +271,8 @@ namespace Tests {
             PostWith("LevelFailed", "LevelName", "Level1");
             Run(2);
             Transform root = GameObject.Find("LevelFailRoot").transform;
+            Tap(GameObject.Find("PauseButton"));
+            Assert.DoesNotContain("PauseTapped", posted);
             Tap(root.Find("Replay").gameObject);
             Assert.Contains("ReplayLevelRequested", posted);
             Assert.Contains("RestartLevel", posted);
