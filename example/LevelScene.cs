@@ -9,21 +9,28 @@ namespace Example {
     /// </summary>
     public static class LevelScene {
         public const string COMICS_INPUT_LAYER = "ComicsInputLayer";
+        public const string LEVEL_SELECT_INPUT_LAYER = "LevelSelectInputLayer";
 
         public static void Build(SceneBuilder scene) {
             GameObject select = scene.Root("LevelSelect");
             GameObject comics = Comics(select);
             SceneBuilder.Add<LevelSelectManager>(select, "levelComics", new[] { comics, null, null });
-            // The buttons show while the level select is open, until a level loads.
+            // The buttons (60 pixels square) show while the level select is open, until a level loads, on the level
+            // select's input layer.
             GameObject buttons = SceneBuilder.Child("LevelButtons", select);
             for (int level = 1; level <= 3; ++level) {
-                SceneBuilder.Add<LevelButton>(SceneBuilder.Child("Level" + level, buttons), "level", level,
-                    "area", new Rect(70 * level - 40, 200, 60, 60));
+                GameObject button = ScreensScene.Button("Level" + level, buttons, (70 * level - 170) / 120f, -1 / 12f, LEVEL_SELECT_INPUT_LAYER);
+                button.GetComponent<BoxCollider>().size = new Vector3(0.5f, 0.5f, 1);
+                SceneBuilder.Add<LevelButton>(button, "level", level);
             }
             SceneBuilder.Add<ToggleActivateOnNotification>(select, "target", buttons, "activateNotification", "OpenLevelSelect",
                 "deactivateNotification", "RequestLoadLevel", "activateNotifications", new List<string>(),
                 "deactivateNotifications", new List<string>(), "activatedByDefault", false);
-            SceneBuilder.Add<InputLayer>(SceneBuilder.Child(COMICS_INPUT_LAYER, scene.Root("LevelInputLayers")));
+            GameObject layers = scene.Root("LevelInputLayers");
+            SceneBuilder.Add<InputLayer>(SceneBuilder.Child(COMICS_INPUT_LAYER, layers));
+            SceneBuilder.Add<InputLayer>(SceneBuilder.Child(LEVEL_SELECT_INPUT_LAYER, layers));
+            SceneBuilder.Add<ToggleInputLayerOnNotification>(layers, "inputLayerName", LEVEL_SELECT_INPUT_LAYER,
+                "pushNotifications", new List<string> { "OpenLevelSelect" }, "popNotifications", new List<string> { "RequestLoadLevel" });
             SceneBuilder.Add<LevelProgressDataManager>(scene.Root("LevelProgressDataManager"),
                 "levelProgressionXml", Data("LevelProgression"));
         }
@@ -53,17 +60,13 @@ namespace Example {
         }
     }
 
-    /// <summary>A level button: a tap inside its screen rectangle calls SelectLevel, as the button's click does in the scene.</summary>
+    /// <summary>A level button: a touch released inside it calls SelectLevel, as the button's click does in the scene.</summary>
     public class LevelButton : MonoBehaviour {
         [SerializeField] private int level;
-        [SerializeField] private Rect area;
 
-        private void Update() {
-            Vector3 tap = UnityEngine.Input.mousePosition;
-            if (UnityEngine.Input.GetMouseButtonUp(0) && tap.x >= area.x && tap.x < area.x + area.width
-                && tap.y >= area.y && tap.y < area.y + area.height) {
-                Utils.GetRequiredComponent<LevelSelectManager>("LevelSelect").SelectLevel(level);
-            }
+        private void Awake() {
+            GetComponent<BoundedTouchProcessor>().AddTouchReleasedInsideAction(
+                () => Utils.GetRequiredComponent<LevelSelectManager>("LevelSelect").SelectLevel(level));
         }
     }
 }

@@ -17,6 +17,7 @@ namespace Tests {
         public LevelTests() {
             SceneBuilder scene = new SceneBuilder();
             TitleScene.Build(scene);
+            ScreensScene.Build(scene);
             LevelScene.Build(scene);
             CombatScene.Level(scene);
             scene.Load();
@@ -52,6 +53,12 @@ namespace Tests {
             Post("RequestPlayGame");
             Run(1);
             Assert.Equal(new[] { "OpenLevelSelect", "LevelSelectOpened" }, posted.GetRange(posted.Count - 2, 2));
+            // The buttons take their taps through the input layers: a modal layer over them takes this one.
+            InputLayerSystem.GetInstance().PushLockLayer();
+            Program.Run("tap 50 230");
+            InputLayerSystem.GetInstance().PopLockLayer();
+            Run(0.1f);
+            Assert.Null(GameObject.Find("Comics"));
             Program.Run("tap 50 230");
             Run(0.1f);
             Assert.True(GameObject.Find("Comics").activeInHierarchy);
