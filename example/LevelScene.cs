@@ -16,12 +16,13 @@ namespace Example {
             GameObject comics = Comics(select);
             SceneBuilder.Add<LevelSelectManager>(select, "levelComics", new[] { comics, null, null });
             // The buttons (60 pixels square) show while the level select is open, until a level loads, on the level
-            // select's input layer.
+            // select's input layer; each shows once the player's max level reaches its level.
             GameObject buttons = SceneBuilder.Child("LevelButtons", select);
             for (int level = 1; level <= 3; ++level) {
                 GameObject button = ScreensScene.Button("Level" + level, buttons, (70 * level - 170) / 120f, -1 / 12f, LEVEL_SELECT_INPUT_LAYER);
                 button.GetComponent<BoxCollider>().size = new Vector3(0.5f, 0.5f, 1);
                 SceneBuilder.Add<LevelButton>(button, "level", level);
+                SceneBuilder.Add<ActivateOnMaxLevelReached>(buttons, "levelToCheck", level, "target", button);
             }
             SceneBuilder.Add<ToggleActivateOnNotification>(select, "target", buttons, "activateNotification", "OpenLevelSelect",
                 "deactivateNotification", "RequestLoadLevel", "activateNotifications", new List<string>(),

@@ -96,15 +96,18 @@ namespace Tests {
 
         [Fact]
         public void P5_MaxLevelIsReadSavedAndBroadcast() {
+            ScreensScene.Build(scene);
             LevelScene.Build(scene);
-            GameObject go = scene.Root("Unlockable");
-            GameObject target = SceneBuilder.Child("Target", go);
-            SceneBuilder.Add<ActivateOnMaxLevelReached>(go, "levelToCheck", 3, "target", target);
             scene.Load();
             Entries().SetValue(PlayerProfileProperty.MAX_LEVEL, "2");
             Run(0.1f);
+            Post("OpenLevelSelect");
+            Run(0.1f);
             Assert.Equal(2, QuerySystem.Query<int>("GetMaxLevel"));
+            // The level select's button of level 3 shows once the max level reaches it.
+            GameObject target = GameObject.Find("LevelButtons").transform.Find("Level3").gameObject;
             Assert.False(target.activeSelf);
+            Assert.True(GameObject.Find("Level2").activeSelf);
 
             NotificationSystem.GetInstance().Post("LevelCompleted", n => n.AddParameter("LevelName", "Level2"));
             Assert.Equal("3", Entries().GetValue(PlayerProfileProperty.MAX_LEVEL));
