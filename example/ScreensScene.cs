@@ -33,7 +33,9 @@ namespace Example {
 
             GameObject platform = scene.Root("PlatformObjects");
             SceneBuilder.Add<DestroyBasedOnGameVariable>(SceneBuilder.Child("TesterPanel", platform), "gameVariableName", "ClearPurchases");
-            SceneBuilder.Add<DestroyOnCertainPlatform>(SceneBuilder.Child("QuitButton", platform), "android", true);
+            // The title's quit button, flagged for removal from phone builds (DestroyOnCertainPlatform checks only its android flag).
+            GameObject quit = Post(Button("QuitButton", platform, 1.1f, -1.7f, TitleScene.TITLE_INPUT_LAYER), "QuitGame");
+            SceneBuilder.Add<DestroyOnCertainPlatform>(quit, "iPhone", true);
             SceneBuilder.Add<DestroyOnNonWindows>(SceneBuilder.Child("WindowsOptions", platform));
             SceneBuilder.Child("CreditsButton", platform);
         }

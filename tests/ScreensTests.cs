@@ -173,7 +173,7 @@ namespace Tests {
             Assert.NotNull(GameObject.Find("PlatformObjects/TesterPanel"));
             Run(0.1f);
             Assert.Null(GameObject.Find("PlatformObjects/TesterPanel"));
-            Assert.Null(GameObject.Find("PlatformObjects/QuitButton"));
+            Assert.NotNull(GameObject.Find("PlatformObjects/QuitButton"));
             Assert.Null(GameObject.Find("PlatformObjects/WindowsOptions"));
             Assert.NotNull(GameObject.Find("PlatformObjects/CreditsButton"));
         }

@@ -8,6 +8,7 @@ namespace Tests {
         public TitleTests() {
             SceneBuilder scene = new SceneBuilder();
             TitleScene.Build(scene);
+            ScreensScene.Build(scene);
             scene.Load();
         }
 
@@ -32,8 +33,9 @@ namespace Tests {
         }
 
         [Fact]
-        public void QuitGameEndsTheProgram() {
-            Program.Run("post QuitGame");
+        public void QuitButtonEndsTheProgram() {
+            Run(0.5f);
+            ScreensTests.Tap(GameObject.Find("QuitButton"));
             Assert.True(EngineHost.QuitRequested);
         }
     }
