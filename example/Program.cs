@@ -13,6 +13,9 @@ namespace Example {
     public static class Program {
         public const float FRAME_TIME = 1 / 30f;
 
+        /// <summary>What only play (a won level deposits shards) or payment (an honoured purchase) grants.</summary>
+        static readonly string[] GRANTED = { "DepositSoftCurrency", "RequestHonorPurchase" };
+
         public static void Main() {
             NotificationSystem.GetInstance().AddHandler(new NotificationPrinter("global"));
             FrequentNotifications.AddHandler(new NotificationPrinter("frequent"));
@@ -56,6 +59,10 @@ namespace Example {
                     EngineHost.Frame(FRAME_TIME);
                     break;
                 case "post":
+                    if (Array.IndexOf(GRANTED, words[1]) >= 0) {
+                        Console.WriteLine("refused: no scene button posts " + words[1] + " (shards come from won levels and paid purchases)");
+                        break;
+                    }
                     NotificationInstance notification = NotificationSystem.GetInstance().Start(words[1]);
                     for (int i = 2; i < words.Length; ++i) {
                         string[] pair = words[i].Split('=', 2);

@@ -197,6 +197,8 @@ namespace Tests {
             Assert.False(Find("InAppFailView").activeSelf);
             Assert.Equal(ShopScene.IN_APP_INPUT_LAYER, TopLayer());
             Assert.DoesNotContain("DepositSoftCurrency", posted);
+            // The start refuses what only a paid purchase grants.
+            Program.Run("post RequestHonorPurchase ProductId=Shards100 Receipt=x");
             Assert.Equal(0, Shards());
         }
 
