@@ -27,8 +27,10 @@ namespace Example {
             SceneBuilder.Add<ToggleActivateOnNotification>(select, "target", buttons, "activateNotification", "OpenLevelSelect",
                 "deactivateNotification", "RequestLoadLevel", "activateNotifications", new List<string>(),
                 "deactivateNotifications", new List<string>(), "activatedByDefault", false);
-            GameObject layers = scene.Root("LevelInputLayers");
-            SceneBuilder.Add<InputLayer>(SceneBuilder.Child(COMICS_INPUT_LAYER, layers));
+            SceneBuilder.Add<InputLayer>(SceneBuilder.Child(COMICS_INPUT_LAYER, scene.Root("LevelInputLayers")));
+            // The level select's layer lies with the boot scene's layers: their toggler hears RequestLoadLevel before the
+            // level processor loads the level and the level's layers go on.
+            GameObject layers = scene.Find("InputLayers");
             SceneBuilder.Add<InputLayer>(SceneBuilder.Child(LEVEL_SELECT_INPUT_LAYER, layers));
             SceneBuilder.Add<ToggleInputLayerOnNotification>(layers, "inputLayerName", LEVEL_SELECT_INPUT_LAYER,
                 "pushNotifications", new List<string> { "OpenLevelSelect" }, "popNotifications", new List<string> { "RequestLoadLevel" });
