@@ -171,7 +171,7 @@ namespace Tests {
             Assert.NotNull(GameObject.Find("PlatformObjects/TesterPanel"));
             Run(0.1f);
             Assert.Null(GameObject.Find("PlatformObjects/TesterPanel"));
-            Assert.Null(GameObject.Find("PlatformObjects/QuitButton"));
+            Assert.NotNull(GameObject.Find("PlatformObjects/QuitButton"));
             Assert.Null(GameObject.Find("PlatformObjects/WindowsOptions"));
             Assert.NotNull(GameObject.Find("PlatformObjects/CreditsButton"));
         }
@@ -255,6 +255,9 @@ namespace Tests {
             Assert.False(root.Find("Continue").gameObject.activeSelf);
             Run(1);
             Assert.Equal("+75", shards.text);
+            // The screen is modal: the level's pause button under it takes no tap.
+            Tap(GameObject.Find("PauseButton"));
+            Assert.DoesNotContain("PauseTapped", posted);
             Tap(root.Find("Continue").gameObject);
             Assert.Contains("GoToNextLevelRequested", posted);
             Assert.Contains("MoveToNextLevel", posted);
@@ -265,6 +268,8 @@ namespace Tests {
             PostWith("LevelFailed", "LevelName", "Level1");
             Run(2);
             Transform root = GameObject.Find("LevelFailRoot").transform;
+            Tap(GameObject.Find("PauseButton"));
+            Assert.DoesNotContain("PauseTapped", posted);
             Tap(root.Find("Replay").gameObject);
             Assert.Contains("ReplayLevelRequested", posted);
             Assert.Contains("RestartLevel", posted);

@@ -9,6 +9,7 @@ namespace Tests {
         public TitleTests() {
             SceneBuilder scene = new SceneBuilder();
             TitleScene.Build(scene);
+            ScreensScene.Build(scene);
             scene.Load();
         }
 
@@ -33,8 +34,9 @@ namespace Tests {
         }
 
         [Fact]
-        public void QuitGameEndsTheProgram() {
-            Program.Run("post QuitGame");
+        public void QuitButtonEndsTheProgram() {
+            Run(0.5f);
+            ScreensTests.Tap(GameObject.Find("QuitButton"));
             Assert.True(EngineHost.QuitRequested);
         }
     }

@@ -215,8 +215,8 @@ namespace Tests {
         public void WaveSetGeneratorRunsAGenerationAFrameAndReportsTheFittestSet() {
             UnityEngine.Random.seed = 5;
             ToolsScene.Open("WaveSetGenerator");
-            // The fields start empty: Start throws at the first one and starts nothing.
-            Assert.Throws<FormatException>(() => Program.Run("press Start"));
+            // The fields start empty: Start throws at the first one, which is printed, and starts nothing.
+            Assert.StartsWith("exception FormatException: ", Printed(() => Program.Run("press Start")));
             Run(0.1f);
             Assert.Equal("", EngineHost.GuiText[^1]);
 
@@ -232,7 +232,7 @@ namespace Tests {
             Assert.DoesNotContain("Found fittest", EngineHost.GuiText[^1]);
             // A non-numeric field leaves the running search as it was.
             Program.Run("type Target Unit Count: -=x");
-            Assert.Throws<FormatException>(() => Program.Run("press Start"));
+            Assert.StartsWith("exception FormatException: ", Printed(() => Program.Run("press Start")));
             Run(1);
             string report = EngineHost.GuiText[^1];
             Assert.StartsWith("Generation 15\n", report);
