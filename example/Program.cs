@@ -3,12 +3,15 @@ using System.Globalization;
 using BehaviorDesigner.Runtime;
 using Common.Notification;
 using Game;
+using Game.Input;
 using UnityEngine;
 
 namespace Example {
     /// <summary>
     /// The start: builds the game's scenes in code, runs the frame loop, and takes the player's input as lines
-    /// on standard input: "tap X Y", "key NAME", "wait SECONDS", "post ID [KEY=VALUE ...]", "quit".
+    /// on standard input: "tap X Y", "key NAME", "wait SECONDS", "post ID [KEY=VALUE ...]", "drag X1 Y1 X2 Y2",
+    /// "wheel AMOUNT", "screen W H [fullscreen]", "camera NAME", "open SCENE", "type LABEL=TEXT", "toggle LABEL",
+    /// "press LABEL", "task NAME [FIELD=VALUE ...]", "quit" (README.md says what each does).
     /// Each notification posted on the global or the frequent channel is printed as one line.
     /// </summary>
     public static class Program {
@@ -64,6 +67,7 @@ namespace Example {
                         Console.WriteLine("refused: no scene button posts " + words[1] + " (shards come from won levels and paid purchases)");
                         break;
                     }
+                    AwaitInputUnlocked();
                     NotificationInstance notification = NotificationSystem.GetInstance().Start(words[1]);
                     for (int i = 2; i < words.Length; ++i) {
                         string[] pair = words[i].Split('=', 2);
@@ -114,6 +118,17 @@ namespace Example {
 
         public static void Wait(float seconds) {
             for (float t = 0; t < seconds - FRAME_TIME / 2 && !EngineHost.QuitRequested; t += FRAME_TIME) {
+                EngineHost.Frame(FRAME_TIME);
+            }
+        }
+
+        /// <summary>
+        /// A scene button takes no press while the game locks its input (the title's and the shop's fades), so a post
+        /// waits for the lock to lift, ten seconds at most.
+        /// </summary>
+        static void AwaitInputUnlocked() {
+            InputLayerStack stack = UnityEngine.Object.FindObjectOfType<InputLayerStack>();
+            for (int i = 0; i < 300 && stack != null && stack.Top()?.name == "LockInputLayer" && !EngineHost.QuitRequested; ++i) {
                 EngineHost.Frame(FRAME_TIME);
             }
         }

@@ -34,6 +34,13 @@ namespace Tests {
         }
 
         [Fact]
+        public void APlayPostedAtOnceWaitsForTheTitleToOpen() {
+            Program.Run("post RequestPlayGame");
+            Run(0.5f);
+            Assert.Equal("OpenLevelSelect", posted[^1]);
+        }
+
+        [Fact]
         public void QuitButtonEndsTheProgram() {
             Run(0.5f);
             ScreensTests.Tap(GameObject.Find("QuitButton"));
