@@ -28,7 +28,7 @@ namespace Example {
             SceneBuilder.Add<ToggleActivateOnNotification>(select, "target", buttons, "activateNotification", "OpenLevelSelect",
                 "deactivateNotification", "RequestLoadLevel", "activateNotifications", new List<string>(),
                 "deactivateNotifications", new List<string>(), "activatedByDefault", false);
-            SceneBuilder.Add<InputLayer>(SceneBuilder.Child(COMICS_INPUT_LAYER, scene.Root("LevelInputLayers")));
+            SceneBuilder.Add<InputLayer>(SceneBuilder.Child(COMICS_INPUT_LAYER, scene.Root("LevelInputLayers")), "modal", true);
             // The level select's layer lies with the boot scene's layers: their toggler hears RequestLoadLevel before the
             // level processor loads the level and the level's layers go on.
             GameObject layers = scene.Find("InputLayers");

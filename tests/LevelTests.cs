@@ -65,12 +65,22 @@ namespace Tests {
             Assert.Equal(LevelScene.COMICS_INPUT_LAYER, InputLayerSystem.GetInstance().TopLayer());
             Assert.DoesNotContain("RequestLoadLevel", posted);
 
+            // The comics take every tap while they show.
+            Program.Run("tap 50 230");
+            Run(0.6f);
+            Assert.DoesNotContain("RequestLoadLevel", posted);
+            Post("SkipComics");
+            Run(1);
+            Post("RequestOpenLevelSelect");
+            Run(1);
+
             int start = posted.Count;
             Program.Run("tap 50 230");
             // A second quick tap is not taken while the screen fades out.
             Program.Run("tap 50 230");
             Run(0.6f);
             Assert.Equal(new[] { "FadeOutToGamePlayStarted", "SetCurrentLevel", "RequestLoadLevel" }, posted.GetRange(start, 3));
+            Assert.Single(posted.Skip(start), "RequestLoadLevel");
         }
 
         [Fact]
