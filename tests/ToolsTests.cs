@@ -239,6 +239,8 @@ namespace Tests {
             Assert.Contains("Runner: ", report);
             Assert.DoesNotContain("Crab: ", report);
             Assert.EndsWith("\nTotal Value: 200\nUnit Count: 40\nUnique Count: 6\n\nFound fittest!!!", report);
+            Assert.All(EngineHost.Exceptions, e => Assert.IsType<FormatException>(e));
+            EngineHost.Exceptions.Clear();
         }
 
         [Fact]

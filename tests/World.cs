@@ -12,7 +12,7 @@ using strange.extensions.context.impl;
 
 namespace Tests {
     /// <summary>A fresh game world for each test: the engine's scene and the framework's singletons are reset.</summary>
-    public abstract class World {
+    public abstract class World : System.IDisposable {
         protected readonly List<string> posted = new List<string>();
 
         static World() {
@@ -29,6 +29,11 @@ namespace Tests {
             Recorder recorder = new Recorder(posted);
             NotificationSystem.GetInstance().AddHandler(recorder);
             FrequentNotifications.AddHandler(recorder);
+        }
+
+        /// <summary>A message that threw fails the test, unless the test expected it (and cleared EngineHost.Exceptions).</summary>
+        public void Dispose() {
+            Xunit.Assert.Empty(EngineHost.Exceptions);
         }
 
         /// <summary>Clears the lazily made singletons of the framework, so they are made anew.</summary>
