@@ -10,6 +10,8 @@ public class CameraPanning : BaseBehaviour {
   private Bounds cameraBounds;
   private Bounds panningBounds;
 
+  public Transform PanTarget { get { return panTarget; } }
+
   /// <summary>
   /// A collider set in the inspector always wins over the bounds passed in.
   /// </summary>

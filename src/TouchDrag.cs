@@ -118,18 +118,18 @@ public class TouchDrag : MonoBehaviour {
             nextPosition += deltaInput;
             float nextPositionX = nextPosition.x;
 
-            // At a horizontal limit the reference x moves to the finger. The offset stops building
-            // past the edge, and reversing responds at once.
+            // At a horizontal limit the reference x moves to the finger as it stands after the clamped
+            // move. The offset stops building past the edge, and reversing responds at once.
             if (nextPositionX > rightLimit || nextPositionX < leftLimit) {
                 velocity.x = 0.0f;
-                translatedMouseDownPoint.x = currentMousePoint.x;
+                translatedMouseDownPoint.x = currentMousePoint.x + Utils.Clamp(nextPositionX, leftLimit, rightLimit) - target.position.x;
             }
 
             float nextPositionY = nextPosition.y;
 
             if (nextPositionY > topLimit || nextPositionY < bottomLimit) {
                 velocity.y = 0.0f;
-                translatedMouseDownPoint.y = currentMousePoint.y;
+                translatedMouseDownPoint.y = currentMousePoint.y + Utils.Clamp(nextPositionY, bottomLimit, topLimit) - target.position.y;
             }
 
             // limits

@@ -328,10 +328,13 @@ namespace Tests {
             Run(0.1f);
             Assert.NotEqual(Vector3.zero, camera.localPosition);
             Assert.InRange(camera.localPosition.x, -0.1f, 0.1f);
-            Run(0.3f);
+            Program.Run("key D");
+            Program.Run("wheel 1");
+            Run(1);
             Assert.Equal(Vector3.zero, camera.localPosition);
-            // The shake leaves the camera's mount where it was.
-            Assert.Equal(mount, camera.parent.position);
+            // Keys and the wheel pan the mount during the shake as they would at rest.
+            Assert.Equal(mount.x + 4 * Program.FRAME_TIME, camera.parent.position.x, 3);
+            Assert.Equal(mount.y + 0.569f, camera.parent.position.y, 3);
         }
 
         [Fact]
@@ -351,6 +354,14 @@ namespace Tests {
             Run(3);
             Assert.Equal(1, top, 3);
             Assert.Equal(1, mount.position.y, 3);
+            // A drag past a corner leaves the camera at its margins, and a drag back moves it at once.
+            Program.Run("drag 300 10 10 470");
+            Run(1);
+            Vector3 corner = mount.position;
+            Assert.True(corner.x > x && corner.y < top);
+            Program.Run("drag 10 470 40 440");
+            Assert.Equal(corner.x - 30 / 240f, mount.position.x, 3);
+            Assert.Equal(corner.y + 30 / 240f, mount.position.y, 3);
         }
 
         static string Text(string path) {

@@ -33,14 +33,9 @@ namespace Game
 
         private void ProcessInput()
         {
-            Vector3 position = cameraPanning.SelfTransform.position;
+            Vector3 position = cameraPanning.PanTarget.position;
             position.x += ComputeXDisplacement();
             position.y += ComputeYDisplacement();
-            // Without a key the camera is left where it is (a shake moves it meanwhile).
-            if (position == cameraPanning.SelfTransform.position)
-            {
-                return;
-            }
             cameraPanning.UpdatePosition(position);
         }
 

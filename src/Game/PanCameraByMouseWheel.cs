@@ -59,13 +59,7 @@ namespace Game
 				}
 			}
 
-			// At rest the camera is left where it is (a shake moves it meanwhile).
-			if (Comparison.TolerantEquals(this.currentVelocity, 0f))
-			{
-				return;
-			}
-
-			var position = this.cameraPanning.SelfTransform.position;
+			var position = this.cameraPanning.PanTarget.position;
 			// The move uses the named time reference's DeltaTime, so scaling or pausing that
 			// reference also scales or stops the pan.
 			position.y += this.timeReference.DeltaTime * this.currentVelocity;
