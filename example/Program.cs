@@ -17,8 +17,11 @@ namespace Example {
     public static class Program {
         public const float FRAME_TIME = 1 / 30f;
 
-        /// <summary>What only play (a won level deposits shards) or payment (an honoured purchase) grants.</summary>
-        static readonly string[] GRANTED = { "DepositSoftCurrency", "RequestHonorPurchase" };
+        /// <summary>
+        /// What only play (a won level deposits shards), payment (the billing plug-in's callback, an honoured purchase)
+        /// or the shop's own checks (a confirmed purchase) grant.
+        /// </summary>
+        static readonly string[] GRANTED = { "DepositSoftCurrency", "RequestHonorPurchase", "StandardInAppPurchaseSuccessful", "DoPurchase" };
 
         public static void Main() {
             NotificationSystem.GetInstance().AddHandler(new NotificationPrinter("global"));
@@ -64,7 +67,7 @@ namespace Example {
                     break;
                 case "post":
                     if (Array.IndexOf(GRANTED, words[1]) >= 0) {
-                        Console.WriteLine("refused: no scene button posts " + words[1] + " (shards come from won levels and paid purchases)");
+                        Console.WriteLine("refused: no scene button posts " + words[1] + " (shards come from won levels and paid purchases, items from confirmed ones)");
                         break;
                     }
                     AwaitInputUnlocked();

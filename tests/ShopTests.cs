@@ -197,8 +197,9 @@ namespace Tests {
             Assert.False(Find("InAppFailView").activeSelf);
             Assert.Equal(ShopScene.IN_APP_INPUT_LAYER, TopLayer());
             Assert.DoesNotContain("DepositSoftCurrency", posted);
-            // The start refuses what only a paid purchase grants.
-            Program.Run("post RequestHonorPurchase ProductId=Shards100 Receipt=x");
+            // The start refuses what only a paid purchase, or a confirmed one, grants.
+            Program.Run("post StandardInAppPurchaseSuccessful ProductId=Shards100 Receipt=r ResourceValue=5000 ItemDescription=x");
+            Program.Run("post DoPurchase ShopItemId=Freeze");
             Assert.Equal(0, Shards());
         }
 

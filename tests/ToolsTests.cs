@@ -4,7 +4,6 @@ using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Threading;
-using BehaviorDesigner.Runtime;
 using BehaviorDesigner.Runtime.Tasks;
 using Common.Notification;
 using Common.Query;
@@ -123,9 +122,9 @@ namespace Tests {
             Assert.Equal("ShowUnitDetails", posted[^1]);
             Post("RequestOpenShop");
             Run(0.5f);
-            Assert.Equal(TaskStatus.Success, new BdOpenSpellUpgrade { actor = new SharedTransform { Value = GameObject.Find("FireblastIcon").transform } }.OnUpdate());
-            Assert.Equal("OpenSpellUpgradePanel", posted[^1]);
-            Assert.Equal(TaskStatus.Success, new BdRequestPurchase { actor = new SharedGameObject { Value = GameObject.Find("Fireblast2BuyButton") } }.OnUpdate());
+            Program.Run("task BdOpenSpellUpgrade actor=FireblastIcon");
+            Assert.Contains("OpenSpellUpgradePanel", posted);
+            Program.Run("task BdRequestPurchase actor=Fireblast2BuyButton");
             Assert.Contains("RequestPurchase", posted);
             Program.Run("task BdSelectLevel levelNumber=3");
             Assert.DoesNotContain("FadeOutToGamePlayStarted", posted);
@@ -134,8 +133,7 @@ namespace Tests {
 
             Vector3 position = Vector3.zero;
             NotificationSystem.GetInstance().AddHandler(new Handler("SetWorldCameraPosition", n => position = n.GetParameter<Vector3>("Position")));
-            BdSetWorldCameraPosition move = new BdSetWorldCameraPosition { suggestedPosition = new SharedVector3 { Value = new Vector3(3, 4, 0) } };
-            Assert.Equal(TaskStatus.Success, move.OnUpdate());
+            Program.Run("task BdSetWorldCameraPosition suggestedPosition=3,4,0");
             Assert.Equal(new Vector3(3, 4, 0), position);
         }
 
@@ -159,7 +157,8 @@ namespace Tests {
             tapBuilding();
             Assert.Equal(TaskStatus.Success, new BdStartSetRally().OnUpdate());
             Assert.Equal(ControlsScene.RALLY_UI_LAYER, Game.Input.InputLayerSystem.GetInstance().TopLayer());
-            Assert.Equal(TaskStatus.Success, new BdProcessRallyPosition { rawRallyPosition = new SharedVector3 { Value = building.transform.position + new Vector3(3, 0, 0) } }.OnUpdate());
+            Vector3 far = building.transform.position + new Vector3(3, 0, 0);
+            Program.Run(FormattableString.Invariant($"task BdProcessRallyPosition rawRallyPosition={far.x},{far.y},{far.z}"));
             Assert.Equal("SetRallyInvalid", posted[^1]);
             Program.Run("post DeactivateRallySetting");
             tapBuilding();

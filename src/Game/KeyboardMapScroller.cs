@@ -36,6 +36,11 @@ namespace Game
             Vector3 position = cameraPanning.PanTarget.position;
             position.x += ComputeXDisplacement();
             position.y += ComputeYDisplacement();
+            // Without a key the camera is left where it is.
+            if (position == cameraPanning.PanTarget.position)
+            {
+                return;
+            }
             cameraPanning.UpdatePosition(position);
         }
 

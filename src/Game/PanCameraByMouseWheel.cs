@@ -59,6 +59,12 @@ namespace Game
 				}
 			}
 
+			// At rest the camera is left where it is.
+			if (Comparison.TolerantEquals(this.currentVelocity, 0f))
+			{
+				return;
+			}
+
 			var position = this.cameraPanning.PanTarget.position;
 			// The move uses the named time reference's DeltaTime, so scaling or pausing that
 			// reference also scales or stops the pan.

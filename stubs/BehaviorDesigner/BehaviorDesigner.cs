@@ -3,6 +3,7 @@
 // owner and variables and runs it.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Reflection;
 using BehaviorDesigner.Runtime.Tasks;
 using UnityEngine;
@@ -74,7 +75,7 @@ namespace BehaviorDesigner.Runtime {
                 object shared = Activator.CreateInstance(field.FieldType);
                 if (variables.TryGetValue(field.Name, out object value)) {
                     PropertyInfo property = field.FieldType.GetProperty("Value");
-                    property.SetValue(shared, Convert.ChangeType(value, property.PropertyType, System.Globalization.CultureInfo.InvariantCulture));
+                    property.SetValue(shared, Bind(value, property.PropertyType));
                     field.FieldType.GetProperty("IsShared").SetValue(shared, true);
                 }
                 field.SetValue(task, shared);
@@ -82,6 +83,18 @@ namespace BehaviorDesigner.Runtime {
             task.gameObject = gameObject;
             task.OnAwake();
             task.OnStart();
+        }
+
+        /// <summary>A variable's value as the tree holds it: a GameObject or Transform is the scene object of that name, a Vector3 "X,Y,Z".</summary>
+        static object Bind(object value, Type type) {
+            string text = Convert.ToString(value, CultureInfo.InvariantCulture);
+            if (type == typeof(GameObject)) return GameObject.Find(text);
+            if (type == typeof(Transform)) return GameObject.Find(text)?.transform;
+            if (type == typeof(Vector3)) {
+                float[] xyz = Array.ConvertAll(text.Split(','), n => float.Parse(n, CultureInfo.InvariantCulture));
+                return new Vector3(xyz[0], xyz[1], xyz[2]);
+            }
+            return Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
         }
 
         void Update() {
