@@ -6,6 +6,7 @@ using Example;
 using Game;
 using Game.CrawlerNamespace;
 using Game.Input;
+using Game.Path;
 using Game.Tile;
 using Game.Unit;
 using JalnoRix.AStar;
@@ -194,6 +195,24 @@ namespace Tests {
             IntVector2 guarded = Object.FindObjectOfType<Defender>().SelfTileTransform.TilePosition;
             Assert.True(paths.HasPath(guarded));
             Assert.True(paths.GetPathTileWeight(guarded) >= 8);
+        }
+
+        [Fact]
+        public void PathTablesAnswerOnlyForTheirTilesAndClearedGroupsHaveNone() {
+            PathTile start = new PathTile(Vector3.zero, 0, 1);
+            start.PathDescription = PathDescription.START_1.TiledValue;
+            PathTileTable table = new PathTileTable(2, 2);
+            table.Set(start, 0, 1);
+            Assert.True(table.HasTile(0, 1));
+            Assert.False(table.HasTile(1, 0));
+            Assert.False(table.HasTile(2, 0));
+
+            InterestingTileManager starts = new InterestingTileManager();
+            starts.AddDescription(PathDescription.START_1);
+            starts.Manage(start);
+            Assert.Same(start, starts.GetTile("START_1"));
+            starts.Clear();
+            Assert.Contains("no tiles", Assert.Throws<System.Exception>(() => starts.GetTile("START_1")).Message);
         }
 
         [Fact]

@@ -58,6 +58,12 @@ namespace Tests {
             Entries().SetValue(PlayerProfileProperty.MAX_LEVEL, "5");
             new SetIntPlayerPropertySignal().Dispatch(PlayerProfileProperty.GAME_OPEN_COUNT, 2);
             Assert.Equal("4", Text("MaxLevel"));
+
+            // A destroyed view's text is left alone.
+            tk2dTextMesh shown = GameObject.Find("MaxLevel").GetComponent<tk2dTextMesh>();
+            UnityEngine.Object.DestroyImmediate(shown.gameObject);
+            new SetIntPlayerPropertySignal().Dispatch(PlayerProfileProperty.MAX_LEVEL, 6);
+            Assert.Equal("4", shown.text);
         }
 
         [Fact]
@@ -73,6 +79,11 @@ namespace Tests {
             Entries().SetValue(PlayerProfileProperty.FREEZE_COUNT, "7");
             Assert.Equal(0, bank.ResourceCount);
             Post("LevelLoaded");
+            Assert.Equal(7, bank.ResourceCount);
+
+            // A destroyed view's bank is left alone.
+            UnityEngine.Object.DestroyImmediate(bank.gameObject);
+            new SetIntPlayerPropertySignal().Dispatch(PlayerProfileProperty.FREEZE_COUNT, 1);
             Assert.Equal(7, bank.ResourceCount);
         }
 

@@ -87,6 +87,16 @@ namespace Tests {
             Program.Run("key Return");
             Assert.DoesNotContain("RequestPlayGame", posted);
             Run(1.5f);
+            // A key with no notification of its own posts only its list.
+            GameObject listOnly = new GameObject("ListOnlyShortcut");
+            listOnly.SetActive(false);
+            SceneBuilder.Add<TouchInputProcessor>(listOnly, "inputLayerNameList", new List<string> { TitleScene.TITLE_INPUT_LAYER },
+                "referenceCameraName", ScreensScene.UI_CAMERA);
+            SceneBuilder.Add<PostNotificationOnKeyDown>(listOnly, "key", KeyCode.M, "notificationToPost", "", "notifications", new[] { "ButtonClicked" });
+            listOnly.SetActive(true);
+            posted.Clear();
+            Program.Run("key M");
+            Assert.Equal(new[] { "ButtonClicked" }, posted);
             Program.Run("key Return");
             Assert.Contains("RequestPlayGame", posted);
         }

@@ -155,6 +155,9 @@ namespace Tests {
             Post("LevelUpSpell", "Spell", "Fireblast", "Level", "2");
             Assert.Equal(200, spells.GetIntProperty("Fireblast", "Damage"));
             Assert.Equal(0.5f, spells.GetFloatProperty("Chill", "AttackRatePenalty"));
+
+            // A device whose culture writes a decimal comma reads the data's dot all the same.
+            InCulture("de-DE", () => Assert.Equal(0.5f, spells.GetFloatProperty("Chill", "AttackRatePenalty")));
         }
 
         [Fact]

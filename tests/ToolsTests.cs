@@ -234,7 +234,7 @@ namespace Tests {
             Assert.StartsWith("exception FormatException: ", Printed(() => Program.Run("press Start")));
             Run(1);
             string report = EngineHost.GuiText[^1];
-            Assert.StartsWith("Generation 15\n", report);
+            Assert.StartsWith("Generation 11\n", report);
             Assert.Contains("Runner: ", report);
             Assert.DoesNotContain("Crab: ", report);
             Assert.EndsWith("\nTotal Value: 200\nUnit Count: 40\nUnique Count: 6\n\nFound fittest!!!", report);

@@ -56,6 +56,17 @@ namespace Tests {
             Program.Wait(seconds);
         }
 
+        /// <summary>Runs the action under the named culture, as on a device set to it.</summary>
+        protected static void InCulture(string name, System.Action action) {
+            System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo(name);
+            try {
+                action();
+            } finally {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
+        }
+
         /// <summary>What the action prints on the console.</summary>
         protected static string Printed(System.Action action) {
             System.IO.StringWriter output = new System.IO.StringWriter();

@@ -13,9 +13,9 @@ namespace Game
 
         public override TaskStatus OnUpdate()
         {
-            // This checks a bool, which is never null, so it does not enforce that the target is
-            // shared.
-            Assertion.AssertNotNull(intVariable.IsShared);
+            // The target must be bound to a shared variable, otherwise the value would be lost when
+            // the task ends.
+            Assertion.Assert(intVariable.IsShared);
             intVariable.Value = value.Value;
             return TaskStatus.Success;
         }

@@ -35,6 +35,7 @@ namespace Game
 			Assertion.Assert(reader.Read());
 			record.ClearAll();
 			record.CopyFieldValues(reader);
+			reader.Close();
 			
 			string encryptedState = record.Get("state").GetValueAsString();
 			string state = ShopItemTreeUtils.DecryptState(this.encryption, encryptedState, itemTextId);

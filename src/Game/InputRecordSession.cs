@@ -41,12 +41,13 @@ namespace Game
 		}
 		
 		/// <summary>
-		/// Only the time is reset here. The entity id stays as it was until Execute assigns a new
-		/// one.
+		/// The time is reset and the entity id cleared, so nothing is recorded until Execute assigns
+		/// a new one.
 		/// </summary>
 		public void RestartSession()
 		{
 			timeStarted = Time.time;
+			sessionEntityId = -1;
 		}
 		
 		public override void Execute(Connection conn)

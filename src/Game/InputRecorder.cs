@@ -255,6 +255,7 @@ namespace Game
 			{
 				Assertion.Assert(false, "No sequence number found");
 			}
+			reader.Close();
 			conn.ExecuteNonQuery("UPDATE custom_sequence SET sequence_no=sequence_no+1 WHERE name='entity'");
 			return result;
 		}

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Velrivex.Xml;
 using UnityEngine;
 using CodeStage.AntiCheat.ObscuredTypes;
@@ -66,13 +67,14 @@ namespace Game
 
         public int GetPropertyAsInt(int level, string key)
         {
-            // Parse throws on text that is not a number; float parsing uses the current culture.
+            // Parse throws on text that is not a number; floats are read with a dot, whatever the
+            // device's culture.
             return Int32.Parse(GetProperty(level, key));
         }
 
         public float GetPropertyAsFloat(int level, string key)
         {
-            return Single.Parse(GetProperty(level, key));
+            return Single.Parse(GetProperty(level, key), CultureInfo.InvariantCulture);
         }
 
         public string Id

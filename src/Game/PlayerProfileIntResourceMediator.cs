@@ -25,12 +25,14 @@ namespace Game {
 		/// </summary>
 		private ResultWrapper<int> result = new ResultWrapper<int>();
 
+		private Action<string> onPropertyUpdated;
+
 		public override void OnRegister() {
 			// Fills the bank before any listener is added, so the first value shown is the stored
 			// one.
 			UpdateResourceBank();
 
-			playerPropertyUpdated.AddListener((key) => {
+			playerPropertyUpdated.AddListener(onPropertyUpdated = (key) => {
 				// Every key change reaches this listener, so others are filtered out here.
 				if (view.Key.Equals(key)) {
 					UpdateResourceBank();
@@ -42,6 +44,13 @@ namespace Game {
             });
 
 			view.LoadIntResourceSignal.AddListener(UpdateResourceBank);
+		}
+
+		/// <summary>
+		/// The updated signal outlives the view, so its listener goes with the view.
+		/// </summary>
+		public override void OnRemove() {
+			playerPropertyUpdated.RemoveListener(onPropertyUpdated);
 		}
 
 		/// <summary>

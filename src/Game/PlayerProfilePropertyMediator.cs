@@ -11,6 +11,8 @@ namespace Game {
 	public class PlayerProfilePropertyMediator : Mediator {
 		private ResultWrapper<string> result = new ResultWrapper<string>();
 
+		private Action<string> onPropertyUpdated;
+
 
 		[Inject]
 		public PlayerProfilePropertyView view { get; set; }
@@ -26,11 +28,18 @@ namespace Game {
 			// change.
 			UpdateView();
 
-			playerPropertyUpdated.AddListener((propertyKey) => {
+			playerPropertyUpdated.AddListener(onPropertyUpdated = (propertyKey) => {
 				if (view.Key.Equals(propertyKey)) {
 					UpdateView();
 				}
 			});
+		}
+
+		/// <summary>
+		/// The updated signal outlives the view, so its listener goes with the view.
+		/// </summary>
+		public override void OnRemove() {
+			playerPropertyUpdated.RemoveListener(onPropertyUpdated);
 		}
 
 		private void UpdateView() {

@@ -6,8 +6,8 @@ using UnityEngine;
 namespace Game
 {
 	/// <summary>
-	/// Posts notificationToPost, then every entry of notifications, in that order, on each press of
-	/// the key.
+	/// Posts notificationToPost (unless empty), then every entry of notifications, in that order, on
+	/// each press of the key.
 	/// </summary>
 	[RequireComponent(typeof(TouchInputProcessor))]
 	public class PostNotificationOnKeyDown : MonoBehaviour
@@ -50,9 +50,11 @@ namespace Game
 
 		private void PostNotification()
 		{
-			// The default is posted even when it is empty, provided the extra list satisfied the
-			// Awake check.
-			this.PostNotification(this.notificationToPost);
+			// An empty default is skipped; the extra list then satisfied the Awake check.
+			if (!String.IsNullOrEmpty(this.notificationToPost))
+			{
+				this.PostNotification(this.notificationToPost);
+			}
 			if (this.notifications != null)
 			{
 				for (var i = 0; i < this.notifications.Length; i++)

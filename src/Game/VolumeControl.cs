@@ -23,12 +23,12 @@ namespace Game {
             FsmState onState = this.fsm.AddState(ON);
             FsmState offState = this.fsm.AddState("Off");
             
-            // Both fades are timed with the "SystemTime" reference.
-            SetPlaylistMasterVolumeByDuration onAction = new SetPlaylistMasterVolumeByDuration(onState, "SystemTime");
+            // Both fades are timed with the given time reference.
+            SetPlaylistMasterVolumeByDuration onAction = new SetPlaylistMasterVolumeByDuration(onState, timeReferenceName);
             onAction.Init(1f, this.TWEEN_DURATION);
             onState.AddAction(onAction);
             
-            SetPlaylistMasterVolumeByDuration offAction = new SetPlaylistMasterVolumeByDuration(offState, "SystemTime");
+            SetPlaylistMasterVolumeByDuration offAction = new SetPlaylistMasterVolumeByDuration(offState, timeReferenceName);
             offAction.Init(0f, this.TWEEN_DURATION);
             offState.AddAction(offAction);
             

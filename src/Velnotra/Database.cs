@@ -90,6 +90,11 @@ namespace Velnotra {
             return reader.Read();
         }
 
+        /// <summary>Ends the cursor before its connection does.</summary>
+        public void Close() {
+            reader.Dispose();
+        }
+
         public string GetString(int column) {
             return reader.IsDBNull(column) ? null : Convert.ToString(reader.GetValue(column), CultureInfo.InvariantCulture);
         }
@@ -112,17 +117,20 @@ namespace Velnotra {
     /// <summary>Helpers over raw SQL on an open connection.</summary>
     public static class VelnotraUtils {
         public static bool Exists(Connection conn, string sql) {
-            return conn.ExecuteQuery(sql).Read();
+            QueryReader reader = conn.ExecuteQuery(sql);
+            bool exists = reader.Read();
+            reader.Close();
+            return exists;
         }
 
         /// <summary>The first column of the first row, or null when there is no row.</summary>
         public static string RetrieveOneValue(Connection conn, string sql, bool nullIfNone) {
             QueryReader reader = conn.ExecuteQuery(sql);
-            if (reader.Read()) {
-                return reader.GetString(0);
-            }
-            Assertion.Assert(nullIfNone, "No row for " + sql);
-            return null;
+            bool found = reader.Read();
+            string value = found ? reader.GetString(0) : null;
+            reader.Close();
+            Assertion.Assert(found || nullIfNone, "No row for " + sql);
+            return value;
         }
 
         public static int GetRecordCount(Connection conn, string table) {

@@ -15,6 +15,14 @@ namespace strange.extensions.mediation.impl {
     public class Mediator : MonoBehaviour {
         public virtual void OnRegister() {
         }
+
+        public virtual void OnRemove() {
+        }
+
+        // The mediator sits on its view's object, so it goes when the view does.
+        private void OnDestroy() {
+            OnRemove();
+        }
     }
 
     public class MediationBinding {

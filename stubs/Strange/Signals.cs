@@ -23,6 +23,10 @@ namespace strange.extensions.signal.impl {
             listener += callback;
         }
 
+        public void RemoveListener(Action<T> callback) {
+            listener -= callback;
+        }
+
         public void Dispatch(T t) {
             listener?.Invoke(t);
             SignalContext.ReactTo(this, new[] { typeof(T) }, new object[] { t });

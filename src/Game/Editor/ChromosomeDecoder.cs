@@ -190,13 +190,13 @@ namespace Game.Editor {
 
 		/**
 		 * 	Numeric score = 1/(1+x)
-		 *  where x = minimum absolute difference from both boundaries
+		 *  where x = 0 inside the range, else the minimum absolute difference from both boundaries
 		 */
 		private float ComputeNumericFitnessScore(IntRange targetRange, int computedValue) {
 			int diffFromStart = Mathf.Abs(targetRange.Start - computedValue);
 			int diffFromEnd = Mathf.Abs(targetRange.End - computedValue);
 
-			int minDiff = Mathf.Min(diffFromStart, diffFromEnd);
+			int minDiff = targetRange.IsWithinRange(computedValue) ? 0 : Mathf.Min(diffFromStart, diffFromEnd);
 			return INVALID_FITNESS_SCORE + (1.0f / (minDiff + 1.0f));
 		}
 

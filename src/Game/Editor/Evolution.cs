@@ -82,10 +82,12 @@ namespace Game.Editor {
 		}
 
 		private void Mate() {
-			Chromosome c1 = new Chromosome(SelectChromosome(null));
+			Chromosome parent = SelectChromosome(null);
+			Chromosome c1 = new Chromosome(parent);
 			Assertion.AssertNotNull(c1, "c1");
 		
-			Chromosome c2 = new Chromosome(SelectChromosome(c1));
+			// The pool holds the parent, not its copy, so the parent is the one to leave out.
+			Chromosome c2 = new Chromosome(SelectChromosome(parent));
 			Assertion.AssertNotNull(c2, "c2");
 
 			if (TolerantLesserThanOrEquals(Random.value, CROSS_OVER_RATE)) {

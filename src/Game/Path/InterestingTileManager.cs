@@ -58,7 +58,7 @@ namespace Game.Path {
 
             List<PathTile> tiles = this.tileListMap[desc];
             // The upper bound is exclusive when this follows the usual range rule, giving
-            // 0..Count-1; an emptied list, after Clear, has no valid index.
+            // 0..Count-1.
             return tiles[RandomGenerator.GetRandomRange(0, tiles.Count)];
         }
 
@@ -89,11 +89,9 @@ namespace Game.Path {
         }
 
         public void Clear() {
-            // Lists are emptied but keys stay, so GetTile after Clear passes its checks yet finds
-            // no tile to return. Tile weights are not lowered back.
-            foreach (List<PathTile> tiles in this.tileListMap.Values) {
-                tiles.Clear();
-            }
+            // The keys go too, so GetTile after Clear reports a group with no tiles. Tile weights
+            // are not lowered back.
+            this.tileListMap.Clear();
         }
         #endregion
     }

@@ -46,14 +46,14 @@ namespace Game.Path
         public bool HasTile(int x, int y)
         {
             int linearIndex = ComputeLinearIndex(x, y);
-            // Only the linear index is range-checked; an x outside 0..width-1 can wrap onto the
-            // next row. An empty slot throws here.
-            if (linearIndex < 0 || linearIndex >= tiles.Length)
+            // An x outside 0..width-1 would wrap onto the next row, so it is checked on its own. An
+            // empty slot holds no tile.
+            if (x < 0 || x >= width || linearIndex < 0 || linearIndex >= tiles.Length)
             {
                 return false;
             }
 
-            return tiles[linearIndex].PathDescription != 0;
+            return tiles[linearIndex] != null && tiles[linearIndex].PathDescription != 0;
         }
 
         public bool HasTile(IntVector2 tilePos)

@@ -50,6 +50,12 @@ namespace Game.Tile
 
 		private void RenderLayer ( TileLayer layer )
 		{
+			// A map without this layer has nothing of it to draw.
+			if ( layer == null )
+			{
+				return;
+			}
+
 			// Columns and rows both start at zero; a tiled value of 0 is an empty cell and draws
 			// nothing.
 			for ( int i = 0 ; i < layer.Width ; ++i )
