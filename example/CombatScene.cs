@@ -1,8 +1,6 @@
 using System.Collections.Generic;
-using System.Reflection;
 using Game;
 using Game.Level;
-using Game.Path;
 using Game.Tile;
 using UnityEngine;
 using Velrivex.Xml;
@@ -42,15 +40,6 @@ namespace Example {
                 "emptySlotPrefab", slot, "roadPrefab", road, "enemyStartView", View("EnemyStart"), "enemyGoalView", View("EnemyGoal"));
             parser.SetTileMap(TmxReader.Read(Data("Map").text));
             parser.InstantiateObjects();
-            // The saved scene holds a tile in every slot of the path table, an empty one where the map has none.
-            PathTileTable table = (PathTileTable)typeof(PathManager).GetField("tileTable", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(pathManager);
-            for (int x = 0; x < parser.TileMap.Width; x++) {
-                for (int y = 0; y < parser.TileMap.Height; y++) {
-                    if (table.Get(x, y) == null) {
-                        table.Set(new PathTile(Vector3.zero, x, y), x, y);
-                    }
-                }
-            }
 
             GameObject units = scene.Root("UnitManager");
             List<GameObject> views = new List<GameObject>();

@@ -210,8 +210,9 @@ public class Crawler : BaseBehaviour, NotificationHandler
             global::Common.Notification.NotificationInstance notificationInstance = FrequentNotifications.Start(notificationOnAttack);
             notificationInstance.AddParameter("Position", this.targetUnit.PhysicalCenter);
             notificationInstance.AddParameter("AttackerUnit", this.unit);
-            // The payload carries LevelData.Damage, not the damage value computed above.
-            notificationInstance.AddParameter("Damage", this.unit.LevelData.Damage);
+            // The payload carries the damage value computed above; a projectile or a splash deals
+            // it for the damage types that deal none on attack.
+            notificationInstance.AddParameter("Damage", damage);
             notificationInstance.AddParameter("TargetUnit", this.targetUnit);
             FrequentNotifications.Post(notificationInstance);
         }

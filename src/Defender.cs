@@ -461,8 +461,9 @@ public class Defender : BaseBehaviour, NotificationHandler
         notif.AddParameter("Position", target.TargetUnit.ViewCenterTransform.position);
         notif.AddParameter("TilePosition", target.TilePosition);
         notif.AddParameter("AttackerUnit", unit);
-        // This reports the level's base damage, not the critical or normal damage just rolled.
-        notif.AddParameter("Damage", unit.LevelData.Damage);
+        // This carries the critical or normal damage just rolled; a projectile or a splash deals
+        // it for the damage types that deal none on attack.
+        notif.AddParameter("Damage", damage);
         notif.AddParameter("TargetUnit", target.TargetUnit);
         FrequentNotifications.Post(notif);
 

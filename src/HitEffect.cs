@@ -18,7 +18,7 @@ public class HitEffect : Effect {
 		offset.y = Mathf.Sin(angle) * offsetRadius;
 		// Z is set absolutely rather than added, so the effect always sits just in front of the
 		// unit layer.
-		offset.z = Game.ZLayers.END_UNIT_Z - 0.05f;
+		offset.z = Game.ZLayers.END_UNIT_Z - 0.05f - position.z;
 		SelfTransform.position = position + offset;
 		Assertion.AssertNotNull(particleSystem);
 		particleSystem.Play();

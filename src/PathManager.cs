@@ -53,8 +53,7 @@ public class PathManager : MonoBehaviour, NotificationHandler
         // Runs before Load, so it relies on tileTable and tileMap already being set from
         // serialized fields.
         SetupAStar();
-        // The processor holds this tileTable reference; a later Load replaces tileTable, and the
-        // processor keeps the old table.
+        // The processor holds this tileTable reference; a later Load replaces both.
         updateTileWeightProcessor = new UpdateTileWeightProcessor(tileTable);
 
         NotificationSystem.GetInstance().AddHandler(this);
@@ -155,19 +154,26 @@ public class PathManager : MonoBehaviour, NotificationHandler
             for (int row = 0; row < pathLayer.Height; row++)
             {
                 int tileIndex = pathLayer.GetValueAt(col, row);
+                PathTile tileScript = InstantiatePathTile(col, row);
 
-                // According to Tiled, 0 means no tile in this position. We ignore 0-tiles completely.
+                // According to Tiled, 0 means no tile in this position. A 0-tile stays off the path.
                 if (tileIndex == 0)
                 {
                     continue;
                 }
 
                 PathDescription description = PathDescription.Convert(tileIndex);
-                PathTile tileScript = InstantiatePathTile(col, row);
                 // Stores the raw Tiled integer, not the description object; a nonzero value marks
                 // the tile as valid.
                 tileScript.PathDescription = description.TiledValue;
             }
+        }
+
+        // A load after Awake builds the graph and the weight processor anew on the new table.
+        if (updateTileWeightProcessor != null)
+        {
+            SetupAStar();
+            updateTileWeightProcessor = new UpdateTileWeightProcessor(tileTable);
         }
     }
 

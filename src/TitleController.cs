@@ -107,9 +107,12 @@ public class TitleController : MonoBehaviour, NotificationHandler {
 
         hideAndLoadState.AddAction(new FsmDelegateAction(hideAndLoadState, delegate(FsmState owner) {
             // The view is hidden and destroyed while the overlay is fully opaque, so its removal
-            // is not seen.
+            // is not seen; the scenes to load are added then.
             Hide();
             DestroyImmediate(view);
+            foreach (string scene in scenesToLoad) {
+                Application.LoadLevelAdditive(scene);
+            }
             owner.SendEvent(FINISHED);
         }));
 

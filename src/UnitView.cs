@@ -291,9 +291,12 @@ public class UnitView : BaseBehaviour
     {
         if (paused)
         {
-            // While paused, only the generic ready clip is saved for Resume; the attack itself is
-            // skipped.
-            resumeAnimationClip = clipMap[resumeReadyClip];
+            // While paused, only the generic ready clip is saved for Resume, when the unit has it;
+            // the attack itself is skipped.
+            if (clipMap.ContainsKey(resumeReadyClip))
+            {
+                resumeAnimationClip = clipMap[resumeReadyClip];
+            }
             return;
         }
 

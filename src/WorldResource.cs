@@ -23,6 +23,7 @@ public class WorldResource : MonoBehaviour, NotificationHandler {
 
 	void OnDestroy() {
 		FrequentNotifications.RemoveHandler(this);
+		QuerySystem.RemoveResolver("GetRemainingWorldResource");
 	}
 
 	private void RegisterQueryResolvers() {

@@ -246,6 +246,10 @@ namespace Tests {
             Find<ResourceBank>("WorldResourceBank").Deposit(30);
             Assert.Equal("GenericButtonIdleSliced", dark.GetComponent<tk2dSprite>().CurrentSprite.name);
             Assert.Equal("109", hud.text);
+
+            // Once the bank is gone, its gold is no longer answered.
+            Object.DestroyImmediate(hud.gameObject);
+            Assert.Throws<System.Exception>(() => Common.Query.QuerySystem.Query<int>("GetRemainingWorldResource"));
         }
 
         [Fact]

@@ -206,6 +206,19 @@ namespace Tests {
         }
 
         [Fact]
+        public void C5AnAttackWhilePausedSkipsAReadyClipTheUnitLacks() {
+            GameObject prefab = CombatScene.UnitView("Critter");
+            tk2dSpriteAnimation library = prefab.GetComponent<tk2dSpriteAnimator>().Library;
+            library.clips = library.clips.Where(c => c.name != "AttackReady").ToArray();
+            UnitView view = ((GameObject)Object.Instantiate(prefab)).GetComponent<UnitView>();
+            view.Pause();
+            view.DoRangedAttack();
+            view.DoAttack();
+            view.Resume();
+            Assert.Equal("AttackReadyRanged", view.Animator.CurrentClip.name);
+        }
+
+        [Fact]
         public void C5ADefenderAttacksAtItsUnitsRate() {
             CreateBuilding("DarkKnightBuilding", 0);
             Unit knight = Active<Defender>()[1].GetComponent<Unit>();

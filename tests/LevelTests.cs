@@ -195,6 +195,14 @@ namespace Tests {
             IntVector2 guarded = Object.FindObjectOfType<Defender>().SelfTileTransform.TilePosition;
             Assert.True(paths.HasPath(guarded));
             Assert.True(paths.GetPathTileWeight(guarded) >= 8);
+
+            // A map loaded again after Awake gets its own graph, and the defenders weigh on its tiles.
+            TileMapParser parser = Utils.GetRequiredComponent<TileMapParser>("TileMapParser");
+            paths.Load(parser.TileMap, parser.TileMapDimension);
+            paths.QueryPath(path, start.TilePosition, goal.TilePosition, CrawlerReachability.GetInstance());
+            Assert.True(path.Reachable);
+            Run(0.1f);
+            Assert.True(paths.GetPathTileWeight(guarded) >= 8);
         }
 
         [Fact]

@@ -310,9 +310,10 @@ namespace Tests {
         [Fact]
         public void V9EffectsPlayPerNotificationAsSpritesOrStoppingLoops() {
             GameObject effects = GameObject.Find("EffectsManager");
-            PostWith("DestroyerDied", "Position", new Vector3(0.2f, 0.2f, 0), true);
+            PostWith("DestroyerDied", "Position", new Vector3(0.2f, 0.2f, -1), true);
             SpriteHitEffect hit = effects.GetComponentsInChildren<SpriteHitEffect>().Single();
             Assert.InRange((hit.transform.position - new Vector3(0.2f, 0.2f, 0)).x, -0.11f, 0.11f);
+            Assert.Equal(ZLayers.END_UNIT_Z - 0.05f, hit.transform.position.z, 0.0001f);
             Assert.True(hit.transform.Find("Animation").gameObject.activeSelf);
             PostWith("RequestHealAreaEffect", "Position", Vector3.zero, true);
             GameObject heal = effects.GetComponentsInChildren<CFX_AutoStopLoopedEffect>().Single().gameObject;

@@ -29,6 +29,7 @@ namespace Tests {
             Post("RequestPlayGame");
             Run(0.5f);
             Assert.Equal("OpenLevelSelect", posted[posted.Count - 1]);
+            Assert.Equal(new[] { "LevelSelect" }, EngineHost.LoadedLevels);
             Assert.Null(GameObject.Find("TitleView"));
             Assert.Null(GameObject.Find("Title"));
         }

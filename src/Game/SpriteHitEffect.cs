@@ -25,7 +25,8 @@ namespace Game {
 			Vector3 offset = new Vector3();
 			offset.x = Mathf.Cos(angle) * offsetRadius;
 			offset.y = Mathf.Sin(angle) * offsetRadius;
-			offset.z = ZLayers.END_UNIT_Z - 0.05f;
+			// Z is set absolutely rather than added, as in HitEffect.
+			offset.z = ZLayers.END_UNIT_Z - 0.05f - position.z;
 
 			// The parent argument is ignored; the effect is always placed in world space.
 			SelfTransform.position = position + offset;

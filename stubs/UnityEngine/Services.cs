@@ -91,6 +91,12 @@ namespace UnityEngine {
             Debug.Log("eval " + script);
         }
 
+        /// <summary>Would add the named scene's objects; the host has built every scene already, so it keeps the name (EngineHost.LoadedLevels) and prints it.</summary>
+        public static void LoadLevelAdditive(string name) {
+            EngineHost.LoadedLevels.Add(name);
+            Debug.Log("load " + name);
+        }
+
         /// <summary>Ends the host's frame loop.</summary>
         public static void Quit() { EngineHost.QuitRequested = true; }
 
