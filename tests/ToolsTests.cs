@@ -195,6 +195,11 @@ namespace Tests {
             unit.Add("level", new LittleJsonLiteral(3));
             unit.Add("stats", stats);
             Assert.Equal("{\"name\": \"Knight\", \"level\": 3, \"stats\": {\"speed\": 1.5}}", unit.GetJsonText());
+
+            // Text is escaped, and numbers keep their dot whatever the culture.
+            string text = "say \"hi\"\\\n";
+            Assert.Equal(text, System.Text.Json.JsonDocument.Parse(new LittleJsonLiteral(text).GetJsonText()).RootElement.GetString());
+            InCulture("de-DE", () => Assert.Equal("1.5", new LittleJsonLiteral(1.5f).GetJsonText()));
         }
 
         [Fact]

@@ -31,7 +31,7 @@ namespace LittleJson {
 				}
 				
 
-				sb.Append('"').Append(pair.Key).Append('"').Append(':').Append(' ');
+				sb.Append(LittleJsonLiteral.Quote(pair.Key)).Append(':').Append(' ');
 				sb.Append(pair.Value.GetJsonText());
 				
 				first = false;
