@@ -24,12 +24,12 @@ public static class Assertion {
         }
     }
 
-    public static void AssertNotEmpty(string s) {
-        AssertNotEmpty(s, "string");
+    public static void AssertNotEmpty(string text) {
+        AssertNotEmpty(text, "string");
     }
 
-    public static void AssertNotEmpty(string s, string name) {
-        if (string.IsNullOrEmpty(s)) {
+    public static void AssertNotEmpty(string text, string name) {
+        if (string.IsNullOrEmpty(text)) {
             Fail(name + " should not be empty");
         }
     }

@@ -58,7 +58,7 @@ namespace Common.Notification {
             for (int i = 0; i < current.Length; i++) {
                 NotificationHandler handler = current[i];
                 // Destroyed Unity objects compare equal to null.
-                if (handler is UnityEngine.Object o && o == null) {
+                if (handler is UnityEngine.Object unityObject && unityObject == null) {
                     continue;
                 }
                 handler.HandleNotification(notification);
