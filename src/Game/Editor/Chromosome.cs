@@ -30,8 +30,8 @@ namespace Game.Editor
 			genes = new List<Gene>();
 			for(int i = 0; i < other.GetGeneCount(); ++i)
 			{
-				Gene g = other.GetGeneAt(i);
-				this.Add(new Gene(g.ByteValue));
+				Gene gene = other.GetGeneAt(i);
+				this.Add(new Gene(gene.ByteValue));
 			}
 		}
 
@@ -116,9 +116,9 @@ namespace Game.Editor
 				// Each bit flips with about a 10% chance.
 				if(TolerantLesserThanOrEquals(mutate, MUTATION_RATE))
 				{
-					Gene g = GetGeneAlongBitIndex(i);
+					Gene gene = GetGeneAlongBitIndex(i);
 					int bitIndex = i % 4;
-					g.Mutate(bitIndex);
+					gene.Mutate(bitIndex);
 				}
 			}
 		}

@@ -67,7 +67,7 @@ namespace Game.Editor {
 
 			// Each mating adds two children, so half as many matings keeps the pool size
 			// unchanged; an odd pool size fails the assertion below.
-			for (int i = chromosomePool.Count >> 1, n = 0; n < i; n++) {
+			for (int matingCount = chromosomePool.Count >> 1, i = 0; i < matingCount; i++) {
 				Mate();
 			}
 
@@ -105,22 +105,22 @@ namespace Game.Editor {
 			nextChromosomePool.Add(c2);
 		}
 
-		private void Evaluate(Chromosome c) {
-			decoder.Evaluate(c);
+		private void Evaluate(Chromosome chromosome) {
+			decoder.Evaluate(chromosome);
 
-			if (c.Fittest) {
+			if (chromosome.Fittest) {
 				// The most recent chromosome to meet every target replaces any earlier one.
-				fittestChromosome = c;
+				fittestChromosome = chromosome;
 			}
 		}
 
 		private Chromosome SelectChromosome(Chromosome exceptChromosome) {
-			float val = Random.value;
+			float rouletteValue = Random.value;
 			int numChromosomes = chromosomePool.Count;
 
 			for (int i = 0; i < numChromosomes; i++) {
 				Chromosome chromosome = chromosomePool[i];
-				if (chromosome.IsWithinRoulette(val)) {
+				if (chromosome.IsWithinRoulette(rouletteValue)) {
 					if (exceptChromosome == chromosome) {
 						// Rerolls until another chromosome is hit, so a single-chromosome pool
 						// never returns.

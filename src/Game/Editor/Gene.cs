@@ -17,24 +17,24 @@ namespace Game.Editor  {
 		}
 
 		public void SetBit(int position, bool isOn) {
-			int n = byteRepresentation;
+			int value = byteRepresentation;
 			// Position 0 is bit value 8 and position 3 is bit value 1, and positions above 3 shift
 			// the bit out to 0.
 			int bit = 8 >> position;
 			if (isOn) {
-				n |= bit;
+				value |= bit;
 			} else {
 				bit = ~bit;
-				n &= bit;
+				value &= bit;
 			}
 
-			byteRepresentation = (byte)n;
+			byteRepresentation = (byte)value;
 		}
 
 		public bool IsOn(int position) {
-			int n = byteRepresentation;
+			int value = byteRepresentation;
 			int bit = 8 >> position;
-			return (n & bit) > 0;
+			return (value & bit) > 0;
 		}
 
 		public void Mutate(int position) {

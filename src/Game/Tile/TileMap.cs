@@ -49,9 +49,9 @@ namespace Game.Tile {
 		/// Same first-match rule for object groups; a caller must handle null.
 		/// </summary>
 		public TiledObjectGroup GetObjectGroup(string name) {
-			foreach (TiledObjectGroup og in objectGroups) {
-				if (og.Name.Equals(name)) {
-					return og;
+			foreach (TiledObjectGroup objectGroup in objectGroups) {
+				if (objectGroup.Name.Equals(name)) {
+					return objectGroup;
 				}
 			}
 			return null;

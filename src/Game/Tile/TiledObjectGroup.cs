@@ -23,11 +23,11 @@ namespace Game.Tile
 			this.name = objectGroupNode.GetAttribute ( "name" );
 			this.objectList = new List < TiledObject > ( objectGroupNode.Children.Count );
 			
-			foreach ( AgXmlNode n in objectGroupNode.Children )
+			foreach ( AgXmlNode child in objectGroupNode.Children )
 			{
-				if ( "object".Equals ( n.TagName ) )
+				if ( "object".Equals ( child.TagName ) )
 				{
-					TiledObject obj = new TiledObject ( n );
+					TiledObject obj = new TiledObject ( child );
 					objectList.Add ( obj );
 				}
 			}
