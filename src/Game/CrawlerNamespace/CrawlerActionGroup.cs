@@ -330,8 +330,7 @@ public class CrawlerResolvePath : CrawlerAction {
 	public override BntResult Start() {
 		Crawler crawler = GetCrawler();
 		PathTile startTile = crawler.ResolveStartTile();
-		Transform crawlerTransform = crawler.SelfTransform;
-		crawlerTransform.position = startTile.WorldPosition;
+		crawler.SelfTransform.position = startTile.WorldPosition;
 		PathTile goalTile = crawler.ResolveGoalTile();
 		multipleFrameAStar.StartResolvePath(crawler.PathCrawler.Path, startTile.NodeHandle, goalTile.NodeHandle, PathCostCalculator.GetInstance(), CrawlerReachability.GetInstance());
 		// RUNNING keeps the tree calling Update until the multi-frame search is done.

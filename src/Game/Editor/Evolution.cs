@@ -142,7 +142,7 @@ namespace Game.Editor {
 
 		public bool HasFittest {
 			get {
-				return !(fittestChromosome == null);
+				return fittestChromosome != null;
 			}
 		}
 

@@ -43,8 +43,8 @@ namespace Game.Tile {
 			// Both units divide by screen height, so one tile row of world height is set by the
 			// screen height alone; with a 600-pixel screen and 32-pixel tiles, vUnit is 32 / 300,
 			// about 0.107.
-			vUnit = tileMap.TileHeight / ((float)screenHeight * 0.5f);
-			hUnit = tileMap.TileWidth / ((float)screenHeight * 0.5f);
+			vUnit = tileMap.TileHeight / (screenHeight * 0.5f);
+			hUnit = tileMap.TileWidth / (screenHeight * 0.5f);
 
 			// World units for one pixel; this matches along x only when hUnit over tile width
 			// equals vUnit over tile height.
@@ -108,8 +108,7 @@ namespace Game.Tile {
 		/// Pixel coordinates are taken from the top-left of the map, with y going down.
 		/// </summary>
 		public Vector3 ResolveWorldPosition(IntVector2 pixelCoords) {
-			Vector3 ret;
-			ret = new Vector3();
+			Vector3 ret = new Vector3();
 			ret.x = left + pixelCoords.x * unitsPerPixel;
 			ret.y = top - pixelCoords.y * unitsPerPixel;
 			ret.z = 0f;
