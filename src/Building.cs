@@ -258,12 +258,12 @@ public class Building : BaseBehaviour
         PostForUpgradeVfx(unitList[0]);
         PostForUpgradeVfx(unitList[1]);
 
-        NotificationInstance notif2 = NotificationInstance.Borrow("PlayerUpgradedBuilding");
-        notif2.AddParameter("Position", this.SelfTransform.position);
-        notif2.AddParameter("Building", this);
-        notif2.AddParameter("BuildingId", buildingData.Id);
-        notif2.AddParameter("BuildingUpgradeLevel", level);
-        NotificationSystem.GetInstance().Post(notif2);
+        NotificationInstance notif = NotificationInstance.Borrow("PlayerUpgradedBuilding");
+        notif.AddParameter("Position", this.SelfTransform.position);
+        notif.AddParameter("Building", this);
+        notif.AddParameter("BuildingId", buildingData.Id);
+        notif.AddParameter("BuildingUpgradeLevel", level);
+        NotificationSystem.GetInstance().Post(notif);
     }
 
     private void PostForUpgradeVfx(Unit unit)

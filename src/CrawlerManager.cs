@@ -59,10 +59,10 @@ public class CrawlerManager : MonoBehaviour, NotificationHandler
             case "CrawlerReachedGoal":
             case "CrawlerDied":
                 {
-                    GameObject gameObject = (GameObject)notification.GetParameter("CrawlerObject");
-                    Crawler component = gameObject.GetComponent<Crawler>();
-                    Assertion.AssertNotNull(component);
-                    this.crawlerList.Remove(component);
+                    GameObject crawlerObject = (GameObject)notification.GetParameter("CrawlerObject");
+                    Crawler crawler = crawlerObject.GetComponent<Crawler>();
+                    Assertion.AssertNotNull(crawler);
+                    this.crawlerList.Remove(crawler);
                     // The empty event fires when the last crawler is removed by dying or reaching
                     // the goal.
                     if (this.crawlerList.Count <= 0)
@@ -88,12 +88,12 @@ public class CrawlerManager : MonoBehaviour, NotificationHandler
 
     private void Manage(global::Common.Notification.Notification notification)
     {
-        GameObject gameObject = (GameObject)notification.GetParameter("CrawlerObject");
-        Crawler component = gameObject.GetComponent<Crawler>();
-        Assertion.AssertNotNull(component);
-        this.crawlerList.Add(component);
+        GameObject crawlerObject = (GameObject)notification.GetParameter("CrawlerObject");
+        Crawler crawler = crawlerObject.GetComponent<Crawler>();
+        Assertion.AssertNotNull(crawler);
+        this.crawlerList.Add(crawler);
         this.emptyCrawlerBehaviour.SendEvent("CrawlerAdded");
-        this.discoveryManager.NotifyCrawlerCreated(component.CachedUnit.UnitData.Name);
+        this.discoveryManager.NotifyCrawlerCreated(crawler.CachedUnit.UnitData.Name);
     }
 
     /// <summary>
@@ -132,8 +132,8 @@ public class CrawlerManager : MonoBehaviour, NotificationHandler
     /// </summary>
     public void ProcessCrawlersInRange(Game.Tile.TileMapDimension mapDimension, Vector3 worldPosition, int tileRadius, Processor<Crawler> processor)
     {
-        float num = (float)tileRadius * mapDimension.HorizontalUnit;
-        float num2 = num * num;
+        float radius = (float)tileRadius * mapDimension.HorizontalUnit;
+        float radiusSqr = radius * radius;
         worldPosition.z = 0f;
         int count = this.crawlerList.Count;
         for (int i = 0; i < count; i++)
@@ -142,7 +142,7 @@ public class CrawlerManager : MonoBehaviour, NotificationHandler
             Vector3 position = crawler.CachedUnit.ViewCenterTransform.position;
             position.z = 0f;
             float sqrMagnitude = (worldPosition - position).sqrMagnitude;
-            if (Comparison.TolerantLesserThanOrEquals(sqrMagnitude, num2) && processor.Process(crawler))
+            if (Comparison.TolerantLesserThanOrEquals(sqrMagnitude, radiusSqr) && processor.Process(crawler))
             {
                 break;
             }

@@ -455,9 +455,9 @@ public class Defender : BaseBehaviour, NotificationHandler
 
         unitView.ResolveDirection(currentCombatSession.Target.SelfTransform);
 
-        string notification = criticalHit ? unit.UnitData.NotificationOnCritical : unit.UnitData.NotificationOnAttack;
+        string notificationId = criticalHit ? unit.UnitData.NotificationOnCritical : unit.UnitData.NotificationOnAttack;
 
-        NotificationInstance notif = FrequentNotifications.Start(notification);
+        NotificationInstance notif = FrequentNotifications.Start(notificationId);
         notif.AddParameter("Position", target.TargetUnit.ViewCenterTransform.position);
         notif.AddParameter("TilePosition", target.TilePosition);
         notif.AddParameter("AttackerUnit", unit);

@@ -32,12 +32,12 @@ public class EffectsManager : MonoBehaviour, NotificationHandler {
 	private void ActivateEffect(string name, Vector3 position, Transform parent) {
 		// Pooled instances are reused, so the kill timer and effect state are reset on every
 		// request.
-		GameObject gameObject = prefabManager.Request(name, position, Quaternion.identity);
-		TimedKill timedKill = gameObject.GetComponent<TimedKill>();
+		GameObject effectObject = prefabManager.Request(name, position, Quaternion.identity);
+		TimedKill timedKill = effectObject.GetComponent<TimedKill>();
 		Assertion.AssertNotNull(timedKill);
 		timedKill.Reset();
 
-		Effect effect = gameObject.GetComponent<Effect>();
+		Effect effect = effectObject.GetComponent<Effect>();
 		Assertion.AssertNotNull(effect);
 		// Init runs after the position is given to Request and may move the effect again, for
 		// example under a parent.

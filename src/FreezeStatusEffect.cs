@@ -46,7 +46,7 @@ public class FreezeStatusEffect : UnitStatusEffectAdapter {
     fsm = new Fsm("FreezeStatusEffect");
     start = fsm.AddState(STATE_START);
     // This state is named by NAME, so it shares the string "Freeze".
-    FsmState name = fsm.AddState(NAME);
+    FsmState freeze = fsm.AddState(NAME);
     wait = fsm.AddState("Wait");
     FsmState finished = fsm.AddState(FINISHED);
 
@@ -58,7 +58,7 @@ public class FreezeStatusEffect : UnitStatusEffectAdapter {
 
     // Pauses the view, shows the ice prefab and posts RequestFreezeEffect at the unit center, then
     // moves on to the timed wait.
-    name.AddAction(new FsmDelegateAction(name, (FsmState owner) => {
+    freeze.AddAction(new FsmDelegateAction(freeze, (FsmState owner) => {
       unitView.Pause();
       StartStatusEffectView();
 
@@ -78,8 +78,8 @@ public class FreezeStatusEffect : UnitStatusEffectAdapter {
       MarkAsFinished();
     }));
 
-    start.AddTransition(FINISHED, name);
-    name.AddTransition(FINISHED, wait);
+    start.AddTransition(FINISHED, freeze);
+    freeze.AddTransition(FINISHED, wait);
     wait.AddTransition(FINISHED, finished);
     wait.AddTransition(MARK_AS_FINISHED, finished);
   }

@@ -110,12 +110,12 @@ public class LevelData : MonoBehaviour
         // Clear previous parsed notifications
         notifList.Clear();
 
-        AgXmlNode onLoadNotifsNode = parentNode.FindFirstNodeInChildren(notifNodeName);
-        if (onLoadNotifsNode == null) {
+        AgXmlNode notifsNode = parentNode.FindFirstNodeInChildren(notifNodeName);
+        if (notifsNode == null) {
             return;
         }
 
-        onLoadNotifsNode.TraverseChildren(delegate(AgXmlNode child) {
+        notifsNode.TraverseChildren(delegate(AgXmlNode child) {
             if (child.TagName.Equals(NOTIFICATION_ELEMENT)) {
                 notifList.Add(child.GetAttribute(ID_ATTR));
             }

@@ -44,41 +44,41 @@ public class LocalizationXMLNode : Hashtable
     /// </summary>
     private object GetObject(string path)
     {
-        string[] objs = path.Split(">".ToCharArray()[0]);
-		object o;
+        string[] segments = path.Split(">".ToCharArray()[0]);
+		object value;
 		
         LocalizationXMLNode parentNode = this;
 		LocalizationXMLNodeList parentList = null;
 		
 		bool lastWasList = false;
 		
-        for (int i = 0; i < objs.Length; i++)
+        for (int i = 0; i < segments.Length; i++)
         {
             if (lastWasList) {
 				// The segment after a list must parse as an int, and that element must be an
 				// entry, or this throws.
-				o = parentNode = (LocalizationXMLNode)parentList[int.Parse(objs[i])];
+				value = parentNode = (LocalizationXMLNode)parentList[int.Parse(segments[i])];
 				lastWasList = false;
 			} else {
 				// A missing key yields null from Hashtable, which ends the search here.
-				o = parentNode[objs[i]];
-				if (o is ArrayList) {
-					parentList = (LocalizationXMLNodeList)o;
+				value = parentNode[segments[i]];
+				if (value is ArrayList) {
+					parentList = (LocalizationXMLNodeList)value;
 					lastWasList = true;
 				} else {
 					// A non-list value before the last segment ends the search early: the prefix
 					// reached is logged and that value returned.
-					if (i != objs.Length - 1) {
-						string sf = System.String.Empty;
+					if (i != segments.Length - 1) {
+						string reachedPath = System.String.Empty;
 						
 						for (int j = 0; j <= i; j++) {
-							sf = sf + ">" + objs[j];
+							reachedPath = reachedPath + ">" + segments[j];
 						}
 						
-						Debug.Log("xml path search truncated. Wanted: " + path + " got: " + sf);
+						Debug.Log("xml path search truncated. Wanted: " + path + " got: " + reachedPath);
 					}
 				
-					return (object)o;
+					return (object)value;
 				}
 			}
         }
