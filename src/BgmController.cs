@@ -46,7 +46,7 @@ public class BgmController : MonoBehaviour, NotificationHandler {
 
 	public void HandleNotification(Common.Notification.Notification notification) {
 		const string LEVEL_LOADED = "LevelLoaded";
-		const string FADE_OUT_TO_FISHING = "FadeOutToGamePlayStarted";
+		const string FADE_OUT_TO_GAME_PLAY = "FadeOutToGamePlayStarted";
 		const string FADE_OUT_TO_LEVEL_SELECT = "FadeOutToLevelSelectStarted";
 		const string LEVEL_SELECT_OPENED = "LevelSelectOpened";
 		const string LEVEL_FAILED = "LevelFailed";
@@ -58,7 +58,7 @@ public class BgmController : MonoBehaviour, NotificationHandler {
 		// Unlisted ids are ignored. Both fade-out notifications send the same Fade event.
 		switch(id) {
 		case LEVEL_LOADED: behaviour.PlayBattle();break;
-		case FADE_OUT_TO_FISHING: behaviour.Fade(); break;
+		case FADE_OUT_TO_GAME_PLAY: behaviour.Fade(); break;
 		case FADE_OUT_TO_LEVEL_SELECT: behaviour.Fade();break;
 		case LEVEL_SELECT_OPENED: behaviour.PlayNonBattle();break;
 		case LEVEL_FAILED : behaviour.PlayLevelFailed();break;

@@ -33,7 +33,7 @@ public class BuildingSelector : MonoBehaviour, NotificationHandler {
 	/// <summary>
 	/// The color for the locked state.
 	/// </summary>
-	private static readonly Color LOCKED_COlOR = Color.black;
+	private static readonly Color LOCKED_COLOR = Color.black;
 	
 	/// <summary>
 	/// The color for the available state.
@@ -310,7 +310,7 @@ public class BuildingSelector : MonoBehaviour, NotificationHandler {
 		
 		// The lock tints the unit sprite black instead of swapping it. MarkAsAvailable sets it
 		// back to white.
-		unitSprite.color = LOCKED_COlOR;
+		unitSprite.color = LOCKED_COLOR;
 		touchProcessor.Deactivate();
 
 		buttonSprite.SetSprite(DISABLED_BUTTON_SPRITE);

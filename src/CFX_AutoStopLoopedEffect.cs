@@ -4,23 +4,23 @@ using UnityEngine;
 public class CFX_AutoStopLoopedEffect : MonoBehaviour
 {
 	public float effectDuration = 2.5f;
-	private float d;
+	private float remainingDuration;
 
 	/// <summary>
 	/// Resetting here restarts the countdown each time a pooled effect is re-enabled.
 	/// </summary>
 	void OnEnable()
 	{
-		d = effectDuration;
+		remainingDuration = effectDuration;
 	}
 
 	void Update()
 	{
         // Fires only once per enable. A duration of zero or less never stops the effect.
-        if (d > 0f)
+        if (remainingDuration > 0f)
         {
-            d -= Time.deltaTime;
-            if (d <= 0f)
+            remainingDuration -= Time.deltaTime;
+            if (remainingDuration <= 0f)
             {
                 // Stops child systems too. Any drift from CFX_Demo_Translate also stops.
                 GetComponent<ParticleSystem>().Stop(true);
