@@ -116,8 +116,7 @@ public class Building : BaseBehaviour
         GameObject viewObject = QuerySystem.Complete<GameObject>();
         viewObject.transform.parent = this.transform;
         viewObject.transform.localPosition = VectorUtils.ZERO;
-        BuildingView bv = viewObject.GetComponent<BuildingView>();
-        this.view = bv;
+        this.view = viewObject.GetComponent<BuildingView>();
         Assertion.AssertNotNull(view);
     }
 

@@ -69,8 +69,7 @@ public class BuildingPool : MonoBehaviour, NotificationHandler
         {
             // The cheapest price is taken from one fixed building id, not computed over all
             // buildings.
-            int retVal = dataPool.Get(CHEAPEST_BUILDING_ID).BuildPrice;
-            result.Set(retVal);
+            result.Set(dataPool.Get(CHEAPEST_BUILDING_ID).BuildPrice);
         });
     }
 

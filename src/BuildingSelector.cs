@@ -213,7 +213,6 @@ public class BuildingSelector : MonoBehaviour, NotificationHandler {
 		
 		// The price is withdrawn before the building is created on the slot.
 		WorldResourceBank.Withdraw(buildPrice);
-		Vector3 pos = emptySlot.transform.position;
 		
 		buildingPool.CreateBuilding(buildingId, emptySlot.GetComponent<EmptySlot>());
 		

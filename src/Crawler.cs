@@ -99,7 +99,6 @@ public class Crawler : BaseBehaviour, NotificationHandler
         // setup.
         yield return null;
         this.behaviour.Restart();
-        yield break;
     }
 
     public Combat Combat
@@ -123,11 +122,11 @@ public class Crawler : BaseBehaviour, NotificationHandler
         return base.gameObject.name;
     }
 
-    public void HandleNotification(global::Common.Notification.Notification notification)
+    public void HandleNotification(Notification notification)
     {
-        if (global::Combat.ATTACKED.Equals(notification.GetId()))
+        if (Combat.ATTACKED.Equals(notification.GetId()))
         {
-            Combat attacker = (Combat)notification.GetParameter(global::Combat.ATTACKED_BY);
+            Combat attacker = (Combat)notification.GetParameter(Combat.ATTACKED_BY);
             this.AttackedBy(attacker);
         }
     }
@@ -207,7 +206,7 @@ public class Crawler : BaseBehaviour, NotificationHandler
         }
         if (damage > 0)
         {
-            global::Common.Notification.NotificationInstance notificationInstance = FrequentNotifications.Start(notificationOnAttack);
+            NotificationInstance notificationInstance = FrequentNotifications.Start(notificationOnAttack);
             notificationInstance.AddParameter("Position", this.targetUnit.PhysicalCenter);
             notificationInstance.AddParameter("AttackerUnit", this.unit);
             // The payload carries the damage value computed above; a projectile or a splash deals
@@ -348,7 +347,7 @@ public class Crawler : BaseBehaviour, NotificationHandler
         {
             this.ClearFromCurrentCombat();
         }
-        global::Common.Notification.NotificationInstance notificationInstance = FrequentNotifications.Start("CrawlerDied");
+        NotificationInstance notificationInstance = FrequentNotifications.Start("CrawlerDied");
         notificationInstance.AddParameter("CrawlerObject", base.gameObject);
         notificationInstance.AddParameter("UnitId", this.unit.UnitData.Name);
         notificationInstance.AddParameter("Position", this.unit.PhysicalCenter);
@@ -383,7 +382,7 @@ public class Crawler : BaseBehaviour, NotificationHandler
     {
         this.goalReached = true;
         Utils.HideObject(base.gameObject, true);
-        global::Common.Notification.NotificationInstance notificationInstance = FrequentNotifications.Start("CrawlerReachedGoal");
+        NotificationInstance notificationInstance = FrequentNotifications.Start("CrawlerReachedGoal");
         notificationInstance.AddParameter("CrawlerObject", base.gameObject);
         FrequentNotifications.Post(notificationInstance);
     }

@@ -49,7 +49,7 @@ public class CrawlerManager : MonoBehaviour, NotificationHandler
         return "CrawlerManager";
     }
 
-    public void HandleNotification(global::Common.Notification.Notification notification)
+    public void HandleNotification(Notification notification)
     {
         switch (notification.GetId())
         {
@@ -86,7 +86,7 @@ public class CrawlerManager : MonoBehaviour, NotificationHandler
         }
     }
 
-    private void Manage(global::Common.Notification.Notification notification)
+    private void Manage(Notification notification)
     {
         GameObject crawlerObject = (GameObject)notification.GetParameter("CrawlerObject");
         Crawler crawler = crawlerObject.GetComponent<Crawler>();
@@ -132,7 +132,7 @@ public class CrawlerManager : MonoBehaviour, NotificationHandler
     /// </summary>
     public void ProcessCrawlersInRange(Game.Tile.TileMapDimension mapDimension, Vector3 worldPosition, int tileRadius, Processor<Crawler> processor)
     {
-        float radius = (float)tileRadius * mapDimension.HorizontalUnit;
+        float radius = tileRadius * mapDimension.HorizontalUnit;
         float radiusSqr = radius * radius;
         worldPosition.z = 0f;
         int count = this.crawlerList.Count;

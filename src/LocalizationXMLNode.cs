@@ -78,7 +78,7 @@ public class LocalizationXMLNode : Hashtable
 						Debug.Log("xml path search truncated. Wanted: " + path + " got: " + reachedPath);
 					}
 				
-					return (object)value;
+					return value;
 				}
 			}
         }
@@ -87,7 +87,7 @@ public class LocalizationXMLNode : Hashtable
 			return parentList;
 		}
 		
-        return (object)parentNode;
+        return parentNode;
     }
 
 }
