@@ -71,7 +71,7 @@ public class Building : BaseBehaviour
         {
             respawnControllers[i].Stop();
         }
-        level = 1;
+        level = MIN_LEVEL;
         // A reused object must have its view released by Kill or Recover first, or the old view
         // would leak.
         Assertion.Assert(view == null);

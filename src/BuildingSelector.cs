@@ -325,7 +325,7 @@ public class BuildingSelector : MonoBehaviour, NotificationHandler {
 		priceLabel.text = buildPrice.ToString();
 		priceLabel.Commit();
 	
-		unitSprite.color = Color.white;
+		unitSprite.color = AVAILABLE_COLOR;
 		
 		// This settles the final look, since the enabled colour set above is wrong if the player
 		// cannot afford the building.

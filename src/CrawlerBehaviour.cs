@@ -17,7 +17,7 @@ public class CrawlerBehaviour : MonoBehaviour
     {
         Assertion.AssertNotNull(this.bananaTree);
         // Awake fails unless the tree defines a bool variable named Killed.
-        this.killedVariable = this.bananaTree.Variables.BoolMap.Get("Killed");
+        this.killedVariable = this.bananaTree.Variables.BoolMap.Get(KILLED);
     }
 
     public virtual void Restart()

@@ -507,12 +507,12 @@ public class Defender : BaseBehaviour, NotificationHandler
 
     public void ShowLife()
     {
-        notifSystem.Post("NotifRequestShow");
+        notifSystem.Post(LifeView.NOTIF_REQUEST_SHOW);
     }
 
     public void HideLife()
     {
-        notifSystem.Post("NotifRequestHide");
+        notifSystem.Post(LifeView.NOTIF_REQUEST_HIDE);
     }
 
     public void Heal(int lifeValue)

@@ -61,7 +61,7 @@ public class FeatureAvailability : MonoBehaviour, NotificationHandler {
 	private void CheckAvailability() {	
 		// Posts the unlock purchase every time it is checked until the fire mage building becomes
 		// available.
-		if (progressManager.MaxLevel >= FIRE_MAGE_LEVEL_AVAILABLE && !buildingAvailability.IsAvailable("FireMageBuilding")) {
+		if (progressManager.MaxLevel >= FIRE_MAGE_LEVEL_AVAILABLE && !buildingAvailability.IsAvailable(BuildingAvailability.FIRE_MAGE_BUILDING)) {
 			NotificationInstance purchase = NotificationSystem.GetInstance().Begin("DoPurchase");
 			purchase.AddParameter("ShopItemId", UNLOCK_FIRE_MAGE_SHOP_ITEM_ID);
 			NotificationSystem.GetInstance().Post(purchase);
