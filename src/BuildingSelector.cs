@@ -136,7 +136,7 @@ public class BuildingSelector : MonoBehaviour, NotificationHandler {
 		
 		Assertion.AssertNotNull(priceLabel);
 		
-		// The price is read once here. The shown code never reads it again, so the label, the
+		// The price is read once here and never again, so the label, the
 		// affordability checks and the withdrawal all use this cached value.
 		buildPrice = buildingPool.GetBuildPrice(buildingId);
 		priceLabel.text = buildPrice.ToString();
