@@ -87,8 +87,8 @@ public class ProjectileManager : MonoBehaviour, NotificationHandler
 	private void DeployProjectile(Notification notification, string projectilePrefab,
 	                              string notifOnImpact)
 	{
-		Unit attUnit = notification.GetParameter<Unit>("AttackerUnit");
-		Vector3 projectileStartPos = attUnit.View.ResolveProjectileStartPosition();
+		Unit attackerUnit = notification.GetParameter<Unit>("AttackerUnit");
+		Vector3 projectileStartPos = attackerUnit.View.ResolveProjectileStartPosition();
 
 		Unit targetUnit = notification.GetParameter<Unit>("TargetUnit");
 

@@ -141,8 +141,8 @@ public class SplashDamageHandler : MonoBehaviour, NotificationHandler {
     for (int i = 0; i < defenderList.Count; i++) {
       Defender currentDefender = defenderList[i];
       Vector3 center = currentDefender.CachedUnit.ViewCenterTransform.position;
-      IntVector2 crawlerTile = dimension.ResolveWorldToTile(center);
-      int currentTileDistance = Game.Tile.TileUtils.Distance(targetTile, crawlerTile);
+      IntVector2 defenderTile = dimension.ResolveWorldToTile(center);
+      int currentTileDistance = Game.Tile.TileUtils.Distance(targetTile, defenderTile);
       int rawDistance = splashTileDistance + 1 - currentTileDistance;
       if (rawDistance <= 0) {
         continue;

@@ -110,11 +110,11 @@ public class TargetSelector : MonoBehaviour, NotificationHandler
             NotificationInstance notification = NotificationInstance.Borrow(notificationOnTargetSelect);
             // Uses the press position, not the release position, so small drift within the
             // tolerance doesn't move the target.
-            Vector3 mousePosition = inputProcessor.ReferenceCamera.ScreenToWorldPoint(touchStartPosition);
+            Vector3 targetPosition = inputProcessor.ReferenceCamera.ScreenToWorldPoint(touchStartPosition);
             // Flattened to the map plane so range checks on the receiving side ignore camera
             // depth.
-            mousePosition.z = 0;
-            notification.AddParameter("Position", mousePosition);
+            targetPosition.z = 0;
+            notification.AddParameter("Position", targetPosition);
             NotificationSystem.GetInstance().Post(notification);
 
             // Closes before posting TargetSelected, so listeners see the selector already shut and

@@ -319,8 +319,8 @@ public class TileMapParser : MonoBehaviour
 			for ( int j = 0 ; j < layer.Height ; ++j )
 			{
 				int tiledValue = layer.GetValueAt ( i, j );
-				TileDescription td = TileDescription.ConvertToTileDescription ( tiledValue );
-				if ( td == TileDescription.PATH_VIEW )
+				TileDescription description = TileDescription.ConvertToTileDescription ( tiledValue );
+				if ( description == TileDescription.PATH_VIEW )
 				{
 					GameObject instantiated = InstantiatePathView ( new IntVector2 ( i, j ) );
 					Transform instantiatedTransform = instantiated.transform;
@@ -352,8 +352,8 @@ public class TileMapParser : MonoBehaviour
 			for ( int j = 0 ; j < layer.Height ; ++j )
 			{
 				int tiledValue = layer.GetValueAt ( i, j );
-				TileDescription td = TileDescription.ConvertToTileDescription ( tiledValue );
-				if ( td == TileDescription.PATH_VIEW )
+				TileDescription description = TileDescription.ConvertToTileDescription ( tiledValue );
+				if ( description == TileDescription.PATH_VIEW )
 				{
 					GameObject instantiated = InstantiatePathView ( new IntVector2 ( i, j ) );
 					// The child needs the layer set on itself too, because setting it on the
@@ -421,9 +421,9 @@ public class TileMapParser : MonoBehaviour
 			return;
 		}
 		Assertion.AssertNotNull ( prefab );
-		GameObject self = ( GameObject ) Instantiate ( prefab );
-		self.transform.parent = parent.transform;
-		self.transform.localPosition = new Vector3 ( 0, 0, zPos );
+		GameObject child = ( GameObject ) Instantiate ( prefab );
+		child.transform.parent = parent.transform;
+		child.transform.localPosition = new Vector3 ( 0, 0, zPos );
 	}
 
 	private void InstantiateEmptySlot ( TiledObject tiledObject )

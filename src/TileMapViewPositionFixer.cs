@@ -20,11 +20,11 @@ public class TileMapViewPositionFixer : MonoBehaviour
 		Assertion.AssertNotNull ( tileMapParser );
 		// Each offset step moves the object by one tile; for example, an offset x of 3 with a unit
 		// of 32 shifts it 96 from basePosition.x.
-		float xPos = tileMapParser.TileMapDimension.HorizontalUnit;
-		float yPos = tileMapParser.TileMapDimension.VerticalUnit;
+		float horizontalUnit = tileMapParser.TileMapDimension.HorizontalUnit;
+		float verticalUnit = tileMapParser.TileMapDimension.VerticalUnit;
 		Vector3 pos = transform.position;
-		pos.x = basePosition.x + xPos * offset.x;
-		pos.y = basePosition.y + yPos * offset.y;
+		pos.x = basePosition.x + horizontalUnit * offset.x;
+		pos.y = basePosition.y + verticalUnit * offset.y;
 		transform.position = pos;
 	}
 }

@@ -40,9 +40,9 @@ public class TimeScaler : MonoBehaviour, NotificationHandler
 		// it.
 		PrepareFsm ();
 
-		BoundedTapProcessor btp = GetComponent< BoundedTapProcessor > ();
-		Assertion.AssertNotNull ( btp );
-		btp.AddOnTapRoutine ( () => {
+		BoundedTapProcessor tapProcessor = GetComponent< BoundedTapProcessor > ();
+		Assertion.AssertNotNull ( tapProcessor );
+		tapProcessor.AddOnTapRoutine ( () => {
 			fsm.SendEvent ( EVENT_TAPPED );
 		} );
 	}
@@ -102,10 +102,10 @@ public class TimeScaler : MonoBehaviour, NotificationHandler
 
 	private void NotifyTimeScale ( float timeScale )
 	{
-		NotificationInstance ni = NotificationInstance.Borrow ( "PlayerTimeScale" );
-		ni.AddParameter ( "TimeScale", timeScale );
+		NotificationInstance notification = NotificationInstance.Borrow ( "PlayerTimeScale" );
+		notification.AddParameter ( "TimeScale", timeScale );
 		NotificationSystem system = NotificationSystem.GetInstance ();
-		system.Post ( ni );
+		system.Post ( notification );
 	}
 
 	public string GetNotificationHandlerId ()

@@ -27,13 +27,13 @@ public class TimedKill : MonoBehaviour
 	{
 		swarm = GetComponent< SwarmItem > ();
 		
-		TimeReference tr = TimeReferencePool.GetInstance ().GetDefault ();
+		TimeReference timeReference = TimeReferencePool.GetInstance ().GetDefault ();
 		// An empty name falls back to the pool's default time reference.
 		if ( ! string.IsNullOrEmpty ( timeReferenceName ) )
 		{
-			tr = TimeReferencePool.GetInstance ().Get ( timeReferenceName );
+			timeReference = TimeReferencePool.GetInstance ().Get ( timeReferenceName );
 		}
-		timer = new CountdownTimer ( 1, tr );
+		timer = new CountdownTimer ( 1, timeReference );
 	}
 
 	/// <summary>

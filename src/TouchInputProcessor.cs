@@ -41,10 +41,10 @@ public class TouchInputProcessor : BaseBehaviour {
 		inputLayerList = new System.Collections.Generic.List<InputLayer>();
 
 		if(inputLayerNameList != null && inputLayerNameList.Count > 0) {
-			foreach(var intputLayerName in inputLayerNameList){
-				InputLayer temp = Utils.GetComponent<InputLayer>(intputLayerName);
-				Assertion.AssertNotNull(temp);
-				inputLayerList.Add(temp);
+			foreach(var layerName in inputLayerNameList){
+				InputLayer layer = Utils.GetComponent<InputLayer>(layerName);
+				Assertion.AssertNotNull(layer);
+				inputLayerList.Add(layer);
 			}
 		}
 
@@ -76,10 +76,10 @@ public class TouchInputProcessor : BaseBehaviour {
 		if(inputLayerList == null)
 			return null;
 
-		foreach(InputLayer temp in inputLayerList){
-			if(temp.IsActive)
+		foreach(InputLayer layer in inputLayerList){
+			if(layer.IsActive)
 			{
-				return temp;
+				return layer;
 			}
 		}
 

@@ -50,24 +50,24 @@ public class Unit : BaseBehaviour {
   /// once here, so upgrades bought later only apply after this is called again.
   /// </summary>
   public void QueryUpgrades() {
-    IQueryRequest request1 = QuerySystem.Start("HasUnitUpgradeQ");
-    request1.AddParameter("UnitId", unitData.Name);
-    request1.AddParameter("UnitUpgradeId", "Lifegift");
+    IQueryRequest lifegiftRequest = QuerySystem.Start("HasUnitUpgradeQ");
+    lifegiftRequest.AddParameter("UnitId", unitData.Name);
+    lifegiftRequest.AddParameter("UnitUpgradeId", "Lifegift");
     hasLifegift = QuerySystem.Complete<bool>();
     
-    IQueryRequest request2 = QuerySystem.Start("HasUnitUpgradeQ");
-    request2.AddParameter("UnitId", unitData.Name);
-    request2.AddParameter("UnitUpgradeId", "Empower");
+    IQueryRequest empowerRequest = QuerySystem.Start("HasUnitUpgradeQ");
+    empowerRequest.AddParameter("UnitId", unitData.Name);
+    empowerRequest.AddParameter("UnitUpgradeId", "Empower");
     hasEmpower = QuerySystem.Complete<bool>();
     
-    IQueryRequest request3 = QuerySystem.Start("HasUnitUpgradeQ");
-    request3.AddParameter("UnitId", unitData.Name);
-    request3.AddParameter("UnitUpgradeId", "Haste");
+    IQueryRequest hasteRequest = QuerySystem.Start("HasUnitUpgradeQ");
+    hasteRequest.AddParameter("UnitId", unitData.Name);
+    hasteRequest.AddParameter("UnitUpgradeId", "Haste");
     hasHaste = QuerySystem.Complete<bool>();
     
-    IQueryRequest request4 = QuerySystem.Start("HasUnitUpgradeQ");
-    request4.AddParameter("UnitId", unitData.Name);
-    request4.AddParameter("UnitUpgradeId", "Finesse");
+    IQueryRequest finesseRequest = QuerySystem.Start("HasUnitUpgradeQ");
+    finesseRequest.AddParameter("UnitId", unitData.Name);
+    finesseRequest.AddParameter("UnitUpgradeId", "Finesse");
     hasFinesse = QuerySystem.Complete<bool>();
   }
 
@@ -87,11 +87,11 @@ public class Unit : BaseBehaviour {
   }
 
   public void SetTilemapZPosition() {
-    Vector3 localPosition = SelfTransform.position;
-    localPosition.z = Game
+    Vector3 position = SelfTransform.position;
+    position.z = Game
       .ZLayers
       .ResolveUnitZ(SelfTileTransform);
-    SelfTransform.position = localPosition;
+    SelfTransform.position = position;
   }
 
   public Game.Unit.UnitData UnitData {
@@ -136,11 +136,11 @@ public class Unit : BaseBehaviour {
     
     Transform t = transform;
     
-    foreach(Transform view in t) {
-      SwarmItem svi = view.GetComponent<SwarmItem>();
+    foreach(Transform child in t) {
+      SwarmItem swarmItem = child.GetComponent<SwarmItem>();
       
-      if(svi != null) {
-        svi.Kill();
+      if(swarmItem != null) {
+        swarmItem.Kill();
       }
     }
     
