@@ -90,7 +90,7 @@ public class PurchaseConfirmation : MonoBehaviour, NotificationHandler
         Assertion.Assert(this.itemController == null);
         // Open asserts no item is pending, so a second open before a close or confirm breaks that
         // rule.
-        this.itemController = this.itemController =
+        this.itemController =
             notification.GetParameter<ShopItemController>("ShopItemController");
         
         // Update the description.

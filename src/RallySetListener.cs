@@ -238,31 +238,28 @@ public class RallySetListener : BaseBehaviour, NotificationHandler {
 	/// Validates a raw (unsnapped) world position as the rally and applies it, or shows it as wrong.
 	/// </summary>
 	public void ProcessRallyPosition(Vector3 worldPos) {
-		{
+		// This call also rewrites rallyPosition and rallyPointsToBuilding, so it has to run
+		// before the check below reads them.
+		Vector3 finalPos = ProcessRawRally(worldPos);
 
-			// This call also rewrites rallyPosition and rallyPointsToBuilding, so it has to run
-			// before the check below reads them.
-			Vector3 finalPos = ProcessRawRally(worldPos);
-	
-			// A tap on the building is always accepted. Any other tap must fall within the rally
-			// radius, measured on the raw tap and not the snapped tile centre, and must be
-			// reachable.
-			if (rallyPointsToBuilding || (IsInsideBuildingRallyRadius(worldPos) && IsReachable (worldPos))) {
-				rallyPointIndicator.transform.position = finalPos;
-				rallyPointIndicator.StartFadeOut ();
-				
-				Common.Notification.NotificationSystem.GetInstance().Post("ButtonClicked");
-				
-				// The rally is stored on the building before the confirmation is posted and the
-				// layers are popped.
-				buildingOptions.OpenerBuilding.SetRallyPoint(rallyPointsToBuilding, rallyPosition);
-				NotifyRallySettingConfirmation();
-				Deactivate();
-			} else {
-                // On an invalid tap the layers stay pushed, so the player can tap again.
-                NotifyInvalidRally(worldPos);
-				wrongRallyPointManager.ShowWrongIndicator(worldPos);
-			}
+		// A tap on the building is always accepted. Any other tap must fall within the rally
+		// radius, measured on the raw tap and not the snapped tile centre, and must be
+		// reachable.
+		if (rallyPointsToBuilding || (IsInsideBuildingRallyRadius(worldPos) && IsReachable (worldPos))) {
+			rallyPointIndicator.transform.position = finalPos;
+			rallyPointIndicator.StartFadeOut ();
+			
+			Common.Notification.NotificationSystem.GetInstance().Post("ButtonClicked");
+			
+			// The rally is stored on the building before the confirmation is posted and the
+			// layers are popped.
+			buildingOptions.OpenerBuilding.SetRallyPoint(rallyPointsToBuilding, rallyPosition);
+			NotifyRallySettingConfirmation();
+			Deactivate();
+		} else {
+            // On an invalid tap the layers stay pushed, so the player can tap again.
+            NotifyInvalidRally(worldPos);
+			wrongRallyPointManager.ShowWrongIndicator(worldPos);
 		}
 	}
     

@@ -313,7 +313,7 @@ public class TileMapParser : MonoBehaviour
 		tileMapBatcher.transform.parent = transform;
 		tk2dStaticSpriteBatcher staticBatcher = tileMapBatcher.AddComponent< tk2dStaticSpriteBatcher >();
 		
-		TileLayer layer = tileMap.GetLayer ( ("PathView") );
+		TileLayer layer = tileMap.GetLayer ( "PathView" );
 		for ( int i = 0 ; i < layer.Width ; ++i )
 		{
 			for ( int j = 0 ; j < layer.Height ; ++j )
@@ -346,7 +346,7 @@ public class TileMapParser : MonoBehaviour
 		miniMapBatcher.transform.parent = transform;
 		tk2dStaticSpriteBatcher staticBatcher = miniMapBatcher.AddComponent< tk2dStaticSpriteBatcher >();
 		
-		TileLayer layer = tileMap.GetLayer ( ("PathView") );
+		TileLayer layer = tileMap.GetLayer ( "PathView" );
 		for ( int i = 0 ; i < layer.Width ; ++i )
 		{
 			for ( int j = 0 ; j < layer.Height ; ++j )
@@ -437,8 +437,7 @@ public class TileMapParser : MonoBehaviour
 	private GameObject InstantiatePathView ( IntVector2 pos )
 	{
 		Vector3 pathPos = mapDimension.ResolveTileCenterWorldPosition ( pos.x, pos.y );
-		GameObject instantiated = ( GameObject ) Instantiate ( roadPrefab, pathPos, Quaternion.identity );
-		return instantiated;
+		return ( GameObject ) Instantiate ( roadPrefab, pathPos, Quaternion.identity );
 	}
 
 	public GameObject TileMapBatcher

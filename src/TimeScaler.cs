@@ -104,8 +104,7 @@ public class TimeScaler : MonoBehaviour, NotificationHandler
 	{
 		NotificationInstance notification = NotificationInstance.Borrow ( "PlayerTimeScale" );
 		notification.AddParameter ( "TimeScale", timeScale );
-		NotificationSystem system = NotificationSystem.GetInstance ();
-		system.Post ( notification );
+		NotificationSystem.GetInstance ().Post ( notification );
 	}
 
 	public string GetNotificationHandlerId ()

@@ -134,9 +134,7 @@ public class Unit : BaseBehaviour {
   public void Kill() {
     ClearStatusEffects();
     
-    Transform t = transform;
-    
-    foreach(Transform child in t) {
+    foreach(Transform child in transform) {
       SwarmItem swarmItem = child.GetComponent<SwarmItem>();
       
       if(swarmItem != null) {
