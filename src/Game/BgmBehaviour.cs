@@ -103,14 +103,14 @@ namespace Game
 			bossControllerFadeOut.Init(BOSS_CONTROLLER, 1.0f, 0.0f, BATTLE_FADE_OUT, FINISHED);
 			fadeBattle.AddAction(bossControllerFadeOut);
 
-			TimedWaitAction timedWaitAction = new TimedWaitAction(failed, "SystemTime", FINISHED);
+			TimedWaitAction levelFailedWait = new TimedWaitAction(failed, "SystemTime", FINISHED);
 			// Uses the length of the first clip in the LevelFailed playlist, so that playlist
 			// needs at least one entry when this class is built.
 			float levelFailedClipDuration = MasterAudio.GrabPlaylist(LEVEL_FAILED_PLAYLIST).MusicSettings[0].clip.length;
 			// The wait ends 0.3s before the jingle does, then goes to StopAll. For example, a 3.0s
 			// clip gives a 2.7s wait.
-			timedWaitAction.Init(levelFailedClipDuration - 0.3f);
-			failed.AddAction(timedWaitAction);
+			levelFailedWait.Init(levelFailedClipDuration - 0.3f);
+			failed.AddAction(levelFailedWait);
 			failed.AddAction(
 				new FsmDelegateAction(
 					failed,
@@ -120,12 +120,12 @@ namespace Game
 				)
 			);
 
-			TimedWaitAction timedWaitAction1 = new TimedWaitAction(levelCompleted, "SystemTime", FINISHED);
+			TimedWaitAction levelCompletedWait = new TimedWaitAction(levelCompleted, "SystemTime", FINISHED);
 			float levelCompletedClipDuration = MasterAudio.GrabPlaylist(LEVEL_COMPLETE_PLAYLIST).MusicSettings[0].clip.length;
 			// Same pattern with a 0.2s margin. For example, a 4.0s clip gives a 3.8s wait before
 			// StopAll.
-			timedWaitAction1.Init(levelCompletedClipDuration - 0.2f);
-			levelCompleted.AddAction(timedWaitAction1);
+			levelCompletedWait.Init(levelCompletedClipDuration - 0.2f);
+			levelCompleted.AddAction(levelCompletedWait);
 			levelCompleted.AddAction(
 				new FsmDelegateAction(
 					levelCompleted,
@@ -213,9 +213,9 @@ namespace Game
 		/// the last one sends FINISHED.
 		/// </summary>
 		private void SetupFadeNonBattleActions(FsmState state) {
-			FadePlaylistVolume battlePlaylistFade = new FadePlaylistVolume(state, "SystemTime");
-			battlePlaylistFade.Init(NON_BATTLE_CONTROLLER, 1.0f, 0.0f, NON_BATTLE_FADE_OUT, null);
-			state.AddAction(battlePlaylistFade);
+			FadePlaylistVolume nonBattlePlaylistFade = new FadePlaylistVolume(state, "SystemTime");
+			nonBattlePlaylistFade.Init(NON_BATTLE_CONTROLLER, 1.0f, 0.0f, NON_BATTLE_FADE_OUT, null);
+			state.AddAction(nonBattlePlaylistFade);
 
 			FadePlaylistVolume levelCompletePlaylistFade = new FadePlaylistVolume(state, "SystemTime");
 			levelCompletePlaylistFade.Init(LEVEL_COMPLETED_CONTROLLER, 1.0f, 0.0f, NON_BATTLE_FADE_OUT, null);

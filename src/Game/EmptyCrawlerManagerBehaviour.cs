@@ -34,35 +34,35 @@ namespace Game
 		private void PrepareFsm()
 		{
 			this.fsm = new Fsm("EmptyCrawlerManagerBehaviour");
-			FsmState fsmState = this.fsm.AddState("Idle");
-			FsmState fsmState2 = this.fsm.AddState("CheckForEmpty");
-			FsmState fsmState3 = this.fsm.AddState("Wait");
-			FsmState fsmState4 = this.fsm.AddState("NotifyEndWave");
-			TimedWaitAction timedWaitAction = new TimedWaitAction(fsmState3, "WorldTime", "Finished");
+			FsmState idle = this.fsm.AddState("Idle");
+			FsmState checkForEmpty = this.fsm.AddState("CheckForEmpty");
+			FsmState wait = this.fsm.AddState("Wait");
+			FsmState notifyEndWave = this.fsm.AddState("NotifyEndWave");
+			TimedWaitAction timedWaitAction = new TimedWaitAction(wait, "WorldTime", "Finished");
 			timedWaitAction.Init(8f);
-			fsmState3.AddAction(timedWaitAction);
-			fsmState4.AddAction(new FsmDelegateAction(fsmState4, delegate(FsmState owner)
+			wait.AddAction(timedWaitAction);
+			notifyEndWave.AddAction(new FsmDelegateAction(notifyEndWave, delegate(FsmState owner)
 			{
 				FrequentNotifications.Post("NoCrawlersForTooLong");
 				owner.SendEvent("Finished");
 			}));
 			// A warning that starts while Idle keeps it Idle; only the end of a warning starts the
 			// empty check.
-			fsmState.AddTransition("LevelWarningStarted", fsmState);
-			fsmState.AddTransition("LevelWarningEnded", fsmState2);
+			idle.AddTransition("LevelWarningStarted", idle);
+			idle.AddTransition("LevelWarningEnded", checkForEmpty);
 			// Only an empty event starts the wait. If the field is already empty when the warning
 			// ends, no timer runs until a crawler is added and removed again.
-			fsmState2.AddTransition("CrawlersEmpty", fsmState3);
-			fsmState2.AddTransition("LevelWarningStarted", fsmState);
-			fsmState2.AddTransition("CrawlerAdded", fsmState2);
+			checkForEmpty.AddTransition("CrawlersEmpty", wait);
+			checkForEmpty.AddTransition("LevelWarningStarted", idle);
+			checkForEmpty.AddTransition("CrawlerAdded", checkForEmpty);
 			// A new crawler during the wait cancels it, and the wait restarts on the next empty
 			// event.
-			fsmState3.AddTransition("CrawlerAdded", fsmState2);
-			fsmState3.AddTransition("Finished", fsmState4);
-			fsmState3.AddTransition("LevelWarningStarted", fsmState);
+			wait.AddTransition("CrawlerAdded", checkForEmpty);
+			wait.AddTransition("Finished", notifyEndWave);
+			wait.AddTransition("LevelWarningStarted", idle);
 			// After notifying, it goes back to Idle and stays there until the next
 			// LevelWarningEnded.
-			fsmState4.AddTransition("Finished", fsmState);
+			notifyEndWave.AddTransition("Finished", idle);
 			this.fsm.Start("Idle");
 		}
 

@@ -34,24 +34,24 @@ namespace Game
 
 		private void PrepareTree()
 		{
-			BntSelector bntSelector = new BntSelector("Root");
-			bntSelector.AddChild(new BntExecuteOnce(new BntDelegateAction("StartCrawl", delegate
+			BntSelector rootNode = new BntSelector("Root");
+			rootNode.AddChild(new BntExecuteOnce(new BntDelegateAction("StartCrawl", delegate
 			{
 				this.crawler.StartCrawl();
 				return BntResult.SUCCESS;
 			})));
-			bntSelector.AddChild(this.PrepareDieSequence());
+			rootNode.AddChild(this.PrepareDieSequence());
 			// This step always fails after an optional repath, so the selector always goes on to
 			// MoveToGoal.
-			bntSelector.AddChild(this.PrepareFixOffRoad());
-			bntSelector.AddChild(this.PrepareMoveToGoal());
-			this.tree = new BntTree("Crawler." + this.crawler.gameObject.name, bntSelector);
+			rootNode.AddChild(this.PrepareFixOffRoad());
+			rootNode.AddChild(this.PrepareMoveToGoal());
+			this.tree = new BntTree("Crawler." + this.crawler.gameObject.name, rootNode);
 		}
 
 		private BntNode PrepareDieSequence()
 		{
-			BntSequence bntSequence = new BntSequence("DieSequence");
-			bntSequence.AddChild(new BntDelegateAction("IsDead", delegate
+			BntSequence dieSequence = new BntSequence("DieSequence");
+			dieSequence.AddChild(new BntDelegateAction("IsDead", delegate
 			{
 				if (this.crawler.IsDead)
 				{
@@ -61,25 +61,25 @@ namespace Game
 				return BntResult.FAILED;
 			}));
 			// Gives the die animation 5 seconds before the unit is killed.
-			bntSequence.AddChild(new BntTimedWait("Wait", "WorldTime")
+			dieSequence.AddChild(new BntTimedWait("Wait", "WorldTime")
 			{
 				WaitTime = 
 				{
 					Value = 5f
 				}
 			});
-			bntSequence.AddChild(new BntDelegateAction("Kill", delegate
+			dieSequence.AddChild(new BntDelegateAction("Kill", delegate
 			{
 				this.Kill();
 				return BntResult.SUCCESS;
 			}));
-			return bntSequence;
+			return dieSequence;
 		}
 
 		private BntNode PrepareAttackBlocker()
 		{
-			BntSequence bntSequence = new BntSequence("AttackBlocker");
-			bntSequence.AddChild(new BntDelegateAction("AttackIfHasTarget", delegate
+			BntSequence attackSequence = new BntSequence("AttackBlocker");
+			attackSequence.AddChild(new BntDelegateAction("AttackIfHasTarget", delegate
 			{
 				if (this.crawler.HasBlocker())
 				{
@@ -89,9 +89,9 @@ namespace Game
 				}
 				return BntResult.FAILED;
 			}));
-			bntSequence.AddChild(this.PrepareAttackRateWait());
-			bntSequence.AddChild(this.PrepareCheckTargetValidity());
-			return bntSequence;
+			attackSequence.AddChild(this.PrepareAttackRateWait());
+			attackSequence.AddChild(this.PrepareCheckTargetValidity());
+			return attackSequence;
 		}
 
 		/// <summary>
@@ -101,8 +101,8 @@ namespace Game
 		/// </summary>
 		private BntNode PrepareAttackRateWait()
 		{
-			BntParallel bntParallel = new BntParallel("AttackRateWait");
-			bntParallel.AddChild(new BntDelegateAction("IsDead", delegate
+			BntParallel attackRateWait = new BntParallel("AttackRateWait");
+			attackRateWait.AddChild(new BntDelegateAction("IsDead", delegate
 			{
 				if (this.crawler.IsDead)
 				{
@@ -118,19 +118,19 @@ namespace Game
 				return BntResult.SUCCESS;
 			}, null));
 			BntTimedWait wait = new BntTimedWait("WaitAttackInterval", "WorldTime");
-			bntParallel.AddChild(new BntDelegateAction("SetWaitTime", delegate
+			attackRateWait.AddChild(new BntDelegateAction("SetWaitTime", delegate
 			{
 				wait.WaitTime.Value = 1f / this.crawler.CachedUnit.GetAttackRate();
 				return BntResult.SUCCESS;
 			}));
-			bntParallel.AddChild(wait);
-			return bntParallel;
+			attackRateWait.AddChild(wait);
+			return attackRateWait;
 		}
 
 		private BntNode PrepareCheckTargetValidity()
 		{
-			BntSelector bntSelector = new BntSelector("CheckTargetValidity");
-			bntSelector.AddChild(new BntDelegateAction("IsTargetValid", delegate
+			BntSelector selector = new BntSelector("CheckTargetValidity");
+			selector.AddChild(new BntDelegateAction("IsTargetValid", delegate
 			{
 				if (!this.crawler.IsCurrentTargetValid())
 				{
@@ -140,13 +140,13 @@ namespace Game
 			}));
 			// Runs only when the current target is invalid. It leaves that fight and takes up any
 			// remaining attacker.
-			bntSelector.AddChild(new BntDelegateAction("LookForOtherBlockers", delegate
+			selector.AddChild(new BntDelegateAction("LookForOtherBlockers", delegate
 			{
 				this.crawler.ClearFromCurrentCombat();
 				this.crawler.CheckForAttackers();
 				return BntResult.SUCCESS;
 			}));
-			return bntSelector;
+			return selector;
 		}
 
 		private BntNode PrepareFixOffRoad()
@@ -163,8 +163,8 @@ namespace Game
 
 		private BntNode PrepareMoveToGoal()
 		{
-			BntSequence bntSequence = new BntSequence("MoveToGoal");
-			bntSequence.AddChild(new BntDelegateAction("HasMorePath", delegate
+			BntSequence moveToGoal = new BntSequence("MoveToGoal");
+			moveToGoal.AddChild(new BntDelegateAction("HasMorePath", delegate
 			{
 				if (!this.pathCrawler.HasMorePaths())
 				{
@@ -173,9 +173,9 @@ namespace Game
 				this.pathCrawler.DetermineNextPath();
 				return BntResult.SUCCESS;
 			}));
-			bntSequence.AddChild(this.PrepareMoveToPath());
-			bntSequence.AddChild(this.PrepareGoalReached());
-			return bntSequence;
+			moveToGoal.AddChild(this.PrepareMoveToPath());
+			moveToGoal.AddChild(this.PrepareGoalReached());
+			return moveToGoal;
 		}
 
 		/// <summary>
@@ -185,8 +185,8 @@ namespace Game
 		/// </summary>
 		private BntNode PrepareMoveToPath()
 		{
-			BntParallel bntParallel = new BntParallel("MoveToPath");
-			bntParallel.AddChild(new BntDelegateAction("IsDead", delegate
+			BntParallel walkParallel = new BntParallel("MoveToPath");
+			walkParallel.AddChild(new BntDelegateAction("IsDead", delegate
 			{
 				if (this.crawler.IsDead)
 				{
@@ -201,7 +201,7 @@ namespace Game
 				}
 				return BntResult.SUCCESS;
 			}, null));
-			bntParallel.AddChild(new BntDelegateAction("HasBlocker", delegate
+			walkParallel.AddChild(new BntDelegateAction("HasBlocker", delegate
 			{
 				if (this.crawler.HasBlocker())
 				{
@@ -216,31 +216,31 @@ namespace Game
 				}
 				return BntResult.SUCCESS;
 			}, null));
-			bntParallel.AddChild(new BntDelegateAction("ResolveDirectionToTargetPathTile", delegate
+			walkParallel.AddChild(new BntDelegateAction("ResolveDirectionToTargetPathTile", delegate
 			{
 				this.crawler.ResolveDirectionToTargetPathTile();
 				this.crawler.CachedUnit.View.DoMove();
 				return BntResult.SUCCESS;
 			}));
-			BntMoveToCheckByDistance bntMoveToCheckByDistance = new BntMoveToCheckByDistance("MovementCheckByDistance", this.crawler.SelfTransform, false, true, 0f, "WorldTime");
-			bntParallel.AddChild(new BntDelegateAction("MaintainMovement", delegate
+			BntMoveToCheckByDistance moveAction = new BntMoveToCheckByDistance("MovementCheckByDistance", this.crawler.SelfTransform, false, true, 0f, "WorldTime");
+			walkParallel.AddChild(new BntDelegateAction("MaintainMovement", delegate
 			{
-				bntMoveToCheckByDistance.TargetPosition.Value = this.pathCrawler.GetTargetPathPosition();
+				moveAction.TargetPosition.Value = this.pathCrawler.GetTargetPathPosition();
 				return BntResult.SUCCESS;
 			}, delegate
 			{
-				bntMoveToCheckByDistance.Speed.Value = this.crawler.CachedUnit.GetSpeed();
+				moveAction.Speed.Value = this.crawler.CachedUnit.GetSpeed();
 				this.crawler.CachedUnit.SetTilemapZPosition();
 				return BntResult.SUCCESS;
 			}, null));
-			bntParallel.AddChild(bntMoveToCheckByDistance);
-			return bntParallel;
+			walkParallel.AddChild(moveAction);
+			return walkParallel;
 		}
 
 		private BntNode PrepareGoalReached()
 		{
-			BntSequence bntSequence = new BntSequence("GoalReached");
-			bntSequence.AddChild(new BntDelegateAction("CheckGoalReached", delegate
+			BntSequence goalReachedSequence = new BntSequence("GoalReached");
+			goalReachedSequence.AddChild(new BntDelegateAction("CheckGoalReached", delegate
 			{
 				if (this.pathCrawler.HasMorePaths())
 				{
@@ -251,19 +251,19 @@ namespace Game
 			}));
 			// Keeps the hidden crawler alive 5 seconds after reaching the goal before it is
 			// killed.
-			bntSequence.AddChild(new BntTimedWait("Wait", "WorldTime")
+			goalReachedSequence.AddChild(new BntTimedWait("Wait", "WorldTime")
 			{
 				WaitTime = 
 				{
 					Value = 5f
 				}
 			});
-			bntSequence.AddChild(new BntDelegateAction("Kill", delegate
+			goalReachedSequence.AddChild(new BntDelegateAction("Kill", delegate
 			{
 				this.Kill();
 				return BntResult.SUCCESS;
 			}));
-			return bntSequence;
+			return goalReachedSequence;
 		}
 
 		/// <summary>

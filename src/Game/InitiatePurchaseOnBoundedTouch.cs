@@ -17,9 +17,9 @@ namespace Game {
             Assertion.AssertNotEmpty(productId);
             Assertion.AssertNotEmpty(itemSpriteId);
 
-            BoundedTouchProcessor bt = GetComponent<BoundedTouchProcessor>();
-            Assertion.AssertNotNull(bt);
-            bt.AddTouchReleasedInsideAction (() => {
+            BoundedTouchProcessor touchProcessor = GetComponent<BoundedTouchProcessor>();
+            Assertion.AssertNotNull(touchProcessor);
+            touchProcessor.AddTouchReleasedInsideAction (() => {
 
                 // show in-app purchase notification!
                 NotificationInstance notification = NotificationSystem.GetInstance().Start("InAppPurchaseInitiated");
