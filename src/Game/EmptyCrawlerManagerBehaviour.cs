@@ -34,36 +34,36 @@ namespace Game
 		private void PrepareFsm()
 		{
 			this.fsm = new Fsm("EmptyCrawlerManagerBehaviour");
-			FsmState idle = this.fsm.AddState("Idle");
+			FsmState idle = this.fsm.AddState(IDLE);
 			FsmState checkForEmpty = this.fsm.AddState("CheckForEmpty");
 			FsmState wait = this.fsm.AddState("Wait");
 			FsmState notifyEndWave = this.fsm.AddState("NotifyEndWave");
-			TimedWaitAction timedWaitAction = new TimedWaitAction(wait, "WorldTime", "Finished");
-			timedWaitAction.Init(8f);
+			TimedWaitAction timedWaitAction = new TimedWaitAction(wait, "WorldTime", FINISHED);
+			timedWaitAction.Init(WAIT_TIME);
 			wait.AddAction(timedWaitAction);
 			notifyEndWave.AddAction(new FsmDelegateAction(notifyEndWave, delegate(FsmState owner)
 			{
 				FrequentNotifications.Post("NoCrawlersForTooLong");
-				owner.SendEvent("Finished");
+				owner.SendEvent(FINISHED);
 			}));
 			// A warning that starts while Idle keeps it Idle; only the end of a warning starts the
 			// empty check.
-			idle.AddTransition("LevelWarningStarted", idle);
-			idle.AddTransition("LevelWarningEnded", checkForEmpty);
+			idle.AddTransition(LEVEL_WARNING_STARTED, idle);
+			idle.AddTransition(LEVEL_WARNING_ENDED, checkForEmpty);
 			// Only an empty event starts the wait. If the field is already empty when the warning
 			// ends, no timer runs until a crawler is added and removed again.
-			checkForEmpty.AddTransition("CrawlersEmpty", wait);
-			checkForEmpty.AddTransition("LevelWarningStarted", idle);
-			checkForEmpty.AddTransition("CrawlerAdded", checkForEmpty);
+			checkForEmpty.AddTransition(CRAWLERS_EMPTY, wait);
+			checkForEmpty.AddTransition(LEVEL_WARNING_STARTED, idle);
+			checkForEmpty.AddTransition(CRAWLER_ADDED, checkForEmpty);
 			// A new crawler during the wait cancels it, and the wait restarts on the next empty
 			// event.
-			wait.AddTransition("CrawlerAdded", checkForEmpty);
-			wait.AddTransition("Finished", notifyEndWave);
-			wait.AddTransition("LevelWarningStarted", idle);
+			wait.AddTransition(CRAWLER_ADDED, checkForEmpty);
+			wait.AddTransition(FINISHED, notifyEndWave);
+			wait.AddTransition(LEVEL_WARNING_STARTED, idle);
 			// After notifying, it goes back to Idle and stays there until the next
 			// LevelWarningEnded.
-			notifyEndWave.AddTransition("Finished", idle);
-			this.fsm.Start("Idle");
+			notifyEndWave.AddTransition(FINISHED, idle);
+			this.fsm.Start(IDLE);
 		}
 
 		public void Update()

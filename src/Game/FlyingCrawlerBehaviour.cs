@@ -65,7 +65,7 @@ namespace Game
 			{
 				WaitTime = 
 				{
-					Value = 5f
+					Value = DYING_WAIT
 				}
 			});
 			dieSequence.AddChild(new BntDelegateAction("Kill", delegate
@@ -255,7 +255,7 @@ namespace Game
 			{
 				WaitTime = 
 				{
-					Value = 5f
+					Value = GOAL_REACHED_WAIT
 				}
 			});
 			goalReachedSequence.AddChild(new BntDelegateAction("Kill", delegate
