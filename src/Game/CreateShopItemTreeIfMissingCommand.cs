@@ -28,8 +28,7 @@ namespace Game
 			{
 				return;
 			}
-			ICollection<ShopItemNode> values = this.nodesMap.Values;
-			foreach (ShopItemNode itemNode in values)
+			foreach (ShopItemNode itemNode in this.nodesMap.Values)
 			{
 				if (itemNode.Parent == null)
 				{
@@ -58,8 +57,7 @@ namespace Game
 			
 			if (itemNode.HasChildren())
 			{
-				IEnumerable<ShopItemNode> children = itemNode.Children;
-				foreach (ShopItemNode item in children)
+				foreach (ShopItemNode item in itemNode.Children)
 				{
 					this.CreateItemTree(conn, item);
 				}

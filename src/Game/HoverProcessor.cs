@@ -52,7 +52,6 @@ namespace Game
 
         private void ProcessInput()
         {
-            Camera referenceCamera = processor.ReferenceCamera;
             bool isPointerInside = IsPointerInsideACollider();
 
             // Routines run only when the state changes, not on every input frame while the pointer
