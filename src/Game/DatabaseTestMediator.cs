@@ -17,20 +17,20 @@ namespace Game {
         }
 
         private void TestAddSoftCurrencyLog() {
-            SoftCurrencyLogData logData1 = new SoftCurrencyLogData();
-            logData1.Action = SoftCurrencyAction.DEPOSIT;
-            logData1.Value = 12345;
-            logData1.Actor = "Test Actor";
+            SoftCurrencyLogData depositLog = new SoftCurrencyLogData();
+            depositLog.Action = SoftCurrencyAction.DEPOSIT;
+            depositLog.Value = 12345;
+            depositLog.Actor = "Test Actor";
             // In WebDatabaseContext this signal is bound to NullCommand, so these dispatches store
             // nothing there.
-            addSoftCurrencyLog.Dispatch(logData1);
+            addSoftCurrencyLog.Dispatch(depositLog);
             UnityEngine.Debug.Log("addSoftCurrencyLog DEPOSIT");
 
-            SoftCurrencyLogData logData2 = new SoftCurrencyLogData();
-            logData2.Action = SoftCurrencyAction.WITHDRAW;
-            logData2.Value = 54321;
-            logData2.Actor = "Test Actor";
-            addSoftCurrencyLog.Dispatch(logData2);
+            SoftCurrencyLogData withdrawLog = new SoftCurrencyLogData();
+            withdrawLog.Action = SoftCurrencyAction.WITHDRAW;
+            withdrawLog.Value = 54321;
+            withdrawLog.Actor = "Test Actor";
+            addSoftCurrencyLog.Dispatch(withdrawLog);
             UnityEngine.Debug.Log("addSoftCurrencyLog WITHDRAW");
         }
 
