@@ -36,9 +36,9 @@ namespace Game {
       }
 
       if (combatSystem.HasExistingSession(crawler.Combat)) {
-        CombatSession crawlerCombatScression = combatSystem.Request(crawler.Combat);
+        CombatSession crawlerCombatSession = combatSystem.Request(crawler.Combat);
         // An engaged crawler replaces result only if its session beats the defender's current one.
-        if (defender.IsBetterThanCurrent(crawlerCombatScression, defender.CurrentCombatSession)) {
+        if (defender.IsBetterThanCurrent(crawlerCombatSession, defender.CurrentCombatSession)) {
           result = crawler;
         }
         return false;

@@ -67,14 +67,14 @@ namespace Game
             global::Building building = buildingOptions.OpenerBuilding;
             UnitData unitData = building.UnitData;
 
-            int currentL = building.Level;
-            int nextL = currentL + 1;
+            int currentLevel = building.Level;
+            int nextLevel = currentLevel + 1;
 
             // The name shown is the name for the next level, the level the upgrade leads to.
-            unitNameLabel.SetText(UnitDetailsView.ResolveUnitName(unitData, nextL));
+            unitNameLabel.SetText(UnitDetailsView.ResolveUnitName(unitData, nextLevel));
 
-            UnitLevelData currentLevelData = unitData.GetLevelData(currentL);
-            UnitLevelData nextLevelData = unitData.GetLevelData(nextL);
+            UnitLevelData currentLevelData = unitData.GetLevelData(currentLevel);
+            UnitLevelData nextLevelData = unitData.GetLevelData(nextLevel);
 
             string lifeString = currentLevelData.Life.ToString()
                               + " to "
@@ -86,9 +86,9 @@ namespace Game
                                 + nextLevelData.Damage.ToString();
             damageLabel.SetText(damageString);
 
-            string rallyRangeString = building.GetRallyRange(currentL).ToString()
+            string rallyRangeString = building.GetRallyRange(currentLevel).ToString()
                               + " to "
-                              + building.GetRallyRange(nextL).ToString();
+                              + building.GetRallyRange(nextLevel).ToString();
             rallyRangeLabel.SetText(rallyRangeString);
         }
 
