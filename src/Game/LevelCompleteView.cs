@@ -143,11 +143,10 @@ namespace Game
 				ShowIncrementalNumericText showIncremental = new ShowIncrementalNumericText(showShards, "SystemTime");
 				showShards.AddAction(new FsmDelegateAction(showShards, delegate(FsmState owner)
 				{
-					var resourceText = softCurrencyTextMesh;
 					softCurrencyView.SetActive(true);
 					// A reward of 0 gives a zero duration.
 					float duration = shardCount / INCREMENT_SPEED;
-					showIncremental.Init(resourceText, 0, shardCount, duration, SHARDS_PREFIX, FINISHED);
+					showIncremental.Init(softCurrencyTextMesh, 0, shardCount, duration, SHARDS_PREFIX, FINISHED);
 				}));
 				showShards.AddAction(showIncremental);
 			}

@@ -16,7 +16,7 @@ namespace Game {
         /// nothing further.
         /// </summary>
         public override BntResult Start() {
-            tk2dSprite sprite = (tk2dSprite)SpriteObject.Value.GetComponent<tk2dSprite>();
+            tk2dSprite sprite = SpriteObject.Value.GetComponent<tk2dSprite>();
             Assertion.AssertNotNull(sprite);
             // The color is copied, changed only in alpha and assigned back, so RGB is kept.
             Color color = sprite.color;

@@ -23,7 +23,7 @@ namespace Game
         
         public void Toggle(bool toggle)
         {
-            this.sprite.SetSprite(toggle ? ON_SPRITE_ID : OFF_SPRITE_ID);;
+            this.sprite.SetSprite(toggle ? ON_SPRITE_ID : OFF_SPRITE_ID);
         }
     }
 }

@@ -42,8 +42,7 @@ namespace Game
         {
             if (notification.HasParameter("WarriorPromptTile"))
             {
-                string warriorPromptTile = notification.GetParameter<string>("WarriorPromptTile");
-                titleLabel.text = warriorPromptTile;
+                titleLabel.text = notification.GetParameter<string>("WarriorPromptTile");
             }
             else
             {
